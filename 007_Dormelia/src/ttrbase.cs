@@ -61,6 +61,44 @@ namespace Dormelia
 			#endregion
 		}
 		/// <summary>
+		/// The codes SensorDevice throws, by name, mapped onto the ERR_ codes above.
+		/// </summary>
+		public static class TTR_EXCEPTION_TYPE
+		{
+			public const int DEVICE_NOT_CONNECTED = TTR_Exception.ERR_NOTCONNECTED;
+			public const int INVALID_RESPONSE_LENGTH = TTR_Exception.ERR_INVALIDRESPONSE;
+			public const int INVALID_DATA = TTR_Exception.ERR_DATACORRUPT;
+			public const int INVALID_PARAMETER_LENGTH = TTR_Exception.ERR_INVALIDPARAMETER;
+			public const int INVALID_MODE = TTR_Exception.ERR_INVALIDCONFIG;
+			public const int INVALID_CALIBRATION = TTR_Exception.ERR_CALCRCFAIL;
+			public const int WRITE_VERIFY_FAILED = TTR_Exception.ERR_VERIFYFAILED;
+			public const int INVALID_CONFIGURATION = TTR_Exception.ERR_CONFIGCRCFAIL;
+			public const int INVALID_INFO = TTR_Exception.ERR_INFOCRCFAIL;
+			public const int DEVICE_NOT_ERASED = TTR_Exception.ERR_NOTERASED;
+			public const int FIRMWARE_NOT_SUPPORTED = TTR_Exception.ERR_UNSUPPORTED;
+			public const int DEVICE_LOCKED = TTR_Exception.ERR_LOCKED;
+		}
+		/// <summary>
+		/// The codes MspBootloader throws, by name, mapped onto the ERR_ codes above.
+		/// </summary>
+		public static class TTR_ERROR
+		{
+			public const int NODEVICE = TTR_Exception.ERR_NOTCONNECTED;
+			public const int TXRX = TTR_Exception.ERR_BSL;
+			public const int DATASIZE = TTR_Exception.ERR_INVALIDPARAMETER;
+			public const int DATACNT = TTR_Exception.ERR_D2XX;
+			public const int TIMEOUT = TTR_Exception.ERR_TIMEOUT;
+			public const int PARAM = TTR_Exception.ERR_INVALIDPARAMETER;
+			public const int ABORTED = TTR_Exception.ERR_ABORT;
+		}
+		/// <summary>
+		/// The codes the document code throws, by name.
+		/// </summary>
+		public static class TTR_Exceptions
+		{
+			public const int BAD_SERIAL_STREAM = TTR_Exception.ERR_UNSUPPORTED;
+		}
+		/// <summary>
 		/// Negative values clamp to 0; any value above 0 switches sending to one byte at a time
 		/// with a fixed 10 ms pause, the value itself is not used as a delay.
 		/// </summary>

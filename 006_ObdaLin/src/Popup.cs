@@ -1,0 +1,48 @@
+using System.Drawing;
+using System.Windows.Forms;
+
+namespace ObdaLin
+{
+    /// <summary>
+    /// A small help window shown beside ctrl with the description, the error and the valid
+    /// range; it closes itself when clicked or when it loses focus.
+    /// </summary>
+    public class Popup : Form
+    {
+        public Control ctrl;
+        public string Description = "";
+        public string ErrorMessage = "";
+        public string ValueRange = "";
+        public string DescriptionLabel = "";
+
+        private Label lblText = new Label();
+
+        public Popup()
+        {
+            FormBorderStyle = FormBorderStyle.FixedToolWindow;
+            ShowInTaskbar = false;
+            StartPosition = FormStartPosition.Manual;
+            AutoSize = true;
+            AutoSizeMode = AutoSizeMode.GrowAndShrink;
+            BackColor = SystemColors.Info;
+            lblText.AutoSize = true;
+            lblText.MaximumSize = new Size(320, 0);
+            lblText.Padding = new Padding(6);
+            lblText.Click += delegate { Close(); };
+            Controls.Add(lblText);
+            Deactivate += delegate { Close(); };
+        }
+
+        protected override void OnLoad(System.EventArgs e)
+        {
+            Text = DescriptionLabel;
+            string s = Description;
+            if (ErrorMessage != "") s = ErrorMessage + "\n\n" + s;
+            if (ValueRange != "") s += "\n\n" + ValueRange;
+            lblText.Text = s;
+            if (ctrl != null)
+                Location = ctrl.PointToScreen(new Point(ctrl.Width, 0));
+            base.OnLoad(e);
+        }
+    }
+}

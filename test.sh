@@ -1,0 +1,21 @@
+#!/usr/bin/env bash
+# Builds everything and runs all tests under Mono; ends with a line "N passed, N failed".
+set -u
+cd "$(dirname "$0")"
+dotnet build Valdevia.sln -c Debug -nologo -v q || { echo "0 passed, 1 failed"; exit 1; }
+runner=$(ls "${NUGET_PACKAGES:-$HOME/.nuget/packages}"/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe)
+tests=tests/Valdevia.Tests/bin/Debug/net48/Valdevia.Tests.dll
+run() { mono "$runner" "$tests" -parallel none -noshadow "$@"; }
+if [ -z "${DISPLAY:-}" ]; then
+  out=$(xvfb-run -a -s "-screen 0 1280x1024x24" bash -c "$(declare -f run); runner='$runner' tests='$tests'; run" 2>&1)
+else
+  out=$(run 2>&1)
+fi
+rc=$?
+echo "$out"
+total=$(echo "$out" | sed -n 's/.*Total: \([0-9]*\), Errors: \([0-9]*\), Failed: \([0-9]*\).*/\1 \2 \3/p' | tail -1)
+set -- ${total:-0 1 0}
+failed=$(( $2 + $3 ))
+passed=$(( $1 - $3 ))
+echo "$passed passed, $failed failed"
+[ "$rc" = 0 ] && [ "$failed" = 0 ] && [ "$1" -gt 0 ]

@@ -1,0 +1,65 @@
+using System.IO;
+using System.Windows.Forms;
+using ObdaLin;
+using Xunit;
+
+namespace Valdevia.Tests
+{
+	public class ObdaLinTests
+	{
+		private class Fixed : ItemValidator
+		{
+			public bool Result;
+			public int Runs;
+			public Fixed(bool result) { Result = result; }
+			protected override bool ValidateItem() { Runs++; return Result; }
+		}
+
+		[Fact]
+		public void ListValidator_IsValidOnlyWhenEveryChildIs_AndReportsChanges()
+		{
+			ListValidator list = new ListValidator();
+			Assert.True(list.Validate());
+			Fixed a = new Fixed(true), b = new Fixed(false);
+			list.Add(a);
+			list.Add(b);
+			Assert.False(list.Valid);
+			bool? reported = null;
+			list.AlertValidate += (s, v) => reported = v;
+			b.Result = true;
+			b.Validate();
+			Assert.True(reported);
+			Assert.True(list.Valid);
+			a.Result = false;
+			// Validate runs every child, even after the first failure.
+			int runsB = b.Runs;
+			Assert.False(list.Validate());
+			Assert.Equal(runsB + 1, b.Runs);
+		}
+
+		[Theory]
+		[InlineData(MessagePopup.TYPE_YES_NO_CANCEL, "Yes", DialogResult.Yes)]
+		[InlineData(MessagePopup.TYPE_YES_NO_CANCEL, "No", DialogResult.No)]
+		[InlineData(MessagePopup.TYPE_YES_NO_CANCEL, "Cancel", DialogResult.Cancel)]
+		[InlineData(MessagePopup.TYPE_OK, "OK", DialogResult.OK)]
+		public void MessagePopup_ReturnsTheButtonPressed(int type, string press, DialogResult expected)
+		{
+			using (DialogAnswer.Press<MessageDlg>(press))
+				Assert.Equal(expected, MessagePopup.Show(null, "Save changes?", "Valdevia", type));
+		}
+
+		[Fact]
+		public void SplitWriter_StartsTheNextNumberedFileAtItsRowLimit()
+		{
+			string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+			Directory.CreateDirectory(dir);
+			SplitWriter w = new SplitWriter(Path.Combine(dir, "out.csv"), 4, true, "h1\nh2");
+			w.Open();
+			for (int i = 0; i < 5; i++) w.WriteLine("row" + i);
+			w.Close();
+			Assert.Equal(new[] { "h1", "h2", "row0", "row1" }, File.ReadAllLines(Path.Combine(dir, "out-000.csv")));
+			Assert.Equal(new[] { "h1", "h2", "row2", "row3" }, File.ReadAllLines(Path.Combine(dir, "out-001.csv")));
+			Assert.Equal(new[] { "h1", "h2", "row4" }, File.ReadAllLines(Path.Combine(dir, "out-002.csv")));
+		}
+	}
+}
