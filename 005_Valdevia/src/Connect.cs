@@ -280,13 +280,13 @@ namespace Valdevia
         /// </summary>
         bool BackupOld(TTRDeviceItem device)
         {
-            string Downloader = "{0}\\Plugins\\Downloader\\{1}.{2}.{3}.{4}\\Downloader.exe"; 
+            string Downloader = "{0}/Plugins/Downloader/{1}.{2}.{3}.{4}/Downloader.exe"; 
             string Path = string.Format(Downloader, Application.StartupPath, device.ID.FirmwareVersion.VersionMajor, device.ID.FirmwareVersion.VersionMinor, device.ID.FirmwareVersion.VersionRevision, device.ID.FirmwareVersion.VersionBuild);
             if (!File.Exists(Path))
             {
                 // INSTALLATIONS THAT WEREN'T UPDATED TO THE LATEST VERSION WITH THE PATCH TOOL WERE INSTALLED INTO THIS FOLDER INSTEAD OF 1.2.0.3
                 // WHICH WOULD HAVE BEEN THE CORRECT FOLDER TO INSTALL IN. A CHECK IS BEING ADDED SO UPGRADES OF SENS-1.2 INSTALLATIONS SHOULD WORK CORRECTLY
-                string Downloader2 = "{0}\\Plugins\\Downloader\\{1}.{2}.{3}\\Downloader.exe";
+                string Downloader2 = "{0}/Plugins/Downloader/{1}.{2}.{3}/Downloader.exe";
                 // The fallback is the three-part folder without the build number.
                 Path = string.Format(Downloader2, Application.StartupPath, device.ID.FirmwareVersion.VersionMajor, device.ID.FirmwareVersion.VersionMinor, device.ID.FirmwareVersion.VersionRevision);
                 if (!File.Exists(Path))

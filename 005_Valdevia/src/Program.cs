@@ -12,14 +12,14 @@ namespace Valdevia
 			try {
 				OperatingSystem os = Environment.OSVersion;
 				bool IsSupported=true;
-				// Only the NT family at major version 5 or higher passes, so Windows 9x and NT 4
-				// are refused.
+				// The NT family at major version 5 or higher passes, and so does Unix (Mono), so
+				// Windows 9x and NT 4 are refused.
 				if (os.Platform == PlatformID.Win32NT) {
 					if (os.Version.Major < 5) {
 						IsSupported=false;
 					}
 				}
-				else {
+				else if (os.Platform != PlatformID.Unix) {
 					IsSupported=false;
 				}
 				if (IsSupported==false)

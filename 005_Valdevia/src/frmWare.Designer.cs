@@ -1095,7 +1095,7 @@ namespace Valdevia
                 // Construct a font collection
                 PrivateFontCollection pfc = new PrivateFontCollection();
                 // Add the font
-                pfc.AddFontFile(Application.StartupPath + "\\7days.ttf");
+                pfc.AddFontFile(Application.StartupPath + "/7days.ttf");
                 FontFamily fontFam = new FontFamily("7 days", pfc);
 
                 Color brandC0 = Color.FromArgb(255, 113, 111, 100);
