@@ -3,6 +3,7 @@ using System.Linq;
 using System.Windows.Forms;
 using Dormelia.ttrbase;
 using Dormelia.ttr;
+using Downloader;
 
 namespace Valdevia
 {

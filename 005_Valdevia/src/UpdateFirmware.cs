@@ -1,4 +1,5 @@
 using Dormelia;
+using Downloader;
 namespace Valdevia
 {
 	public class UpdateFirmware : Download
