@@ -2,7 +2,13 @@
 # Builds everything and runs all tests under Mono; ends with a line "N passed, N failed".
 set -u
 cd "$(dirname "$0")"
+gcc -shared -fPIC -fvisibility=hidden -O2 -Wall -o stubs/ftd2xx/libFTD2XX.so stubs/ftd2xx/ftd2xx.c -lpthread \
+  || { echo "0 passed, 1 failed"; exit 1; }
 dotnet build Valdevia.sln -c Debug -nologo -v q || { echo "0 passed, 1 failed"; exit 1; }
+# Mono finds the stand-in for "FTD2XX.dll" on LD_LIBRARY_PATH; its memory never goes under $HOME here.
+export LD_LIBRARY_PATH="$PWD/stubs/ftd2xx${LD_LIBRARY_PATH:+:$LD_LIBRARY_PATH}"
+export FTD2XX_STANDIN_DIR="$(mktemp -d)"
+trap 'rm -rf "$FTD2XX_STANDIN_DIR"' EXIT
 runner=$(ls "${NUGET_PACKAGES:-$HOME/.nuget/packages}"/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe)
 tests=tests/Valdevia.Tests/bin/Debug/net48/Valdevia.Tests.dll
 run() { mono "$runner" "$tests" -parallel none -noshadow "$@"; }

@@ -99,6 +99,46 @@ namespace Dormelia
 			public const int BAD_SERIAL_STREAM = TTR_Exception.ERR_UNSUPPORTED;
 		}
 		/// <summary>
+		/// One device as the driver lists it: ID (VID in the high 16 bits, PID in the low),
+		/// serial number and description. Two listings of the same device are equal.
+		/// </summary>
+		public class TTRDevice
+		{
+			public readonly uint DevID;
+			public readonly string SerialNumber;
+			public readonly string DeviceName;
+
+			public TTRDevice(uint DevID, string SerialNumber, string DeviceName)
+			{
+				this.DevID=DevID;
+				this.SerialNumber=SerialNumber;
+				this.DeviceName=DeviceName;
+			}
+
+			static private bool comparequal(TTRDevice D1, TTRDevice D2)
+			{
+				if (object.ReferenceEquals(D1, D2)) return true;
+				if (((object)D1 == null) || ((object)D2 == null)) return false;
+				return (D1.DevID==D2.DevID) && (D1.SerialNumber==D2.SerialNumber) && (D1.DeviceName==D2.DeviceName);
+			}
+			static public bool operator ==(TTRDevice D1, TTRDevice D2)
+			{
+				return comparequal(D1, D2);
+			}
+			static public bool operator !=(TTRDevice D1, TTRDevice D2)
+			{
+				return !comparequal(D1, D2);
+			}
+			public override bool Equals(object obj)
+			{
+				return comparequal(this, obj as TTRDevice);
+			}
+			public override int GetHashCode()
+			{
+				return DevID.GetHashCode() ^ (SerialNumber ?? "").GetHashCode() ^ (DeviceName ?? "").GetHashCode();
+			}
+		}
+		/// <summary>
 		/// Negative values clamp to 0; any value above 0 switches sending to one byte at a time
 		/// with a fixed 10 ms pause, the value itself is not used as a delay.
 		/// </summary>
@@ -482,6 +522,32 @@ namespace Dormelia
 				}
 			}
 			return ret;
+		}
+
+		/// <summary>
+		/// The devices with the expected ID, as TTRDevice entries (for the drivers' device lists).
+		/// </summary>
+		protected List<TTRDevice> ListTTRDevices()
+		{
+			List<TTRDevice> devices = new List<TTRDevice>();
+			List<d2xx.D2xx_DeviceList> devs = new List<d2xx.D2xx_DeviceList>();
+			try
+			{
+				Driver.D2xx_GetDeviceList(ref devs);
+			}
+			catch (d2xx.D2xx_Exception e)
+			{
+				throw new TTR_Exception("ListDevices",TTR_Exception.ERR_D2XX,e);
+			}
+
+			foreach (d2xx.D2xx_DeviceList d in devs)
+			{
+				if (d.ID == VIDPID)
+				{
+					devices.Add(new TTRDevice(d.ID, d.SerialNumber, d.Description));
+				}
+			}
+			return devices;
 		}
 		#endregion
 
