@@ -33,6 +33,18 @@
  * Code CRC: SensorDevice.computecrc16 over code 0x4000-0xFFFF; the verify flag tells whether
  * it equals the CRC stored big-endian at 0x1000, where a firmware update writes it.
  *
+ * Behaviour worth knowing:
+ *   - At power-up, and on the password command's lock request, the device locks when the FRAM
+ *     password record is valid and enabled. Locked, it answers ping, identify, announce,
+ *     protocol, password and code CRC, and every other command with the "locked" frame (0x05).
+ *   - Bytes reach the MCU only at its line settings: 125000 baud, no parity for the
+ *     application; 9600 baud (38400 after the baud command), even parity for the bootloader.
+ *   - A command with a bad checksum, a wrong parameter length or an unknown function byte gets
+ *     no answer (the host times out and resends).
+ *   - Changing the accelerometer range and enabling tracking need a valid calibration record
+ *     (data flash from page 0). Samples accrue at 100 Hz from power-up or the purge command;
+ *     up to 50 are buffered, the rest are counted as missed.
+ *
  * Layout of this file:
  *   1. constants and the device state (struct device d)
  *   2. small helpers: byte order, CRC, clock
@@ -42,6 +54,9 @@
  *   6. MSP430 bootloader
  *   7. MCU start, bit-bang pins (bootloader entry and reset), host bytes
  *   8. FT_* entry points
+ *
+ * To add a command: its function byte in the enum, any state it keeps in struct device (reset
+ * in mcu_start), and a case in the switch in command().
  *
  * Build: gcc -shared -fPIC -fvisibility=hidden -O2 -o libFTD2XX.so ftd2xx.c -lpthread
  */
