@@ -192,7 +192,7 @@ namespace Valdevia
                 DialogResult dr = MessagePopup.Show(mHostForm,
                     "This device is currently configured for data monitoring. Would you like to reconfigure for data streaming?",
                     "Enable streaming",
-                    MessageBoxButton.YesNo);
+                    MessageBoxButtons.YesNo);
                 if (dr != DialogResult.Yes)
                     return false;
             }
@@ -660,7 +660,7 @@ namespace Valdevia
                     DialogResult response = MessagePopup.Show(this,
                         "This GP1 is currently configured and may contain data that will be erased if you continue. Would you like to continue?",
                         "Continue",
-                        MessageBoxButton.YesNo);
+                        MessageBoxButtons.YesNo);
                     if (response != DialogResult.Yes)
                         return;
                 }
@@ -771,7 +771,7 @@ namespace Valdevia
                     DialogResult response = MessagePopup.Show(this,
                         "This GP1 is currently configured and may contain data that will be erased if you continue. Would you like to continue?",
                         "Continue",
-                        MessageBoxButton.YesNo);
+                        MessageBoxButtons.YesNo);
                     if (response != DialogResult.Yes)
                         return;
                 }

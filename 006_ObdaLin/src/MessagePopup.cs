@@ -28,5 +28,29 @@ namespace ObdaLin
             // The user's choice is whatever ShowDialog returns for this owner.
             return dlg.ShowDialog(Owner);
         }
+        /// <summary>
+        /// The WinForms button sets are mapped to the TYPE_ values, whose numbers differ (YesNo is
+        /// 4 there and TYPE_YES_NO is 2); a set with no TYPE_ value shows OK.
+        /// </summary>
+        public static System.Windows.Forms.DialogResult Show(System.Windows.Forms.IWin32Window Owner, string DisplayMessage, string Caption, System.Windows.Forms.MessageBoxButtons Buttons)
+        {
+            int Type;
+            switch (Buttons)
+            {
+                case System.Windows.Forms.MessageBoxButtons.OKCancel:
+                    Type = MessagePopup.TYPE_OK_CANCEL;
+                    break;
+                case System.Windows.Forms.MessageBoxButtons.YesNo:
+                    Type = MessagePopup.TYPE_YES_NO;
+                    break;
+                case System.Windows.Forms.MessageBoxButtons.YesNoCancel:
+                    Type = MessagePopup.TYPE_YES_NO_CANCEL;
+                    break;
+                default:
+                    Type = MessagePopup.TYPE_OK;
+                    break;
+            }
+            return (MessagePopup.Show(Owner, DisplayMessage, Caption, Type));
+        }
     }
 }
