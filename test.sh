@@ -2,9 +2,12 @@
 # Builds everything and runs all tests under Mono; ends with a line "N passed, N failed".
 set -u
 cd "$(dirname "$0")"
+bash stubs/printer/setup.sh
 dotnet build Valdevia.sln -c Debug -nologo -v q || { echo "0 passed, 1 failed"; exit 1; }
 runner=$(ls "${NUGET_PACKAGES:-$HOME/.nuget/packages}"/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe)
 tests=tests/Valdevia.Tests/bin/Debug/net48/Valdevia.Tests.dll
+# The runner runs from the test output, so Application.StartupPath is that folder (7days.ttf...).
+cp -u "$(dirname "$runner")"/* "$(dirname "$tests")"/ && runner="$(dirname "$tests")/xunit.console.exe"
 run() { mono "$runner" "$tests" -parallel none -noshadow "$@"; }
 if [ -z "${DISPLAY:-}" ]; then
   out=$(xvfb-run -a -s "-screen 0 1280x1024x24" bash -c "$(declare -f run); runner='$runner' tests='$tests'; run" 2>&1)

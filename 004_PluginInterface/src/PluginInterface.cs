@@ -16,6 +16,9 @@ namespace PluginInterface
         Attach,						// we are alerting the device host (usually the device but the doc can be there in secondary mode) that a document has been attached
         Detach,						// "             has been detached
         Changed,					// the document is informing us that it has been changed (but it may not have been saved to disk yet).
+        Opened = Attach, Attached = Attach, DocumentAvailable = Attach,	// names the documents and the host use for the same conditions
+        Closed = Detach, Detaching = Detach, DocumentClosed = Detach,
+        DocumentChanged = Changed, DocumentChange = Changed,
     };
 
     /* Device - is a device that can be attached to a host (toplevel user interface)

@@ -467,7 +467,7 @@ namespace ObdaLin
             PrivateFontCollection pfonts = new PrivateFontCollection();
             // The brand typeface is loaded from a font file in the application folder on every
             // footer. AddFontFile throws if that file is not present.
-            string filepath = Application.StartupPath + @"\7days.ttf";
+            string filepath = Application.StartupPath + "/7days.ttf";
             pfonts.AddFontFile(filepath);
             FontFamily f7days = new FontFamily("7 days", pfonts);
             Font pageFont = new Font("Palatino Linotype", 44, FontStyle.Regular, GraphicsUnit.Pixel);
@@ -494,7 +494,7 @@ namespace ObdaLin
             r2.Y = Footer.Top + (Footer.Height - s2.Height) / 2;
             RectangleF r4 = new RectangleF(Footer.Location, s4);
             r4.X = Footer.Left + (Footer.Width - s4.Width) / 2;
-            r4.Y = r2.Top - dormeliaFont.Height;
+            r4.Y = r2.Top - s4.Height;
             RectangleF r3 = new RectangleF(Footer.Location, s3);
             r3.X = Footer.Left + (Footer.Width - s3.Width) / 2;
             r3.Y = r2.Top + quoteFont.Height;

@@ -208,7 +208,7 @@ namespace ObdaLin
                 DestinationRectangle.Width = SourceRectangle.Width;
                 DestinationRectangle.Height = SourceRectangle.Height;
 
-                gfx.DrawImage((Image)pages[CurPage], DestinationRectangle, SourceRectangle, GraphicsUnit.Pixel);
+                gfx.DrawImage((Image)pages[CurPage], DestinationRectangle);
 
 
                 // Move the start position down to the next page
