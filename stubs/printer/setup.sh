@@ -7,9 +7,10 @@ set -u
 conf=/etc/cups/cups-pdf.conf
 out='Out /var/spool/cups-pdf/${USER}'
 grep -qxF "$out" "$conf" || sed -i "s|^Out .*|$out|" "$conf"
-if ! lpstat -r >/dev/null 2>&1; then
+running() { [ "$(lpstat -r 2>/dev/null)" = "scheduler is running" ]; }
+if ! running; then
   cupsd
-  for i in $(seq 50); do lpstat -r >/dev/null 2>&1 && break; sleep 0.1; done
+  for i in $(seq 50); do running && break; sleep 0.1; done
 fi
 lpstat -v PDF >/dev/null 2>&1 || lpadmin -p PDF -E -v cups-pdf:/ -m lsb/usr/cups-pdf/CUPS-PDF_opt.ppd 2>/dev/null
 [ "$(lpstat -d 2>/dev/null)" = "system default destination: PDF" ] || lpadmin -d PDF
