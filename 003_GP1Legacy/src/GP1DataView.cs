@@ -5,7 +5,7 @@ using System.Drawing.Printing;
 using System.Windows.Forms;
 using System.Xml.Serialization;
 using ObdaLin;
-using Dormelia.ttr;
+using static Dormelia.SensorDevice;
 using PluginInterface;
 
 namespace GP1Legacy

@@ -8,7 +8,7 @@ using PluginInterface;
 using ObdaLin;
 using System.IO;
 using ICSharpCode.SharpZipLib.GZip;
-using ttr = Dormelia.ttr;
+using ttr = Dormelia.SensorDevice;
 using sdcomm = Dormelia.sdcomm;
 
 
@@ -316,6 +316,9 @@ namespace GP1Legacy
                 // naming it still resolve.
                 if (assemblyName == "ttr, Version=1.0.372.0, Culture=neutral, PublicKeyToken=null")
                     assemblyName = "ttr, Version=1.0.373.0, Culture=neutral, PublicKeyToken=cf45b3df6cf1541d";
+                // The ttr assembly's classes now live in Dormelia, where its ttr class is SensorDevice.
+                if (assemblyName.StartsWith("ttr,"))
+                    typeName = typeName.Replace("Dormelia.ttr+", "Dormelia.SensorDevice+");
                 toDeserialize = Type.GetType(String.Format("{0}, {1}", typeName, assemblyName));
                 // If the exact assembly-qualified name does not resolve, the bare type name is
                 // looked up in the ttr assembly first, then in sdcomm.
