@@ -82,7 +82,7 @@ namespace Downloader
             // An empty name means the save dialog was cancelled, which counts as a failure.
             if (FileName == "") return 1;
 
-            ctl.mHost.DataDoc.mFileName = FileName;
+            ctl.mHost.DataDoc.DocumentFileName = FileName;
             if (!ctl.mHost.DataDoc.SaveFile()) return 1;
             return 0;
         }
@@ -122,12 +122,12 @@ namespace Downloader
                     return true;
                 }
 
-                public void NewDocument(GP1EpochData DD)
+                public void NewDocument(Valdevia.GP1EpochData DD)
                 {
                     DataDoc = DD;
                 }
 
-                public GP1EpochData DataDoc = null;
+                public Valdevia.GP1EpochData DataDoc = null;
             }
             void StatusPollEnable(bool sp)
             {
@@ -345,7 +345,7 @@ namespace Downloader
             /// <returns>True on success</returns>
             public bool DownloadDevice()
             {
-                GP1EpochData GP1DataDoc = new GP1EpochData();
+                Valdevia.GP1EpochData GP1DataDoc = new Valdevia.GP1EpochData();
                 DownloadEpochData DSdlg = new DownloadEpochData();
                 DownloadEventData DEdlg = new DownloadEventData();
 
