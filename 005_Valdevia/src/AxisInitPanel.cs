@@ -6,7 +6,7 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using ObdaLin;
-using Dormelia.ttr;
+using static Dormelia.ttr;
 #endregion
 
 namespace Valdevia

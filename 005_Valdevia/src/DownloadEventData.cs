@@ -1,8 +1,8 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
-using Dormelia.ttrbase;
-using Dormelia.ttr;
+using static Dormelia.ttrbase;
+using static Dormelia.ttr;
 
 namespace Valdevia
 {

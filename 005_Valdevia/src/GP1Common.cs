@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Windows.Forms;
 
 using Dormelia;
-using Dormelia.ttr;
+using static Dormelia.ttr;
 using PluginInterface;
 using ObdaLin;
 

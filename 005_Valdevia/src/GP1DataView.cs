@@ -5,7 +5,7 @@ using System.Drawing;
 
 using PluginInterface;
 using ObdaLin;
-using Dormelia.ttr;
+using static Dormelia.ttr;
 
 namespace Valdevia
 {

@@ -9,9 +9,9 @@ namespace Valdevia
     using System.Text;
     using System.Windows.Forms;
 	using ICSharpCode.SharpZipLib.GZip;
-	using Dormelia.ttr;
-	using Dormelia.ttrbase;
-	using Dormelia.sdcomm;
+	using static Dormelia.ttr;
+	using static Dormelia.ttrbase;
+	using static Dormelia.sdcomm;
 	
     /// <summary>
     /// Implements an IDocument interface for a Valdevia document.

@@ -6,7 +6,7 @@ using System.Windows.Forms;
 using System.Drawing.Imaging;
 
 using PluginInterface;
-using Dormelia.ttr;
+using static Dormelia.ttr;
 using ObdaLin;
 
 namespace Valdevia

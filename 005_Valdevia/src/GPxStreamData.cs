@@ -4,8 +4,8 @@ using System.Linq;
 using System.Text;
 using System.Windows.Forms;
 using System.IO;
-using Dormelia.ttr;
-using Dormelia.ttrbase;
+using static Dormelia.ttr;
+using static Dormelia.ttrbase;
 
 using System.Security.Cryptography;
 using ICSharpCode.SharpZipLib.GZip;

@@ -2,7 +2,7 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using ObdaLin;
-using ttr;
+using static Dormelia.ttr;
 
 namespace Valdevia
 {

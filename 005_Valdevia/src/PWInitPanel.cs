@@ -4,7 +4,7 @@ using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
 
-using Dormelia.ttr;
+using static Dormelia.ttr;
 using Valdevia.Properties;
 
 using ObdaLin;

@@ -13,20 +13,20 @@ namespace Dormelia {
 		#region Constants
 		const byte CMD_TBR = 0x10;
 		const byte CMD_FREERAM = 0x11;
-		const byte CMD_LED = 0x12;
+		internal const byte CMD_LED = 0x12;
 		const byte CMD_RECORDDATA = 0x13;
-		const byte CMD_FRAM_READ = 0x14;
-		const byte CMD_FRAM_WRITE = 0x15;
+		internal const byte CMD_FRAM_READ = 0x14;
+		internal const byte CMD_FRAM_WRITE = 0x15;
 		const byte CMD_FRAM_ERASE = 0x16;
-		const byte CMD_FLASH_READ = 0x17;
+		internal const byte CMD_FLASH_READ = 0x17;
 		const byte CMD_FLASH_WRITE = 0x18;
 		const byte CMD_FLASH_ERASE =	 	0x19;
-		const byte CMD_TEMP = 0x1a;
+		internal const byte CMD_TEMP = 0x1a;
 		const byte CMD_ADC = 0x1b;
 		const byte CMD_SAMPBUF = 0x1c;
-		const byte CMD_VBAT = 0x1d;
-		const byte CMD_ACCELGRANGE = 0x1e;
-		const byte CMD_ACCELPURGE = 0x1f;
+		internal const byte CMD_VBAT = 0x1d;
+		internal const byte CMD_ACCELGRANGE = 0x1e;
+		internal const byte CMD_ACCELPURGE = 0x1f;
 		const byte CMD_TRACKING = 0x20;
 		const byte CMD_SAMPLES = 0x21;
 		const byte CMD_CHECKCRC = 0x22;
@@ -42,21 +42,21 @@ namespace Dormelia {
 		const byte CMD_FRAM_WRITESR = 0x2c;
 		const byte CMD_INIT_SAMPLE_RAW = 0x2d;
 		const byte CMD_STORE_SAMPLE_RAW = 0x2e;
-		const byte CMD_ALERT = 0x2f;
+		internal const byte CMD_ALERT = 0x2f;
 		const byte CMD_BUTTON = 0x30;
-		const byte CMD_ERASEDATA = 0x31;
+		internal const byte CMD_ERASEDATA = 0x31;
 		const byte CMD_STATUS = 0x32;
-		const byte CMD_PASSWORD = 0x33;
-		const byte CMD_SWSTART = 0x34;
+		internal const byte CMD_PASSWORD = 0x33;
+		internal const byte CMD_SWSTART = 0x34;
 		const byte CMD_FLASHWP = 0x35;
 		const byte CMD_FILTERDATA = 0x36;
-		const byte CMD_SWITCH = 0x37;
-		const byte CMD_ACCELSLEEP = 0x38;
-		const byte CMD_RAWSAMPLES = 0x39;
-		const byte CMD_GETACCELGRANGE = 0x3a;
-		const byte CMD_CODECRC = 0x3b;
+		internal const byte CMD_SWITCH = 0x37;
+		internal const byte CMD_ACCELSLEEP = 0x38;
+		internal const byte CMD_RAWSAMPLES = 0x39;
+		internal const byte CMD_GETACCELGRANGE = 0x3a;
+		internal const byte CMD_CODECRC = 0x3b;
 		const byte CMD_MEMORY_READ = 0x3c;
-		const byte CMD_RTSAMPLES = 0x3d;
+		internal const byte CMD_RTSAMPLES = 0x3d;
 
 		//LED COMMANDS
 		public const int LED_CMD_NONE = 0;
@@ -95,10 +95,10 @@ namespace Dormelia {
 		const ushort FRAM_TIMESTAMP_BASE = 0x0400;
 		const ushort FRAM_TRACKINFO_BASE = 0x0500;
 		const ushort FRAM_PAGEBUFFER_BASE = 0x0600;
-		const ushort FRAM_PASSWORD_BASE = 0x0900;
-		const ushort FRAM_SCRATCH_BASE = 0x1400;
-		const ushort FRAM_DEVINFO_BASE = 0x1800;
-		const ushort FRAM_DEVCAPS_BASE = 0x1900;
+		internal const ushort FRAM_PASSWORD_BASE = 0x0900;
+		internal const ushort FRAM_SCRATCH_BASE = 0x1400;
+		internal const ushort FRAM_DEVINFO_BASE = 0x1800;
+		internal const ushort FRAM_DEVCAPS_BASE = 0x1900;
 
 		InfoCache DeviceCache = new InfoCache();
         #endregion
@@ -2047,7 +2047,7 @@ namespace Dormelia {
         /// The device reports temperature in 1/128 degree units. For example, a raw value of 3200
         /// is 25.0 degrees.
         /// </summary>
-        static double ConvertTemperature(Int16 temp) {
+        internal static double ConvertTemperature(Int16 temp) {
             return (double)(temp / 128.0);
         }
 
@@ -2055,7 +2055,7 @@ namespace Dormelia {
         /// Clamped to the range -55 to 150 degrees before scaling by 128. 150 × 128 = 19200, which
         /// fits in a short.
         /// </summary>
-        static short ConvertTemperatureS16(double temp) {
+        internal static short ConvertTemperatureS16(double temp) {
             //Clip the temperature
             if (temp > 150.0) temp = 150.0;
             if (temp < -55.0) temp = -55.0;

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 
 namespace Dormelia
 {
@@ -168,8 +169,38 @@ namespace Dormelia
 				switch (this.DeviceType)
 				{
 				case 1: return "Dormelia GP1";
+				case 2: return "Dormelia GP2";
 				default: return "Unknow Device";
 				}
+			}
+			/// <summary>
+			/// .snr form: a UInt16 version (0) first, then the fields. The writer is flushed, not
+			/// closed, so the caller's stream stays open.
+			/// </summary>
+			public void Serialize(Stream stream)
+			{
+				BinaryWriter w = new BinaryWriter(stream);
+				w.Write((UInt16)0);
+				w.Write(DeviceType);
+				w.Write(DeviceRevision);
+				w.Write(FirmwareVersion.VersionMajor);
+				w.Write(FirmwareVersion.VersionMinor);
+				w.Write(FirmwareVersion.VersionRevision);
+				w.Write(FirmwareVersion.VersionBuild);
+				w.Write(FirmwareVersion.IgnoreBuild);
+				w.Write(SerialNumber);
+				w.Flush();
+			}
+			public void Deserialize(Stream stream)
+			{
+				BinaryReader r = new BinaryReader(stream);
+				if (r.ReadUInt16() != 0)
+					throw new TTR_Exception("Deserialize: Unsupported serial stream", TTR_Exceptions.BAD_SERIAL_STREAM);
+				DeviceType = r.ReadInt32();
+				DeviceRevision = r.ReadInt32();
+				FirmwareVersion.SetVersion(r.ReadInt32(), r.ReadInt32(), r.ReadInt32(), r.ReadInt32());
+				FirmwareVersion.IgnoreBuild = r.ReadBoolean();
+				SerialNumber = r.ReadString();
 			}
 			/// <summary>
 			/// Layout, all big-endian: type U16 at 0, firmware major, minor, revision at 2..4,
