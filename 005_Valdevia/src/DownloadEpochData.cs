@@ -3,6 +3,7 @@ using System.Linq;
 using System.Windows.Forms;
 using static Dormelia.ttrbase;
 using static Dormelia.ttr;
+using Downloader;
 
 namespace Valdevia
 {
