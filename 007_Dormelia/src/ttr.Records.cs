@@ -36,7 +36,7 @@ namespace Dormelia {
         }
 
         public class MonitorInfo {
-            internal const int RECORD_SIZE = 14;
+            internal const int RECORD_SIZE = 16;
 
             public bool valid;	//A recording has been set up and not erased since
             public int Data_Flash_Count;
@@ -45,17 +45,17 @@ namespace Dormelia {
             public int Event_Sample_Count;
 
             /// <summary>
-            /// Record layout, 14 bytes: CRC over 12 bytes, data pages (2), data records (4), event
-            /// pages (2), event samples (4). The device writes it when monitoring is enabled and
-            /// spoils it on erase.
+            /// Record layout, 16 bytes: CRC over 14 bytes, the epoch monitoring was enabled with
+            /// (2), data pages (2), data records (4), event pages (2), event samples (4). The
+            /// device writes it when monitoring is enabled and clears it on erase.
             /// </summary>
             internal void ParseMonitorInfo(byte[] data, int idx) {
-                if (SensorDevice.computecrc16(data, idx + 2, RECORD_SIZE - 2) != ttrbase.ExtractU16(data, idx)) return;
+                if (!RecordOk(data, idx, RECORD_SIZE)) return;
 
-                Data_Flash_Count = ttrbase.ExtractU16(data, idx + 2);
-                Data_Sample_Count = (int)ttrbase.ExtractU32(data, idx + 4);
-                Event_Flash_Count = ttrbase.ExtractU16(data, idx + 8);
-                Event_Sample_Count = (int)ttrbase.ExtractU32(data, idx + 10);
+                Data_Flash_Count = ttrbase.ExtractU16(data, idx + 4);
+                Data_Sample_Count = (int)ttrbase.ExtractU32(data, idx + 6);
+                Event_Flash_Count = ttrbase.ExtractU16(data, idx + 10);
+                Event_Sample_Count = (int)ttrbase.ExtractU32(data, idx + 12);
                 valid = true;
             }
         }
@@ -241,13 +241,13 @@ namespace Dormelia {
             }
 
             /// <summary>
-            /// Reads what ToRecord writes, in the same order. On a CRC mismatch the fields keep
-            /// their defaults and valid stays false.
+            /// Reads what ToRecord writes, in the same order. On a CRC mismatch, or blank FRAM,
+            /// the fields keep their defaults and valid stays false.
             /// </summary>
             internal void ParseDeviceConfig(byte[] data, int idx) {
                 int p = idx + 2;
 
-                if (SensorDevice.computecrc16(data, idx + 2, RECORD_SIZE - 2) != ttrbase.ExtractU16(data, idx)) return;
+                if (!RecordOk(data, idx, RECORD_SIZE)) return;
 
                 Remote_Start = data[p++] != 0;
                 Delayed_Start = U32(data, ref p);
@@ -663,6 +663,18 @@ namespace Dormelia {
             if (r.ReadUInt16() != 0)
                 throw new ttrbase.TTR_Exception("Deserialize: Unsupported serial stream", ttrbase.TTR_Exceptions.BAD_SERIAL_STREAM);
             return r;
+        }
+
+        /// <summary>
+        /// A record is its CRC and data, as SensorDevice keeps them. Blank FRAM (all zero) would
+        /// pass the CRC, which is 0 over zeros, so an all-zero record counts as not written.
+        /// </summary>
+        static bool RecordOk(byte[] data, int idx, int len) {
+            for (int i = idx + 2; i < idx + len; i++) {
+                if (data[i] != 0) return ttrbase.ExtractU16(data, idx) == SensorDevice.computecrc16(data, idx + 2, len - 2);
+            }
+
+            return false;
         }
 
         /// <summary>

@@ -34,9 +34,83 @@ namespace Dormelia {
 
         DeviceCal calcache = null;	//GetSamples calibrates every batch, so the calibration is read once per connection
 
+        /// <summary>
+        /// The attached devices with the GP1's ID.
+        /// </summary>
+        public new List<TTRDevice> ListDevices() {
+            return ListTTRDevices();
+        }
+
+        /// <summary>
+        /// As SensorDevice.Connect: the lock transition first, and only a locked device is sent
+        /// the password. A wrong one disconnects and throws DEVICE_LOCKED (9).
+        /// </summary>
+        public void Connect(TTRDevice device, string Password) {
+            try {
+                DeviceConnect(device.SerialNumber);
+                calcache = null;
+                if (PasswordCommand("LockDevice", 2, "") != 0) {
+                    if (PasswordCommand("UnlockDevice", 1, Password) != 0)
+                        throw new ttrbase.TTR_Exception("Device Locked, unlock with proper password", ttrbase.TTR_EXCEPTION_TYPE.DEVICE_LOCKED);
+                }
+            }
+            catch (Exception) {
+                Disconnect();
+                throw;
+            }
+        }
+
         public override void Disconnect() {
             calcache = null;
             base.Disconnect();
+        }
+
+        public bool IsDeviceLocked(TTRDevice device) {
+            return OnDevice(device, dev => dev.PasswordCommand("GetLockStatus", 0, "") != 0);
+        }
+
+        public VersionInfo GetFirmwareVersion(TTRDevice device) {
+            return Identify(device).FirmwareVersion;
+        }
+
+        public UInt16 GetCodeCRC(TTRDevice device) {
+            return OnDevice(device, dev => ttrbase.ExtractU16(dev.Command("GetCodeCRC", SensorDevice.CMD_CODECRC, new byte[0], 3), 0));
+        }
+
+        public DeviceIdentify Identify(TTRDevice device) {
+            return OnDevice(device, dev => dev.Identify());
+        }
+
+        /// <summary>
+        /// As SensorDevice's calls by serial number: over the open connection when it is to this
+        /// device, otherwise over a connection of its own, opened with the lock transition and
+        /// closed again.
+        /// </summary>
+        T OnDevice<T>(TTRDevice device, Func<ttr, T> call) {
+            if (connected && (_connecteddevice == device.SerialNumber)) return call(this);
+
+            ttr dev = new ttr();
+            try {
+                dev.DeviceConnect(device.SerialNumber);
+                dev.PasswordCommand("LockDevice", 2, "");
+                return call(dev);
+            }
+            finally {
+                dev.Disconnect();
+            }
+        }
+
+        /// <summary>
+        /// SensorDevice's password command: sub-command 0 (status), 1 (unlock) or 2 (lock
+        /// transition), then the password in 16 bytes. Answers 0 when unlocked.
+        /// </summary>
+        byte PasswordCommand(string name, byte sub, string password) {
+            SensorDevice.cmdmaker cmdmake = new SensorDevice.cmdmaker();
+
+            cmdmake.add_u8(sub);
+            cmdmake.add_string(password, 16);
+
+            return Command(name, SensorDevice.CMD_PASSWORD, cmdmake.ToArray(), 1)[0];
         }
 
         /// <summary>

@@ -44,6 +44,13 @@
  *   - Changing the accelerometer range and enabling tracking need a valid calibration record
  *     (data flash from page 0). Samples accrue at 100 Hz from power-up or the purge command;
  *     up to 50 are buffered, the rest are counted as missed.
+ *   - The GP1 recorders (Dormelia.ttr): monitor enable writes a fresh monitor info record and
+ *     waits for the software trigger when the ttr config asks for a remote or delayed start,
+ *     else records; streaming on and off; erase clears the monitor info record. The status
+ *     reports the state and the page counts of the monitor info record. To give a download
+ *     something, put into memory what a recording would leave: the counts in the monitor info
+ *     record, epoch records packed from flash page 256, event pages after the data recorder's
+ *     pages (layouts in ttr.cs).
  *
  * Layout of this file:
  *   1. constants and the device state (struct device d)
@@ -97,6 +104,12 @@
 #define CONFIG_LEN       348
 #define TRACKINFO_LEN    12
 
+/* Dormelia.ttr's records, in the room SensorDevice's map leaves. */
+#define FRAM_GP1_CONFIG  0x0A00   /* 399 bytes: remote start at +2, delayed start U32 at +3 */
+#define FRAM_MONITORINFO 0x0C00   /* 16 bytes: epoch, data pages, data records, event pages, event samples */
+#define GP1_CONFIG_LEN   399
+#define MONITORINFO_LEN  16
+
 /* Data flash: calibration record from page 0, data pages from page 256. */
 #define CAL_LEN          4839
 #define DATA_FIRST_PAGE  256
@@ -132,8 +145,14 @@ enum {
 	CMD_INIT_SAMPLE_RAW, CMD_STORE_SAMPLE_RAW, CMD_ALERT, CMD_BUTTON, CMD_ERASEDATA,
 	CMD_STATUS, CMD_PASSWORD, CMD_SWSTART, CMD_FLASHWP, CMD_FILTERDATA, CMD_SWITCH,
 	CMD_ACCELSLEEP, CMD_RAWSAMPLES, CMD_GETACCELGRANGE, CMD_CODECRC, CMD_MEMORY_READ,
-	CMD_RTSAMPLES                                            /* 0x3D */
+	CMD_RTSAMPLES,                                           /* 0x3D */
+	/* Dormelia.ttr */
+	CMD_MONITOR_STATUS = 0x40, CMD_MONITOR, CMD_STREAMING, CMD_SIMSAMPLES, CMD_SIMTEMP,
+	CMD_SINGLESTEP                                           /* 0x45 */
 };
+
+/* Monitor states as ttr.MonitorState numbers them. */
+enum { MON_IDLE, MON_WAIT_TRIGGER, MON_WAIT_PREPROCESS, MON_RECORD, MON_STREAMING };
 
 /* MSP430 bootloader (MspBootloader.cs). */
 #define BSL_SYNC         0x80
@@ -202,6 +221,7 @@ static struct device {
 	int16_t temperature;            /* 1/128 degC */
 	uint16_t vbat_mv;
 	int tracking, triggered;
+	int monitor;                    /* MON_* */
 	uint16_t seconds_till_epoch;    /* hundredths */
 	int button;                     /* button flag as set by the host */
 	int16_t filt_coef[2][3];        /* [HP, LP][gamma, alpha, beta], scaled by 512 */
@@ -828,6 +848,7 @@ static void command(uint8_t fn, const uint8_t *p, size_t n)
 	case CMD_SWSTART:
 		NEED(0);
 		d.triggered = d.tracking;
+		if (d.monitor == MON_WAIT_TRIGGER) d.monitor = MON_RECORD;
 		reply(fn, NULL, 0);
 		break;
 	case CMD_STATUS:        /* mode, active, armed, tracking, processing, flash count, sample count */
@@ -870,7 +891,9 @@ static void command(uint8_t fn, const uint8_t *p, size_t n)
 		NEED(0);
 		flash_erase(DATA_FIRST_PAGE, FLASH_PAGES);
 		fram_clear(FRAM_TIMESTAMP, FRAM_PASSWORD);
+		fram_clear(FRAM_MONITORINFO, FRAM_MONITORINFO + MONITORINFO_LEN);
 		d.tracking = d.triggered = 0;
+		d.monitor = MON_IDLE;
 		page_start(0, 0);
 		reply(fn, NULL, 0);
 		break;
@@ -900,6 +923,44 @@ static void command(uint8_t fn, const uint8_t *p, size_t n)
 		put16(out, code_crc());
 		out[2] = code_crc() == be16(d.code + CODE_CRC_ADDR);
 		reply(fn, out, 3);
+		break;
+
+	case CMD_MONITOR_STATUS: /* state, then data and event pages U16 from the monitor info record */
+		NEED(0);
+		out[0] = (uint8_t)d.monitor;
+		if (record_ok(d.fram + FRAM_MONITORINFO, MONITORINFO_LEN)) {
+			memcpy(out + 1, d.fram + FRAM_MONITORINFO + 4, 2);
+			memcpy(out + 3, d.fram + FRAM_MONITORINFO + 10, 2);
+		}
+		reply(fn, out, 5);
+		break;
+	case CMD_MONITOR: {     /* enable, epoch U16: starts a monitor info record with no data */
+		const uint8_t *c = d.fram + FRAM_GP1_CONFIG;
+		NEED(3);
+		d.monitor = MON_IDLE;
+		if (p[0]) {
+			memcpy(out + 2, p + 1, 2);
+			put16(out, crc16(out + 2, MONITORINFO_LEN - 2));
+			fram_write(FRAM_MONITORINFO, out, MONITORINFO_LEN);
+			d.monitor = record_ok(c, GP1_CONFIG_LEN) && (c[2] || be32(c + 3)) ? MON_WAIT_TRIGGER : MON_RECORD;
+		}
+		reply(fn, NULL, 0);
+		break;
+	}
+	case CMD_STREAMING:
+		NEED(1);
+		d.monitor = p[0] ? MON_STREAMING : MON_IDLE;
+		reply(fn, NULL, 0);
+		break;
+	case CMD_SIMTEMP:       /* enable, whole degrees S16; off is the 25 degC at rest */
+		NEED(3);
+		d.temperature = (int16_t)(p[0] ? (int16_t)be16(p + 1) * 128 : 25 * 128);
+		reply(fn, NULL, 0);
+		break;
+	case CMD_SIMSAMPLES:    /* accepted: the stand-in has no sample simulator or single step */
+	case CMD_SINGLESTEP:
+		NEED(1);
+		reply(fn, NULL, 0);
 		break;
 
 	default:                /* unknown function: no answer */
@@ -1060,6 +1121,7 @@ static void mcu_start(int mcu)
 	d.temperature = 25 * 128;
 	d.vbat_mv = 3000;
 	d.tracking = d.triggered = 0;
+	d.monitor = MON_IDLE;
 	d.seconds_till_epoch = 0;
 	d.button = 0;
 	memset(d.filt_coef, 0, sizeof d.filt_coef);
