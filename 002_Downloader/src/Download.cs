@@ -117,9 +117,10 @@ namespace Downloader
                 except = e;
             }
 
-            // Runs on every exit path of the worker, including after cancel; Invoke blocks until
-            // the UI thread has set the dialog result.
-            this.Invoke(DownloadFinished);
+            // Runs on every exit path of the worker, including after cancel. Posted, not waited
+            // for: Mono closes the dialog inside the DialogResult setter, and FormClosing waits for
+            // this thread to end.
+            this.BeginInvoke(DownloadFinished);
         }
 
         private void btnCancel_Click(object sender, EventArgs e)

@@ -1,0 +1,189 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Dormelia;
+using ObdaLin;
+
+namespace Valdevia.Tests
+{
+	/// <summary>
+	/// Answers every ObdaLin message popup from a timer on the calling thread, as a user would,
+	/// and keeps their texts: Yes to a question, OK otherwise, unless the answer is given.
+	/// </summary>
+	public sealed class Popups : IDisposable
+	{
+		private readonly Timer timer = new Timer();
+		public readonly List<string> Seen = new List<string>();
+
+		public Popups(string answer = null)
+		{
+			timer.Interval = 50;
+			timer.Tick += delegate
+			{
+				MessageDlg dlg = Application.OpenForms.OfType<MessageDlg>().FirstOrDefault(f => f.Visible);
+				if (dlg == null) return;
+				Button[] buttons = DialogAnswer.AllControls(dlg).OfType<Button>().ToArray();
+				Button btn = buttons.FirstOrDefault(b => b.Text == (answer ?? "Yes")) ?? buttons.FirstOrDefault(b => b.Text == "OK");
+				if (btn == null) return;
+				Seen.Add(dlg.DisplayMessage);
+				btn.PerformClick();
+			};
+			timer.Start();
+		}
+
+		public void Dispose()
+		{
+			timer.Stop();
+			timer.Dispose();
+		}
+	}
+
+	/// <summary>
+	/// Reaches the program's own private members, as its handlers do.
+	/// </summary>
+	public static class Priv
+	{
+		private const BindingFlags Flags = BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static;
+
+		public static object Call(object o, string name, params object[] args)
+		{
+			Type t = o as Type ?? o.GetType();
+			return t.GetMethod(name, Flags, null, args.Select(a => a.GetType()).ToArray(), null).Invoke(o is Type ? null : o, args);
+		}
+
+		public static T Get<T>(object o, string name)
+		{
+			return (T)o.GetType().GetField(name, Flags).GetValue(o);
+		}
+
+		/// <summary>
+		/// Runs the message loop until the condition holds or the seconds pass.
+		/// </summary>
+		public static bool WaitFor(Func<bool> done, double seconds = 20)
+		{
+			DateTime end = DateTime.Now.AddSeconds(seconds);
+			while (!done() && DateTime.Now < end)
+			{
+				Application.DoEvents();
+				System.Threading.Thread.Sleep(10);
+			}
+			return done();
+		}
+	}
+
+	/// <summary>
+	/// What the factory and a recording leave on a stand-in device, put there through the
+	/// driver's own writes or straight into its memory files.
+	/// </summary>
+	public static class Seed
+	{
+		public const int PageSize = 264;
+		public const int DataPage = 256;
+
+		/// <summary>
+		/// Code memory holding only the firmware version, where the stand-in reads it.
+		/// </summary>
+		public static void Firmware(StandIn device, int major, int minor, int revision)
+		{
+			byte[] code = new byte[65536];
+			code[0xFF80] = (byte)major;
+			code[0xFF81] = (byte)minor;
+			code[0xFF82] = (byte)revision;
+			File.WriteAllBytes(Path.Combine(device.Folder, "code.bin"), code);
+		}
+
+		public static void Poke(StandIn device, string file, long offset, byte[] data)
+		{
+			using (FileStream f = new FileStream(Path.Combine(device.Folder, file), FileMode.Open, FileAccess.Write))
+			{
+				f.Seek(offset, SeekOrigin.Begin);
+				f.Write(data, 0, data.Length);
+			}
+		}
+
+		/// <summary>
+		/// The factory records: info, caps and a calibration of 100 counts a g.
+		/// </summary>
+		public static void Factory(StandIn device)
+		{
+			SensorDevice sd = new SensorDevice();
+			sd.Connect(device.Serial);
+			SensorDevice.DeviceInfo info = new SensorDevice.DeviceInfo();
+			info.SerialNumber = device.Serial;
+			info.DateOfManufacture = "2026-01-15";
+			sd.SetDeviceInfo(info);
+			sd.SetDeviceCaps(new SensorDevice.DeviceCaps());
+			SensorDevice.DeviceCal cal = new SensorDevice.DeviceCal();
+			for (int i = 0; i < cal.OffsetX1.Length; i++)
+			{
+				cal.OffsetX1[i] = cal.OffsetY1[i] = cal.OffsetZ1[i] = 2048;
+				cal.SlopeX1[i] = cal.SlopeY1[i] = cal.SlopeZ1[i] = 100;
+			}
+			sd.SetDeviceCal(cal);
+			sd.Disconnect();
+		}
+
+		/// <summary>
+		/// A recording of both recorders: three epoch records of X max (12 bits, centi-g) and
+		/// temperature (16 bits, 1/128 degree), and two events of 60 and 5 samples.
+		/// </summary>
+		public static void Recording(StandIn device)
+		{
+			Factory(device);
+			ttr.DeviceConfig config = new ttr.DeviceConfig();
+			config.Notes = "Bridge 7";
+			config.Epoch = 60;
+			config.Data_Enable = true;
+			config.Event_Enable = true;
+			config.Measurement_Enable.XAxis_Max = true;
+			config.Measurement_Enable.Temperature = true;
+			config.ER_Set_PreTrig_Time = 0.2;
+			ttr tt = new ttr();
+			tt.Connect(tt.ListDevices()[0], "");
+			tt.SetDeviceConfig(config);
+			tt.MonitorEnable(true, 60);
+			tt.Disconnect();
+
+			BitPacker bits = new BitPacker();
+			for (int i = 0; i < 3; i++)
+			{
+				bits.Pack_s32(150 + i, 12);
+				bits.Pack_s32(128 * 21 + 64 * i, 16);
+			}
+			Poke(device, "flash.bin", DataPage * PageSize, bits.ToArray());
+			int first = DataPage + config.Data_Flash_Max_Pages;
+			Poke(device, "flash.bin", (long)first * PageSize, EventPage(0, 50, 100));
+			Poke(device, "flash.bin", (long)(first + 1) * PageSize, EventPage(1, 10, 100));
+			Poke(device, "flash.bin", (long)(first + 2) * PageSize, EventPage(2, 5, 500));
+
+			SensorDevice.cmdmaker rec = new SensorDevice.cmdmaker();
+			rec.add_u16(60);
+			rec.add_u16(1);
+			rec.add_u32(3);
+			rec.add_u16(3);
+			rec.add_u32(65);
+			Poke(device, "fram.bin", 0x0C00, rec.ToArrayCRC());
+		}
+
+		/// <summary>
+		/// A raw data page: CRC, page number, count, seconds from the init time, temperature, then
+		/// samples whose X count is 2098.
+		/// </summary>
+		private static byte[] EventPage(int number, int count, uint offset)
+		{
+			SensorDevice.cmdmaker page = new SensorDevice.cmdmaker();
+			page.add_u16((ushort)number);
+			page.add_u16((ushort)count);
+			page.add_u32(offset);
+			page.add_s16(25 * 128);
+			ttr.RawDataRecord sample = new ttr.RawDataRecord();
+			sample.XCount = 2098;
+			for (int i = 0; i < count; i++) page.add_array(sample.CreateDataRecord());
+			page.add_pad(0, 252 - count * 5);
+			return page.ToArrayCRC();
+		}
+	}
+}
