@@ -1,3 +1,4 @@
+using ObdaLin;
 namespace Valdevia
 {
     public partial class VBatInitPanel : MeasurementPanel
