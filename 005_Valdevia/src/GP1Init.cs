@@ -446,7 +446,8 @@ namespace Valdevia
 
             config.Notes = txtMissionID.Text;
             notes = txtNotes.Text;
-            config.Accel_Range = comAccelRange.SelectedIndex;
+            if (comAccelRange.SelectedIndex >= 0)
+                config.Accel_Range = (byte)comAccelRange.SelectedIndex;
             config.Data_Enable = chkDataRecorder.Checked;
             config.Event_Enable = chkEventRecorder.Checked;
             // Both recorders share the memory as the slider says; one alone gets all of it.
@@ -455,81 +456,81 @@ namespace Valdevia
             config.Data_Flash_Max_Pages = pages * share / 100;
             config.Event_Flash_Max_Pages = pages - config.Data_Flash_Max_Pages;
             config.Remote_Start = radRemoteStart.Checked;
-            config.Delayed_Start = chkDelayedStart.Checked ? (int)Math.Ceiling((DelayedStartTime() - DateTime.Now).TotalSeconds) : 0;
+            config.Delayed_Start = chkDelayedStart.Checked ? (uint)Math.Ceiling((DelayedStartTime() - DateTime.Now).TotalSeconds) : 0;
             passwd.enabled = chkPassword.Checked;
             passwd.password = chkPassword.Checked ? txtPassword.Text : "";
 
             config.Epoch = txtEpoch.Value;
 
-            m.XAxis_Max = m.XAxis_Min = m.XAxis_Average = m.XAxis_ThresholdCount = false;
-            a.XAxis_Max = a.XAxis_Min = a.XAxis_Average = a.XAxis_ThresholdCount = false;
-            if (lstMeasurements.GetItemChecked(0))
-            {
-                pnlX.GetMeasurements(out m.XAxis_Max, out m.XAxis_Min, out m.XAxis_Average, out m.XAxis_ThresholdCount);
-                pnlX.GetSettings(out config.XAS_Set_Coupling, out config.XAS_Set_Rate, out config.XAS_Set_Abs_Enable,
-                    out config.XAS_Set_TC_Max, out config.XAS_Set_TC_Min, out config.XAS_Set_TC_Duration);
-                pnlX.GetAlerts(out a.XAxis_Max, out a.XAxis_Min, out a.XAxis_Average, out config.XAS_Alert_Max, out config.XAS_Alert_Min,
-                    out config.XAS_Alert_Average_Max, out config.XAS_Alert_Average_Min, out a.XAxis_ThresholdCount, out config.XAS_Alert_TC_Count);
-            }
-            m.YAxis_Max = m.YAxis_Min = m.YAxis_Average = m.YAxis_ThresholdCount = false;
-            a.YAxis_Max = a.YAxis_Min = a.YAxis_Average = a.YAxis_ThresholdCount = false;
-            if (lstMeasurements.GetItemChecked(1))
-            {
-                pnlY.GetMeasurements(out m.YAxis_Max, out m.YAxis_Min, out m.YAxis_Average, out m.YAxis_ThresholdCount);
-                pnlY.GetSettings(out config.YAS_Set_Coupling, out config.YAS_Set_Rate, out config.YAS_Set_Abs_Enable,
-                    out config.YAS_Set_TC_Max, out config.YAS_Set_TC_Min, out config.YAS_Set_TC_Duration);
-                pnlY.GetAlerts(out a.YAxis_Max, out a.YAxis_Min, out a.YAxis_Average, out config.YAS_Alert_Max, out config.YAS_Alert_Min,
-                    out config.YAS_Alert_Average_Max, out config.YAS_Alert_Average_Min, out a.YAxis_ThresholdCount, out config.YAS_Alert_TC_Count);
-            }
-            m.ZAxis_Max = m.ZAxis_Min = m.ZAxis_Average = m.ZAxis_ThresholdCount = false;
-            a.ZAxis_Max = a.ZAxis_Min = a.ZAxis_Average = a.ZAxis_ThresholdCount = false;
-            if (lstMeasurements.GetItemChecked(2))
-            {
-                pnlZ.GetMeasurements(out m.ZAxis_Max, out m.ZAxis_Min, out m.ZAxis_Average, out m.ZAxis_ThresholdCount);
-                pnlZ.GetSettings(out config.ZAS_Set_Coupling, out config.ZAS_Set_Rate, out config.ZAS_Set_Abs_Enable,
-                    out config.ZAS_Set_TC_Max, out config.ZAS_Set_TC_Min, out config.ZAS_Set_TC_Duration);
-                pnlZ.GetAlerts(out a.ZAxis_Max, out a.ZAxis_Min, out a.ZAxis_Average, out config.ZAS_Alert_Max, out config.ZAS_Alert_Min,
-                    out config.ZAS_Alert_Average_Max, out config.ZAS_Alert_Average_Min, out a.ZAxis_ThresholdCount, out config.ZAS_Alert_TC_Count);
-            }
-            m.VM_Max = m.VM_Average = m.VM_ThresholdCount = false;
-            a.VM_Max = a.VM_Average = a.VM_ThresholdCount = false;
-            if (lstMeasurements.GetItemChecked(3))
-            {
-                pnlVM.GetMeasurements(out m.VM_Max, out m.VM_Average, out m.VM_ThresholdCount);
-                pnlVM.GetSettings(out config.VM_Set_Abs_Enable, out config.VM_Set_Baseline, out config.VM_Set_TC_Max, out config.VM_Set_TC_Duration);
-                pnlVM.GetAlerts(out a.VM_Max, out a.VM_Average, out config.VM_Alert_Max, out config.VM_Alert_Average,
-                    out a.VM_ThresholdCount, out config.VM_Alert_TC_Count);
-            }
-            m.Orientation = a.Orientation = false;
-            if (lstMeasurements.GetItemChecked(4))
-            {
-                m.Orientation = true;
-                pnlOrt.GetSettings(out config.ORT_Set_Stable);
-                pnlOrt.GetAlerts(out a.Orientation, out config.ORT_Alert_Correct);
-            }
-            m.Near_ZeroG_Count = m.Near_ZeroG_MaxDuration = a.Near_ZeroG = false;
-            if (lstMeasurements.GetItemChecked(5))
-            {
-                pnlNZG.GetMeasurements(out m.Near_ZeroG_Count, out m.Near_ZeroG_MaxDuration);
-                pnlNZG.GetSettings(out config.NZG_Set_Threshold, out config.NZG_Set_Durration);
-                pnlNZG.GetAlerts(out a.Near_ZeroG, out config.NZG_Alert_Count);
-            }
-            m.Peak_Width = a.Peak_Width = false;
-            if (lstMeasurements.GetItemChecked(6))
-            {
-                m.Peak_Width = true;
-                pnlPW.GetSettings(out config.PW_Set_Threshold, out config.PW_Set_Baseline, out config.PW_Set_SortBy,
-                    out config.PW_Set_NZG_Threshold, out config.PW_Set_NZG_Durration, out config.PW_Set_NZG_Time);
-                pnlPW.GetAlerts(out a.Peak_Width, out config.PW_Alert_Peak, out config.PW_Alert_Durration, out config.PW_Alert_DeltaV,
-                    out config.PW_Alert_Logic_OP, out config.PW_Alert_NZG);
-            }
-            m.Temperature = a.Temperature_High = a.Temperature_Low = false;
-            if (lstMeasurements.GetItemChecked(7))
-            {
-                m.Temperature = true;
-                pnlTemp.GetAlerts(out a.Temperature_High, out a.Temperature_Low, out config.TEMP_Alert_High, out config.TEMP_Alert_Low);
-            }
+            // Every panel's values are written back; its measurement and alert flags only when
+            // it is switched on.
+            bool on, max, min, avg, tc, aMax, aMin, aAvg, aTC;
+            on = lstMeasurements.GetItemChecked(0);
+            pnlX.GetMeasurements(out max, out min, out avg, out tc);
+            pnlX.GetSettings(out config.XAS_Set_Coupling, out config.XAS_Set_Rate, out config.XAS_Set_Abs_Enable,
+                out config.XAS_Set_TC_Max, out config.XAS_Set_TC_Min, out config.XAS_Set_TC_Duration);
+            pnlX.GetAlerts(out aMax, out aMin, out aAvg, out config.XAS_Alert_Max, out config.XAS_Alert_Min,
+                out config.XAS_Alert_Average_Max, out config.XAS_Alert_Average_Min, out aTC, out config.XAS_Alert_TC_Count);
+            m.XAxis_Max = on && max; m.XAxis_Min = on && min; m.XAxis_Average = on && avg; m.XAxis_ThresholdCount = on && tc;
+            a.XAxis_Max = on && aMax; a.XAxis_Min = on && aMin; a.XAxis_Average = on && aAvg; a.XAxis_ThresholdCount = on && aTC;
+
+            on = lstMeasurements.GetItemChecked(1);
+            pnlY.GetMeasurements(out max, out min, out avg, out tc);
+            pnlY.GetSettings(out config.YAS_Set_Coupling, out config.YAS_Set_Rate, out config.YAS_Set_Abs_Enable,
+                out config.YAS_Set_TC_Max, out config.YAS_Set_TC_Min, out config.YAS_Set_TC_Duration);
+            pnlY.GetAlerts(out aMax, out aMin, out aAvg, out config.YAS_Alert_Max, out config.YAS_Alert_Min,
+                out config.YAS_Alert_Average_Max, out config.YAS_Alert_Average_Min, out aTC, out config.YAS_Alert_TC_Count);
+            m.YAxis_Max = on && max; m.YAxis_Min = on && min; m.YAxis_Average = on && avg; m.YAxis_ThresholdCount = on && tc;
+            a.YAxis_Max = on && aMax; a.YAxis_Min = on && aMin; a.YAxis_Average = on && aAvg; a.YAxis_ThresholdCount = on && aTC;
+
+            on = lstMeasurements.GetItemChecked(2);
+            pnlZ.GetMeasurements(out max, out min, out avg, out tc);
+            pnlZ.GetSettings(out config.ZAS_Set_Coupling, out config.ZAS_Set_Rate, out config.ZAS_Set_Abs_Enable,
+                out config.ZAS_Set_TC_Max, out config.ZAS_Set_TC_Min, out config.ZAS_Set_TC_Duration);
+            pnlZ.GetAlerts(out aMax, out aMin, out aAvg, out config.ZAS_Alert_Max, out config.ZAS_Alert_Min,
+                out config.ZAS_Alert_Average_Max, out config.ZAS_Alert_Average_Min, out aTC, out config.ZAS_Alert_TC_Count);
+            m.ZAxis_Max = on && max; m.ZAxis_Min = on && min; m.ZAxis_Average = on && avg; m.ZAxis_ThresholdCount = on && tc;
+            a.ZAxis_Max = on && aMax; a.ZAxis_Min = on && aMin; a.ZAxis_Average = on && aAvg; a.ZAxis_ThresholdCount = on && aTC;
+
+            on = lstMeasurements.GetItemChecked(3);
+            pnlVM.GetMeasurements(out max, out avg, out tc);
+            pnlVM.GetSettings(out config.VM_Set_Abs_Enable, out config.VM_Set_Baseline, out config.VM_Set_TC_Max, out config.VM_Set_TC_Duration);
+            pnlVM.GetAlerts(out aMax, out aAvg, out config.VM_Alert_Max, out config.VM_Alert_Average, out aTC, out config.VM_Alert_TC_Count);
+            m.VM_Max = on && max; m.VM_Average = on && avg; m.VM_ThresholdCount = on && tc;
+            a.VM_Max = on && aMax; a.VM_Average = on && aAvg; a.VM_ThresholdCount = on && aTC;
+
+            on = lstMeasurements.GetItemChecked(4);
+            pnlOrt.GetSettings(out config.ORT_Set_Stable);
+            pnlOrt.GetAlerts(out aMax, out config.ORT_Alert_Correct);
+            m.Orientation = on;
+            a.Orientation = on && aMax;
+
+            on = lstMeasurements.GetItemChecked(5);
+            pnlNZG.GetMeasurements(out tc, out max);
+            pnlNZG.GetSettings(out config.NZG_Set_Threshold, out config.NZG_Set_Durration);
+            pnlNZG.GetAlerts(out aTC, out config.NZG_Alert_Count);
+            m.Near_ZeroG_Count = on && tc; m.Near_ZeroG_MaxDuration = on && max;
+            a.Near_ZeroG = on && aTC;
+
+            on = lstMeasurements.GetItemChecked(6);
+            pnlPW.GetSettings(out config.PW_Set_Threshold, out config.PW_Set_Baseline, out config.PW_Set_SortBy,
+                out config.PW_Set_NZG_Threshold, out config.PW_Set_NZG_Durration, out config.PW_Set_NZG_Time);
+            pnlPW.GetAlerts(out aMax, out config.PW_Alert_Peak, out config.PW_Alert_Durration, out config.PW_Alert_DeltaV,
+                out config.PW_Alert_Logic_OP, out config.PW_Alert_NZG);
+            m.Peak_Width = on;
+            a.Peak_Width = on && aMax;
+
+            on = lstMeasurements.GetItemChecked(7);
+            pnlTemp.GetSettings();
+            pnlTemp.GetAlerts(out aMax, out aMin, out config.TEMP_Alert_High, out config.TEMP_Alert_Low);
+            m.Temperature = on;
+            a.Temperature_High = on && aMax; a.Temperature_Low = on && aMin;
+
+            pnlButton.GetSettings();
+            pnlButton.GetAlerts();
             m.Button_Press = lstMeasurements.GetItemChecked(8);
+            pnlVBat.GetSettings();
+            pnlVBat.GetAlerts();
             m.Battery_Voltage = lstMeasurements.GetItemChecked(9);
 
             config.ER_Set_PreTrig_Time = txtPreTrig.Value;
