@@ -99,8 +99,8 @@ namespace Dormelia {
             public enum AxisCoupling { AC, DC, High }
             public enum PW_SortBy { DeltaV, Peak, Duration }
             public enum PW_Logic_OP { All, Any }
-            public enum ER_Trigger_Start { Custom }
-            public enum ER_Trigger_Stop { Record_Time }
+            public enum ER_Trigger_Start { Custom, Button, Immediate }
+            public enum ER_Trigger_Stop { Record_Time, Button, Continuous }
 
             public bool valid;
             public string Notes;
