@@ -25,8 +25,6 @@ namespace ObdaLin
             AutoSize = true;
             AutoSizeMode = AutoSizeMode.GrowAndShrink;
             BackColor = SystemColors.Info;
-            lblText.AutoSize = true;
-            lblText.MaximumSize = new Size(320, 0);
             lblText.Padding = new Padding(6);
             lblText.Click += delegate { Close(); };
             Controls.Add(lblText);
@@ -40,6 +38,9 @@ namespace ObdaLin
             if (ErrorMessage != "") s = ErrorMessage + "\n\n" + s;
             if (ValueRange != "") s += "\n\n" + ValueRange;
             lblText.Text = s;
+            // Sized from the measured text; a wrapped auto-size label comes out a line short on Mono.
+            Size text = TextRenderer.MeasureText(s, lblText.Font, new Size(320, 0), TextFormatFlags.WordBreak);
+            lblText.Size = new Size(text.Width + 12, text.Height + 12);
             if (ctrl != null)
                 Location = ctrl.PointToScreen(new Point(ctrl.Width, 0));
             base.OnLoad(e);
