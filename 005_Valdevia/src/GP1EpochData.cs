@@ -157,7 +157,7 @@ namespace Valdevia
 			modfied = ch;
 			if (Host != null)
 				Host.DocumentNotify(
-					PluginInterface.DocumentNotifyConditions.Changed);
+					DocumentNotifyConditions.Changed);
 		}
 		
         /// <summary>

@@ -73,7 +73,7 @@ namespace Valdevia
         }
 
         /// <summary>
-        /// Prints the report pages, after the print dialog, or shows them in a print preview.
+        /// Prints the report pages on the default printer, or shows them in a print preview.
         /// </summary>
         public bool PrintView(bool preview)
         {
@@ -105,15 +105,7 @@ namespace Valdevia
                     }
                 }
                 else
-                {
-                    using (PrintDialog dlg = new PrintDialog())
-                    {
-                        dlg.Document = pd;
-                        if (dlg.ShowDialog(this) != DialogResult.OK)
-                            return false;
-                    }
                     pd.Print();
-                }
             }
             catch (Exception ex)
             {
