@@ -200,8 +200,7 @@ namespace Valdevia
                     GraphStream.AddPlot(PlotNames[i], data[i].GetRange(start, count - start).ToArray(), mColors[i]);
                 }
             }
-            if (GraphStream.GetPlotCount() > 0)
-                GraphStream.AutoScale();
+            GraphStream.AutoScale();
         }
 
         private void dgvStream_SelectionChanged(object sender, EventArgs e)
