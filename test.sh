@@ -2,6 +2,7 @@
 # Builds everything and runs all tests under Mono; ends with a line "N passed, N failed".
 set -u
 cd "$(dirname "$0")"
+bash stubs/printer/setup.sh
 gcc -shared -fPIC -fvisibility=hidden -O2 -Wall -o stubs/ftd2xx/libFTD2XX.so stubs/ftd2xx/ftd2xx.c -lpthread \
   || { echo "0 passed, 1 failed"; exit 1; }
 dotnet build Valdevia.sln -c Debug -nologo -v q || { echo "0 passed, 1 failed"; exit 1; }
@@ -11,6 +12,8 @@ export FTD2XX_STANDIN_DIR="$(mktemp -d)"
 trap 'rm -rf "$FTD2XX_STANDIN_DIR"' EXIT
 runner=$(ls "${NUGET_PACKAGES:-$HOME/.nuget/packages}"/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe)
 tests=tests/Valdevia.Tests/bin/Debug/net48/Valdevia.Tests.dll
+# The runner runs from the test output, so Application.StartupPath is that folder (7days.ttf...).
+cp -u "$(dirname "$runner")"/* "$(dirname "$tests")"/ && runner="$(dirname "$tests")/xunit.console.exe"
 run() { mono "$runner" "$tests" -parallel none -noshadow "$@"; }
 if [ -z "${DISPLAY:-}" ]; then
   out=$(xvfb-run -a -s "-screen 0 1280x1024x24" bash -c "$(declare -f run); runner='$runner' tests='$tests'; run" 2>&1)
