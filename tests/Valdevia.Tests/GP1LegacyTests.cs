@@ -15,6 +15,8 @@ using Xunit;
 
 namespace Valdevia.Tests
 {
+	using GP1EpochData = GP1Legacy.GP1EpochData;
+
 	public class GP1LegacyTests
 	{
 		private class Host : IHost

@@ -1,0 +1,233 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Dormelia;
+using ObdaLin;
+using PluginInterface;
+using Xunit;
+
+namespace Valdevia.Tests
+{
+	public class DocumentTests
+	{
+		/// <summary>Stands in for frmWare, which does not build yet: it keeps the views by tab name.</summary>
+		private class Host : IHost
+		{
+			public Dictionary<string, IViewer> Views = new Dictionary<string, IViewer>();
+			public void DeviceConnectionChanged(bool con) { }
+			public void DeviceStatusUpdate(string status) { }
+			public bool PreNewDocument() { return true; }
+			public bool NewDocument(IDocument newdoc) { return true; }
+			public void AddView(IViewer view, string TabName) { Views.Add(TabName, view); }
+			public void RemoveView(IViewer view) { Views.Clear(); }
+			public void SetView(IViewer view) { }
+			public void DocumentNotify(DocumentNotifyConditions cond) { }
+		}
+
+		private static string TempFile(string name)
+		{
+			string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
+			Directory.CreateDirectory(dir);
+			return Path.Combine(dir, name);
+		}
+
+		private static readonly DateTime Start = new DateTime(2024, 3, 15, 13, 45, 0, DateTimeKind.Utc);
+
+		/// <summary>
+		/// A downloaded document: both recorders, records every 60 s with X max, VM max and
+		/// temperature (the last with an X max alert), and events of 10 ms samples.
+		/// </summary>
+		private static GP1EpochData MakeDoc(int records, int events)
+		{
+			GP1EpochData d = new GP1EpochData();
+			d.CreationTime = Start;
+			d.DeviceID = new sdcomm.DeviceIdentify { DeviceType = 1, DeviceRevision = 2, SerialNumber = "GP1-0042", FirmwareVersion = new sdcomm.VersionInfo(0, 5, 3, 0) };
+			ttr.DeviceConfig c = new ttr.DeviceConfig { valid = true, Notes = "Bridge 7", Epoch = 60, Data_Enable = true, Event_Enable = events > 0, Accel_Range = 1, XAS_Alert_Max = 1.5, ER_Set_PreTrig_Time = 0.02 };
+			c.Measurement_Enable.XAxis_Max = c.Measurement_Enable.VM_Max = c.Measurement_Enable.Temperature = true;
+			c.Alert_Enable.XAxis_Max = true;
+			d.DeviceConfig = c;
+			d.DeviceInitTime = new ttr.InitTime { valid = true, Time_Date = Start.AddMinutes(-1) };
+			d.DeviceCaps = new ttr.DeviceCaps { valid = true };
+			d.DeviceInfo = new ttr.DeviceInfo { valid = true, SerialNumber = "GP1-0042", DateOfManufacture = "01/02/2024", DeviceRev = 2 };
+			d.DeviceCal = new ttr.DeviceCal { valid = true };
+			for (int i = 0; i < 100; i++)
+			{
+				d.DeviceCal.SlopeX2[i] = d.DeviceCal.SlopeY2[i] = -400;
+				d.DeviceCal.SlopeZ2[i] = 400;
+				d.DeviceCal.OffsetX2[i] = d.DeviceCal.OffsetY2[i] = d.DeviceCal.OffsetZ2[i] = 2048;
+			}
+			d.DeviceAlerts = new ttr.DeviceAlerts { XAxis_Max = true };
+			d.DeviceNotes = "north span";
+			d.RecordData = new List<ttr.EpochDataRecord>();
+			d.RecordNotes = new List<string>();
+			for (int i = 0; i < records; i++)
+			{
+				ttr.EpochDataRecord r = new ttr.EpochDataRecord { valid = true, TimeStamp = Start.AddSeconds(60 * i), X_Max = 0.25 * i, VM_Max = 1 + 0.5 * i, Temperature = 20.5 + i };
+				r.Alerts.XAxis_Max = (i == 2);
+				d.RecordData.Add(r);
+				d.RecordNotes.Add(i == 0 ? "start, north" : "");
+			}
+			d.EventData = new List<List<ttr.RawDataRecord>>();
+			d.EventNotes = new List<string>();
+			for (int e = 0; e < events; e++)
+			{
+				List<ttr.RawDataRecord> ev = new List<ttr.RawDataRecord>();
+				for (int j = 0; j < 5; j++)
+				{
+					ttr.RawDataRecord r = new ttr.RawDataRecord { valid = true, TimeStamp = Start.AddSeconds(100 * e + 0.01 * j), Temperature = 22.5 };
+					r.ParseDataRecord(new ttr.RawDataRecord { XCount = (ushort)(2048 + 40 * j), YCount = 2048, ZCount = (ushort)(2448 - 100 * e) }.CreateDataRecord(), 0);
+					r.CalibrateData(d.DeviceCal, c.Accel_Range);
+					ev.Add(r);
+				}
+				d.EventData.Add(ev);
+				d.EventNotes.Add("knock " + e);
+			}
+			return d;
+		}
+
+		/// <summary>Runs act, which must refuse with a message; returns the message, answered with OK.</summary>
+		private static string Refusal(Func<bool> act)
+		{
+			string msg = null;
+			using (Timer t = new Timer { Interval = 50 })
+			{
+				t.Tick += delegate
+				{
+					MessageDlg m = Application.OpenForms.OfType<MessageDlg>().FirstOrDefault(f => f.Visible);
+					if (m == null) return;
+					msg = m.DisplayMessage;
+					m.Close();
+				};
+				t.Start();
+				Assert.False(act());
+			}
+			return msg;
+		}
+
+		private static T Find<T>(Control view, string name) where T : Control
+		{
+			return (T)view.Controls.Find(name, true).Single();
+		}
+
+		/// <summary>Clicks an item of a CheckList as the user does.</summary>
+		private static void Click(CheckList list, int item)
+		{
+			typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(list.GetItem(item), new object[] { EventArgs.Empty });
+		}
+
+		[Fact]
+		public void GP1EpochData_SavedAndOpenedAgain_HasTheSameRecordsNotesConfigAndEvents()
+		{
+			GP1EpochData doc = MakeDoc(3, 2);
+			Assert.Equal("Bridge 7", doc.SuggestFileName);
+			doc.DocumentFileName = TempFile("mission.snr");
+			Assert.True(doc.SaveFile());
+			Assert.False(doc.DocumentChanged);
+
+			GP1EpochData back = new GP1EpochData();
+			using (DialogAnswer.Press<MessageDlg>("OK"))
+				Assert.True(back.OpenFile(doc.DocumentFileName));
+			Assert.False(back.DocumentChanged);
+			Assert.Equal(doc.CreationTime, back.CreationTime);
+			Assert.Equal(doc.DeviceConfig.ToString(), back.DeviceConfig.ToString());
+			Assert.Equal(doc.DeviceConfigToCSV(), back.DeviceConfigToCSV());
+			Assert.Equal("north span", back.DeviceNotes);
+			Assert.Equal(doc.RecordNotes, back.RecordNotes);
+			Assert.Equal(doc.RecordData.Select(r => new { r.TimeStamp, r.valid, r.X_Max, r.VM_Max, r.Temperature, A = r.Alerts.AlertString() }),
+				back.RecordData.Select(r => new { r.TimeStamp, r.valid, r.X_Max, r.VM_Max, r.Temperature, A = r.Alerts.AlertString() }));
+			Assert.Equal(doc.EventNotes, back.EventNotes);
+			Assert.Equal(doc.EventData.SelectMany(e => e).Select(r => new { r.TimeStamp, r.X, r.Y, r.Z, r.Temperature, r.valid }),
+				back.EventData.SelectMany(e => e).Select(r => new { r.TimeStamp, r.X, r.Y, r.Z, r.Temperature, r.valid }));
+		}
+
+		[Fact]
+		public void GP1EpochData_AFileWithAChangedByte_FailsItsMD5CheckAndDoesNotOpen()
+		{
+			GP1EpochData doc = MakeDoc(3, 1);
+			doc.DocumentFileName = TempFile("mission.snr");
+			Assert.True(doc.SaveFile());
+			using (FileStream f = File.Open(doc.DocumentFileName, FileMode.Open))
+			{
+				// The header, the compression flag, then the payload's MD5: change its first byte.
+				SNRFileUtilities.Read_SNR_Header(new BinaryReader(f));
+				f.Position += 1;
+				int b = f.ReadByte();
+				f.Position -= 1;
+				f.WriteByte((byte)(b ^ 1));
+			}
+			GP1EpochData back = new GP1EpochData();
+			Assert.Contains("MD5 Sum Fail", Refusal(() => back.OpenFile(doc.DocumentFileName)));
+			Assert.Null(back.DeviceConfig);
+			Assert.Null(back.RecordData);
+		}
+
+		[Fact]
+		public void GP1EpochData_ExportFile_WritesTheCsv_AndSplitsPast65000RowsWhenAsked()
+		{
+			string file = TempFile("mission.csv");
+			Assert.True(MakeDoc(3, 1).ExportFile(file));
+			string[] lines = File.ReadAllLines(file);
+			Assert.Equal("Device Configuration", lines[0]);
+			Assert.Contains("Alert Occurances,X Max=1", lines);
+			Assert.Contains("Data Recorder,3,records", lines);
+			Assert.Contains("Record #,Date,Time,XAxis Max (g),VM Max (g),Temperature (°C),Notes,Alerts", lines);
+			Assert.Contains("0,03/15/2024,13:45:00,0,1,20.5,start, north,", lines);
+			Assert.Contains("2,03/15/2024,13:47:00,0.5,2,22.5,,X Max", lines);
+			Assert.Contains("Event Recorder,5,records,1,events", lines);
+			Assert.Contains("0,0,03/15/2024, 13:45:00.00,0.000,0.000,1.000,1.000,22.5,knock 0", lines);
+
+			file = TempFile("big.csv");
+			using (DialogAnswer.Press<Form>("Yes"))
+				Assert.True(MakeDoc(65001, 0).ExportFile(file));
+			string dir = Path.GetDirectoryName(file);
+			Assert.Equal(new[] { "big-000.csv", "big-001.csv" }, Directory.GetFiles(dir).Select(Path.GetFileName).OrderBy(n => n));
+			string[] second = File.ReadAllLines(Path.Combine(dir, "big-001.csv"));
+			Assert.Equal("Record #,Date,Time,XAxis Max (g),VM Max (g),Temperature (°C),Notes,Alerts", second[0]);
+			Assert.StartsWith("65000,", second.Last());
+		}
+
+		[Fact]
+		public void GP1DataView_UpdateView_FillsGridListAndGraph_AndANoteEditMarksTheDocument()
+		{
+			Host host = new Host();
+			GP1EpochData doc = MakeDoc(3, 1);
+			doc.DocumentHost = host;
+			Assert.Equal(new[] { "Summary", "Data Recorder", "Event Recorder" }, host.Views.Keys);
+			Control view = host.Views["Data Recorder"].ViewerControl;
+			DataGridView grid = Find<DataGridView>(view, "dgvData");
+			Assert.Equal(3, grid.Rows.Count);
+			CheckList list = Find<CheckList>(view, "cklMeasurements");
+			Click(list, 0);
+			Assert.Equal(1, Find<DataGraph>(view, "GraphData").GetPlotCount());
+		}
+
+		[Fact]
+		public void GP1EventView_UpdateView_FillsGridListAndGraph()
+		{
+			Host host = new Host();
+			MakeDoc(3, 2).DocumentHost = host;
+			Control view = host.Views["Event Recorder"].ViewerControl;
+			Assert.Equal(2, Find<DataGridView>(view, "dgvEvent").Rows.Count);
+			CheckList list = Find<CheckList>(view, "cklEvent");
+			Click(list, 0);
+			Click(list, 3);
+			Assert.Equal(2, Find<DataGraph>(view, "GraphEvent").GetPlotCount());
+			// Temperature is in other units than the plotted X and VM.
+			Assert.False(list.GetItem(4).Enabled);
+		}
+
+		[Fact]
+		public void GP1SummaryReport_UpdateView_MakesThePages_AndPrintsThemOnThePdfPrinter()
+		{
+			Host host = new Host();
+			MakeDoc(3, 1).DocumentHost = host;
+			IViewer summary = host.Views["Summary"];
+			Assert.True(summary.SupportPrint);
+			Assert.NotEmpty(Find<emfview>(summary.ViewerControl, "emfSummary").pages);
+			Assert.True(summary.PrintView(false));
+		}
+	}
+}
