@@ -397,10 +397,9 @@ namespace Valdevia
             foreach (DataGridViewColumn icolumn in dgvData.Columns)
             {
                 icolumn.SortMode = DataGridViewColumnSortMode.NotSortable;
-                // This also makes the Notes column read-only, overriding the setting above. Notes
-                // stay editable only because PopulateDataTable clears ReadOnly on each notes cell
-                // afterwards.
-                icolumn.ReadOnly = true;
+                // The Notes column (i) stays editable: Mono does not edit a cell of a read-only
+                // column even when PopulateDataTable clears ReadOnly on the cell.
+                icolumn.ReadOnly = (icolumn.Index != i);
                 icolumn.HeaderCell.Style.Alignment = DataGridViewContentAlignment.MiddleCenter;
             }
 

@@ -137,7 +137,7 @@ namespace Valdevia
                 // Rows are never re-sorted, so a row index always equals its event index, which
                 // the selection and note-edit handlers rely on.
                 gvc.SortMode = DataGridViewColumnSortMode.NotSortable;
-                gvc.ReadOnly = true;
+                gvc.ReadOnly = (gvc.Index != column);    // Notes stays editable (Mono ignores the cell's ReadOnly)
                 gvc.HeaderCell.Style.Alignment = DataGridViewContentAlignment.MiddleCenter;
             }
 
@@ -165,8 +165,8 @@ namespace Valdevia
                 // 2.5.
                 row.Cells[column++].Value = DataFile.EventData[i].Count * 0.01; // Times 0.01 since every plot sample is 10 milliseconds.
                 row.Cells[column].Value = DataFile.EventNotes[i];
-                // The loop in ProcessData marks every column read-only, Notes included, so this
-                // cell-level setting is what lets a note be edited.
+                // ProcessData leaves only the Notes column writable, so a note edit reaches
+                // CellEndEdit.
                 row.Cells[column].ReadOnly = false;
                 column++;
 

@@ -118,6 +118,21 @@ namespace Valdevia.Tests
 			typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(list.GetItem(item), new object[] { EventArgs.Empty });
 		}
 
+		/// <summary>Types a note into the Notes cell of a row, as the user does.</summary>
+		private static void EditNote(Control view, DataGridView grid, int row, string text)
+		{
+			using (Form f = new Form())
+			{
+				f.Controls.Add(view);
+				f.Show();
+				grid.CurrentCell = grid.Rows[row].Cells["NOTES"];
+				Assert.True(grid.BeginEdit(false));
+				grid.EditingControl.Text = text;
+				Assert.True(grid.EndEdit());
+				f.Controls.Remove(view);
+			}
+		}
+
 		[Fact]
 		public void GP1EpochData_SavedAndOpenedAgain_HasTheSameRecordsNotesConfigAndEvents()
 		{
@@ -194,6 +209,8 @@ namespace Valdevia.Tests
 		{
 			Host host = new Host();
 			GP1EpochData doc = MakeDoc(3, 1);
+			doc.DocumentFileName = TempFile("mission.snr");
+			Assert.True(doc.SaveFile());
 			doc.DocumentHost = host;
 			Assert.Equal(new[] { "Summary", "Data Recorder", "Event Recorder" }, host.Views.Keys);
 			Control view = host.Views["Data Recorder"].ViewerControl;
@@ -202,21 +219,30 @@ namespace Valdevia.Tests
 			CheckList list = Find<CheckList>(view, "cklMeasurements");
 			Click(list, 0);
 			Assert.Equal(1, Find<DataGraph>(view, "GraphData").GetPlotCount());
+
+			EditNote(view, grid, 1, "checked");
+			Assert.Equal("checked", doc.RecordNotes[1]);
+			Assert.True(doc.DocumentChanged);
 		}
 
 		[Fact]
-		public void GP1EventView_UpdateView_FillsGridListAndGraph()
+		public void GP1EventView_UpdateView_FillsGridListAndGraph_AndTakesEventNotes()
 		{
 			Host host = new Host();
-			MakeDoc(3, 2).DocumentHost = host;
+			GP1EpochData doc = MakeDoc(3, 2);
+			doc.DocumentHost = host;
 			Control view = host.Views["Event Recorder"].ViewerControl;
-			Assert.Equal(2, Find<DataGridView>(view, "dgvEvent").Rows.Count);
+			DataGridView grid = Find<DataGridView>(view, "dgvEvent");
+			Assert.Equal(2, grid.Rows.Count);
 			CheckList list = Find<CheckList>(view, "cklEvent");
 			Click(list, 0);
 			Click(list, 3);
 			Assert.Equal(2, Find<DataGraph>(view, "GraphEvent").GetPlotCount());
 			// Temperature is in other units than the plotted X and VM.
 			Assert.False(list.GetItem(4).Enabled);
+
+			EditNote(view, grid, 1, "door slam");
+			Assert.Equal(new[] { "knock 0", "door slam" }, doc.EventNotes);
 		}
 
 		[Fact]
