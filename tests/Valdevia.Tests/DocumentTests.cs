@@ -255,5 +255,87 @@ namespace Valdevia.Tests
 			Assert.NotEmpty(Find<emfview>(summary.ViewerControl, "emfSummary").pages);
 			Assert.True(summary.PrintView(false));
 		}
+		/// <summary>A recorded stream document: segments of 10 ms samples lying still, 1 g on Z.</summary>
+		private static GPxStreamData MakeStream(params int[] samples)
+		{
+			GPxStreamData d = new GPxStreamData();
+			d.CreationTime = Start;
+			for (int i = 0; i < samples.Length; i++)
+			{
+				GPxStreamData.StreamDataSet set = new GPxStreamData.StreamDataSet { Timestamp = Start.AddMinutes(i), Notes = "walk " + i, AccelRange = 2.5 };
+				for (int j = 0; j < samples[i]; j++)
+				{
+					set.X.Add(0.001 * (j % 7));
+					set.Y.Add(-0.002);
+					set.Z.Add(1.0);
+					set.VM.Add(Math.Round(Utilities.ComputeVM(set.X[j], -0.002, 1.0), 3));
+					set.Temperature.Add(24.5);
+				}
+				d.StreamDataPoints.Add(set);
+				d.GUISettings.DataView.Add(new GPxStreamData.CGUISettings_DataView());
+			}
+			return d;
+		}
+
+		[Fact]
+		public void GPxStreamData_SavedAndOpenedAgain_HasItsSegments()
+		{
+			GPxStreamData doc = MakeStream(120, 30);
+			doc.DocumentFileName = TempFile("stream.snr");
+			Assert.True(doc.SaveFile());
+			Assert.False(doc.DocumentChanged);
+
+			GPxStreamData back = new GPxStreamData();
+			using (DialogAnswer.Press<MessageDlg>("OK"))
+				Assert.True(back.OpenFile(doc.DocumentFileName));
+			Assert.Equal(Start, back.CreationTime);
+			Assert.Equal(2, back.GUISettings.DataView.Count);
+			Assert.Equal(doc.StreamDataPoints.Select(s => new { s.Timestamp, s.Notes, s.AccelRange, X = string.Join(",", s.X), Y = string.Join(",", s.Y), Z = string.Join(",", s.Z), VM = string.Join(",", s.VM), T = string.Join(",", s.Temperature) }),
+				back.StreamDataPoints.Select(s => new { s.Timestamp, s.Notes, s.AccelRange, X = string.Join(",", s.X), Y = string.Join(",", s.Y), Z = string.Join(",", s.Z), VM = string.Join(",", s.VM), T = string.Join(",", s.Temperature) }));
+		}
+
+		[Fact]
+		public void GPxStreamData_ExportFile_SplitsPast65000RowsWhenAsked()
+		{
+			string file = TempFile("stream.csv");
+			using (DialogAnswer.Press<Form>("Yes"))
+				Assert.True(MakeStream(65000, 1).ExportFile(file));
+			string dir = Path.GetDirectoryName(file);
+			Assert.Equal(new[] { "stream-000.csv", "stream-001.csv" }, Directory.GetFiles(dir).Select(Path.GetFileName).OrderBy(n => n));
+			string[] second = File.ReadAllLines(Path.Combine(dir, "stream-001.csv"));
+			Assert.Equal("Record #, Event, Date, Time, X, Y, Z, VM, Temperature", second[0]);
+			Assert.Equal("65000,1," + Start.AddMinutes(1).ToLocalTime().ToString("MM/dd/yyyy") + ",\" " + Start.AddMinutes(1).ToLocalTime().ToString("HH:mm:ss.ff") + "\",0.000,-0.002,1.000,1.000,24.5", second[1]);
+		}
+
+		[Fact]
+		public void GPxStreamView_UpdateView_FillsGridListAndGraph_AndFollowsTheRecording()
+		{
+			Host host = new Host();
+			GPxStreamData doc = MakeStream(120, 30);
+			doc.DocumentHost = host;
+			GPxStreamView view = (GPxStreamView)host.Views["Stream"];
+			DataGridView grid = Find<DataGridView>(view, "dgvStream");
+			CheckList list = Find<CheckList>(view, "cklStream");
+			DataGraph graph = Find<DataGraph>(view, "GraphStream");
+			Assert.Equal(2, grid.Rows.Count);
+			// The newest segment shows; its g series hide the temperature.
+			Assert.Equal(4, graph.GetPlotCount());
+			Assert.False(list.GetItem(4).Checked);
+			Click(list, 0);
+			Assert.Equal(3, graph.GetPlotCount());
+			Assert.False(doc.GUISettings.DataView[1].X);
+
+			// While recording the segment being recorded shows, X hidden as the last one.
+			view.SetDisplayMode(GPxStreamView.DisMode.Streaming);
+			doc.CurrentStreamSet = MakeStream(2000).StreamDataPoints[0];
+			doc.CurrentDataView = new GPxStreamData.CGUISettings_DataView { X = false, Temp = false };
+			Assert.True(view.UpdateView(doc));
+			Assert.Equal(3, graph.GetPlotCount());
+			Assert.Equal(2, grid.Rows.Count);
+
+			EditNote(view, grid, 0, "stairs");
+			Assert.Equal("stairs", doc.StreamDataPoints[0].Notes);
+			Assert.True(doc.DocumentChanged);
+		}
 	}
 }
