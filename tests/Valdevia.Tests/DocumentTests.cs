@@ -246,7 +246,7 @@ namespace Valdevia.Tests
 		}
 
 		[Fact]
-		public void GP1SummaryReport_UpdateView_MakesThePages_AndPrintsThemOnThePdfPrinter()
+		public void GP1SummaryReport_UpdateView_MakesThePages_AndPrintsAndPreviewsThem()
 		{
 			Host host = new Host();
 			MakeDoc(3, 1).DocumentHost = host;
@@ -254,6 +254,22 @@ namespace Valdevia.Tests
 			Assert.True(summary.SupportPrint);
 			Assert.NotEmpty(Find<emfview>(summary.ViewerControl, "emfSummary").pages);
 			Assert.True(summary.PrintView(false));
+
+			// The preview opens on the pages and is closed as a user would.
+			bool previewed = false;
+			using (Timer t = new Timer { Interval = 200 })
+			{
+				t.Tick += delegate
+				{
+					PrintPreviewDialog p = Application.OpenForms.OfType<PrintPreviewDialog>().FirstOrDefault(f => f.Visible);
+					if (p == null) return;
+					previewed = true;
+					p.Close();
+				};
+				t.Start();
+				Assert.True(summary.PrintView(true));
+			}
+			Assert.True(previewed);
 		}
 		/// <summary>A recorded stream document: segments of 10 ms samples lying still, 1 g on Z.</summary>
 		private static GPxStreamData MakeStream(params int[] samples)
