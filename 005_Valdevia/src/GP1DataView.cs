@@ -604,8 +604,8 @@ namespace Valdevia
                 }
                 
                 row.Cells[i].Value = DataFile.RecordNotes[index];
-                // The cell-level setting overrides the read-only column set in ProcessData, so
-                // user edits can reach CellEndEdit only from this column.
+                // ProcessData leaves only the Notes column writable, so user edits can reach
+                // CellEndEdit only from this column.
                 row.Cells[i].ReadOnly = false;
                 i++;
                                 
