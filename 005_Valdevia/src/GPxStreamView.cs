@@ -196,7 +196,7 @@ namespace Valdevia
                 cklStream.EnableItem(i, i < 4 ? !show[4] : !g);
                 if (show[i] && (count > start))
                 {
-                    GraphStream.SetPlotTimeParameters(set.Timestamp.AddSeconds(start * 0.01), 0.01, i < 4 ? "g" : "°C");
+                    GraphStream.SetPlotTimeParameters(set.Timestamp.ToLocalTime().AddSeconds(start * 0.01), 0.01, i < 4 ? "g" : "°C");
                     GraphStream.AddPlot(PlotNames[i], data[i].GetRange(start, count - start).ToArray(), mColors[i]);
                 }
             }
