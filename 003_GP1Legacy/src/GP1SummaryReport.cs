@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
-using System.Drawing.Printing;
 using System.Windows.Forms;
 using ObdaLin;
 using PluginInterface;
@@ -66,41 +65,13 @@ namespace GP1Legacy
 
         /// <summary>
         /// Prints the report pages on the default printer, or shows them in a print preview.
-        /// Returns false when there are no pages.
         /// </summary>
         public bool PrintView(bool preview)
         {
-            if (pageView.pages.Count == 0) return false;
-
-            PrintDocument doc = new PrintDocument();
-            doc.BeginPrint += delegate { mPrintPage = 0; };
-            doc.PrintPage += PrintPage;
-            if (preview)
-            {
-                PrintPreviewDialog dlg = new PrintPreviewDialog();
-                dlg.Document = doc;
-                dlg.ShowDialog();
-                dlg.Dispose();
-            }
-            else
-                doc.Print();
-            doc.Dispose();
-            return true;
+            return pageView.PrintView(preview);
         }
 
         #endregion
-
-        private int mPrintPage = 0;
-
-        /// <summary>
-        /// Each report page is scaled onto the whole sheet; the pages carry their own margins.
-        /// </summary>
-        private void PrintPage(object sender, PrintPageEventArgs e)
-        {
-            e.Graphics.DrawImage(pageView.pages[mPrintPage], e.PageBounds);
-            mPrintPage++;
-            e.HasMorePages = mPrintPage < pageView.pages.Count;
-        }
 
         /// <summary>
         /// Returns false without changing the view when the data is incomplete or has no records;

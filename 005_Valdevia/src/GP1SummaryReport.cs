@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
-using System.Drawing.Printing;
 using System.Windows.Forms;
 
 using PluginInterface;
@@ -77,46 +76,7 @@ namespace Valdevia
         /// </summary>
         public bool PrintView(bool preview)
         {
-            if (emfSummary.pages.Count == 0)
-                return false;
-
-            PrintDocument pd = new PrintDocument();
-            pd.DocumentName = "GP1 Summary Report";
-            int page = 0;
-            pd.BeginPrint += delegate { page = 0; };
-            pd.PrintPage += delegate(object sender, PrintPageEventArgs e)
-            {
-                // Each page is a whole Letter sheet with its own margins, so it fills the paper;
-                // the graphics origin sits at the printer's hard margin.
-                Rectangle r = e.PageBounds;
-                r.Offset(-(int)e.PageSettings.HardMarginX, -(int)e.PageSettings.HardMarginY);
-                e.Graphics.DrawImage(emfSummary.pages[page], r);
-                page++;
-                e.HasMorePages = page < emfSummary.pages.Count;
-            };
-            try
-            {
-                if (preview)
-                {
-                    using (PrintPreviewDialog dlg = new PrintPreviewDialog())
-                    {
-                        dlg.Document = pd;
-                        dlg.ShowDialog(this);
-                    }
-                }
-                else
-                    pd.Print();
-            }
-            catch (Exception ex)
-            {
-                MessagePopup.Show(null, string.Format("Could not print the summary: {0}", ex.Message));
-                return false;
-            }
-            finally
-            {
-                pd.Dispose();
-            }
-            return true;
+            return emfSummary.PrintView(preview);
         }
 
         /// <summary>

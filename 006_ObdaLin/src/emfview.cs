@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using System.Drawing.Imaging;
+using System.Drawing.Printing;
 
 namespace ObdaLin
 {
@@ -215,6 +216,53 @@ namespace ObdaLin
                 StartY += (int)(DocHeight * ScaleRatio) + 10;
                 CurPage++;
             }
+        }
+
+        /// <summary>
+        /// Prints the pages on the default printer, or shows them in a print preview; each page is
+        /// a whole sheet with its own margins. Returns false when there is nothing to print or the
+        /// printing fails (after a message).
+        /// </summary>
+        public bool PrintView(bool preview)
+        {
+            if (pages.Count == 0)
+                return false;
+
+            PrintDocument pd = new PrintDocument();
+            int page = 0;
+            pd.BeginPrint += delegate { page = 0; };
+            pd.PrintPage += delegate(object sender, PrintPageEventArgs e)
+            {
+                // The graphics origin sits at the printer's hard margin.
+                Rectangle r = e.PageBounds;
+                r.Offset(-(int)e.PageSettings.HardMarginX, -(int)e.PageSettings.HardMarginY);
+                e.Graphics.DrawImage(pages[page], r);
+                page++;
+                e.HasMorePages = page < pages.Count;
+            };
+            try
+            {
+                if (preview)
+                {
+                    using (PrintPreviewDialog dlg = new PrintPreviewDialog())
+                    {
+                        dlg.Document = pd;
+                        dlg.ShowDialog(FindForm());
+                    }
+                }
+                else
+                    pd.Print();
+            }
+            catch (Exception ex)
+            {
+                MessagePopup.Show(null, string.Format("Could not print the report: {0}", ex.Message));
+                return false;
+            }
+            finally
+            {
+                pd.Dispose();
+            }
+            return true;
         }
 
         private void pnlDoc_MouseEnter(object sender, EventArgs e)
