@@ -397,10 +397,9 @@ namespace Valdevia
             foreach (DataGridViewColumn icolumn in dgvData.Columns)
             {
                 icolumn.SortMode = DataGridViewColumnSortMode.NotSortable;
-                // This also makes the Notes column read-only, overriding the setting above. Notes
-                // stay editable only because PopulateDataTable clears ReadOnly on each notes cell
-                // afterwards.
-                icolumn.ReadOnly = true;
+                // The Notes column (i) stays editable: Mono does not edit a cell of a read-only
+                // column even when PopulateDataTable clears ReadOnly on the cell.
+                icolumn.ReadOnly = (icolumn.Index != i);
                 icolumn.HeaderCell.Style.Alignment = DataGridViewContentAlignment.MiddleCenter;
             }
 
@@ -605,8 +604,8 @@ namespace Valdevia
                 }
                 
                 row.Cells[i].Value = DataFile.RecordNotes[index];
-                // The cell-level setting overrides the read-only column set in ProcessData, so
-                // user edits can reach CellEndEdit only from this column.
+                // ProcessData leaves only the Notes column writable, so user edits can reach
+                // CellEndEdit only from this column.
                 row.Cells[i].ReadOnly = false;
                 i++;
                                 
