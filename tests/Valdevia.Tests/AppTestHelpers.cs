@@ -42,6 +42,58 @@ namespace Valdevia.Tests
 	}
 
 	/// <summary>
+	/// Acts on the next visible form of type T from a timer on the calling thread, as a user
+	/// would; act returns false to be asked again on the next tick.
+	/// </summary>
+	public sealed class Answer : IDisposable
+	{
+		private readonly Timer timer = new Timer();
+		public bool Done;
+
+		public static Answer When<T>(Func<T, bool> act) where T : Form
+		{
+			Answer a = new Answer();
+			a.timer.Interval = 50;
+			a.timer.Tick += delegate
+			{
+				T form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible && !(f is MessageDlg));
+				if (form == null || a.Done) return;
+				a.Done = act(form);
+				if (a.Done) a.timer.Stop();
+			};
+			a.timer.Start();
+			return a;
+		}
+
+		/// <summary>
+		/// Presses the button with the text once it is enabled.
+		/// </summary>
+		public static Answer Press<T>(string text) where T : Form
+		{
+			return When<T>(f => Click(f, text));
+		}
+
+		public static bool Click(Form f, string text)
+		{
+			Button b = DialogAnswer.AllControls(f).OfType<Button>().FirstOrDefault(x => x.Text == text);
+			if (b == null || !b.Enabled) return false;
+			b.PerformClick();
+			return true;
+		}
+
+		public static T Find<T>(Control parent, string name) where T : Control
+		{
+			return DialogAnswer.AllControls(parent).OfType<T>().First(c => c.Name == name);
+		}
+
+		public void Dispose()
+		{
+			timer.Stop();
+			timer.Dispose();
+		}
+	}
+
+	/// <summary>
 	/// Reaches the program's own private members, as its handlers do.
 	/// </summary>
 	public static class Priv
@@ -105,10 +157,12 @@ namespace Valdevia.Tests
 		}
 
 		/// <summary>
-		/// The factory records: info, caps and a calibration of 100 counts a g.
+		/// A device with firmware 0.5.revision and the factory records: info, caps and a
+		/// calibration of 100 counts a g on every range. Call it before the first driver call.
 		/// </summary>
-		public static void Factory(StandIn device)
+		public static void Factory(StandIn device, int revision = 3)
 		{
+			Firmware(device, 0, 5, revision);
 			SensorDevice sd = new SensorDevice();
 			sd.Connect(device.Serial);
 			SensorDevice.DeviceInfo info = new SensorDevice.DeviceInfo();
@@ -117,11 +171,9 @@ namespace Valdevia.Tests
 			sd.SetDeviceInfo(info);
 			sd.SetDeviceCaps(new SensorDevice.DeviceCaps());
 			SensorDevice.DeviceCal cal = new SensorDevice.DeviceCal();
-			for (int i = 0; i < cal.OffsetX1.Length; i++)
-			{
-				cal.OffsetX1[i] = cal.OffsetY1[i] = cal.OffsetZ1[i] = 2048;
-				cal.SlopeX1[i] = cal.SlopeY1[i] = cal.SlopeZ1[i] = 100;
-			}
+			foreach (FieldInfo f in typeof(SensorDevice.DeviceCal).GetFields().Where(f => f.FieldType == typeof(short[])))
+				for (int i = 0; i < ((short[])f.GetValue(cal)).Length; i++)
+					((short[])f.GetValue(cal))[i] = (short)(f.Name.StartsWith("Offset") ? 2048 : 100);
 			sd.SetDeviceCal(cal);
 			sd.Disconnect();
 		}
@@ -130,9 +182,9 @@ namespace Valdevia.Tests
 		/// A recording of both recorders: three epoch records of X max (12 bits, centi-g) and
 		/// temperature (16 bits, 1/128 degree), and two events of 60 and 5 samples.
 		/// </summary>
-		public static void Recording(StandIn device)
+		public static void Recording(StandIn device, int revision = 3)
 		{
-			Factory(device);
+			Factory(device, revision);
 			ttr.DeviceConfig config = new ttr.DeviceConfig();
 			config.Notes = "Bridge 7";
 			config.Epoch = 60;
@@ -184,6 +236,85 @@ namespace Valdevia.Tests
 			for (int i = 0; i < count; i++) page.add_array(sample.CreateDataRecord());
 			page.add_pad(0, 252 - count * 5);
 			return page.ToArrayCRC();
+		}
+	}
+}
+
+namespace Valdevia.Tests
+{
+	/// <summary>
+	/// Valdevia's main window, shown, driven through its menus as a user does. Popups are answered
+	/// (Yes, then OK) and kept in Popups.Seen.
+	/// </summary>
+	public sealed class App : IDisposable
+	{
+		public readonly frmWare Main = new frmWare();
+		public readonly Popups Popups = new Popups();
+
+		public App(params string[] commandLine)
+		{
+			Main.args = new[] { "Valdevia.exe" }.Concat(commandLine).ToArray();
+			Main.Show();
+			Priv.WaitFor(() => Main.Visible);
+		}
+
+		public PluginInterface.IDocument Document
+		{
+			get { return Priv.Get<PluginInterface.IDocument>(Main, "mDocument"); }
+		}
+
+		public PluginInterface.IDevice Device
+		{
+			get { return Priv.Get<PluginInterface.IDevice>(Main, "mDevice"); }
+		}
+
+		/// <summary>
+		/// The menu item at the path of texts from the menu bar, e.g. "Device", "Protect", "Set Password".
+		/// </summary>
+		public ToolStripMenuItem Menu(params string[] path)
+		{
+			ToolStripItemCollection items = Priv.Get<MenuStrip>(Main, "ts_MenuStrip").Items;
+			ToolStripMenuItem item = null;
+			foreach (string text in path)
+			{
+				item = items.OfType<ToolStripMenuItem>().First(i => i.Text == text);
+				items = item.DropDownItems;
+			}
+			return item;
+		}
+
+		public void Click(params string[] path)
+		{
+			Menu(path).PerformClick();
+		}
+
+		public string[] Tabs
+		{
+			get { return Priv.Get<TabControl>(Main, "tabViewer").TabPages.Cast<TabPage>().Select(t => t.Text).ToArray(); }
+		}
+
+		public string StatusBar
+		{
+			get { return Priv.Get<ToolStripStatusLabel>(Main, "tsStat_Lab").Text; }
+		}
+
+		/// <summary>
+		/// Device > Connect, and Connect in the dialog once the device is listed.
+		/// </summary>
+		public void Connect()
+		{
+			using (Answer.Press<Connect>("Connect"))
+				Click("Device", "Connect");
+		}
+
+		public void Dispose()
+		{
+			// The document goes without the save prompt, the device through its menu.
+			Priv.Call(Main, "CloseDocument");
+			if (Device != null) Click("Device", "Disconnect");
+			Main.Close();
+			Main.Dispose();
+			Popups.Dispose();
 		}
 	}
 }

@@ -1,0 +1,78 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using Xunit;
+
+namespace Valdevia.Tests
+{
+	/// <summary>
+	/// Valdevia's main window: documents, the window's place, Help.
+	/// </summary>
+	public class MainWindowTests
+	{
+		[Fact]
+		public void FileNamedOnTheCommandLine_OpensIntoSummaryDataAndEventTabs()
+		{
+			string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".snr");
+			try
+			{
+				using (StandIn device = new StandIn())
+				{
+					Seed.Recording(device);
+					using (App app = new App())
+					{
+						app.Connect();
+						app.Click("Device", "Download");
+						app.Document.DocumentFileName = file;
+						app.Click("File", "Save");
+					}
+				}
+
+				using (App app = new App(file))
+				{
+					Assert.True(Priv.WaitFor(() => app.Document != null, 5));
+					GP1EpochData doc = Assert.IsType<GP1EpochData>(app.Document);
+					Assert.Equal(new[] { "Summary", "Data Recorder", "Event Recorder" }, app.Tabs);
+					Assert.Equal(new[] { 1.50, 1.51, 1.52 }, doc.RecordData.Select(r => r.X_Max));
+					Assert.Equal("Valdevia - " + Path.GetFileName(file), app.Main.Text);
+					Assert.Contains(file, app.Menu("File", "Recent Files").DropDownItems.Cast<System.Windows.Forms.ToolStripItem>().Select(i => i.Text));
+					Assert.Empty(app.Popups.Seen);
+				}
+			}
+			finally
+			{
+				File.Delete(file);
+			}
+		}
+
+		[Fact]
+		public void ClosingTheWindow_RemembersItsPlaceAndSize_ForTheNextStart()
+		{
+			using (App app = new App())
+			{
+				app.Main.Location = new Point(40, 30);
+				app.Main.Size = new Size(1100, 800);
+				Priv.WaitFor(() => app.Main.Location == new Point(40, 30), 2);
+				app.Main.Close();
+			}
+			// The place is kept; the form's default start position still picks where it opens.
+			object settings = typeof(frmWare).Assembly.GetType("Valdevia.Properties.Settings").GetProperty("Default").GetValue(null);
+			Assert.Equal(new Point(40, 30), settings.GetType().GetProperty("MainWindowLocation").GetValue(settings));
+			using (App app = new App())
+				Assert.Equal(new Size(1100, 800), app.Main.Size);
+		}
+
+		[Fact]
+		public void HelpAbout_OpensTheAboutBox()
+		{
+			using (App app = new App())
+			{
+				Answer shown;
+				using (shown = Answer.When<AboutBox1>(box => { box.Close(); return true; }))
+					app.Click("Help", "About");
+				Assert.True(shown.Done);
+			}
+		}
+	}
+}
