@@ -53,6 +53,14 @@ namespace ObdaLin
                     AddButtons(DialogResult.OK);
                     break;
             }
+            // Sized from the measured text: under Mono an auto-sized form gives its docked label
+            // and buttons no width, and a wrapped auto-size label comes out a line short.
+            AutoSize = false;
+            lblMessage.AutoSize = false;
+            Size text = TextRenderer.MeasureText(DisplayMessage, lblMessage.Font, new Size(376, 0), TextFormatFlags.WordBreak);
+            Size buttons = pnlButtons.GetPreferredSize(Size.Empty);
+            lblMessage.Height = text.Height + 24;
+            ClientSize = new Size(System.Math.Max(text.Width + 24, buttons.Width), lblMessage.Height + buttons.Height);
             base.OnLoad(e);
         }
 
