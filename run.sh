@@ -16,9 +16,11 @@ case "${1:-}" in
   *) echo "usage: bash run.sh valdevia [file] | bash run.sh downloader <hex device type> <serial> [password]"; exit 2 ;;
 esac
 shift
-if [ ! -f "$out/Valdevia.exe" ] || [ ! -f "$plugin/Downloader.exe" ] || \
-   [ -n "$(find 00*_* -path '*/bin' -prune -o -path '*/obj' -prune -o -type f -newer "$plugin/Downloader.exe" -print -quit)" ]; then
+stamp=$out/.built
+if [ ! -f "$stamp" ] || [ ! -f "$out/Valdevia.exe" ] || [ ! -f "$plugin/Downloader.exe" ] || \
+   [ -n "$(find 00*_* -path '*/bin' -prune -o -path '*/obj' -prune -o -type f -newer "$stamp" -print -quit)" ]; then
   dotnet build Valdevia.sln -c Debug -nologo -v q || exit 1
+  touch "$stamp"
 fi
 so=stubs/ftd2xx/libFTD2XX.so
 if [ ! -f $so ] || [ stubs/ftd2xx/ftd2xx.c -nt $so ]; then
