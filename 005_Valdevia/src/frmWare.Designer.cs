@@ -1214,6 +1214,8 @@ namespace Valdevia
             this.ts_Panel.Orientation = System.Windows.Forms.Orientation.Horizontal;
             this.ts_Panel.RenderMode = System.Windows.Forms.ToolStripRenderMode.System;
             this.ts_Panel.RowMargin = new System.Windows.Forms.Padding(3, 0, 0, 0);
+            // Mono's auto-sized panel measures its two rows as one and hides the toolbar.
+            this.ts_Panel.MinimumSize = new System.Drawing.Size(0, this.ts_MenuStrip.Height + this.ts_ToolStrip.Height);
             // 
             // ts_MenuStrip
             // 
