@@ -80,15 +80,18 @@ namespace Valdevia.Tests
 			}
 		}
 
-		[Fact]
-		public void DoDownload_OfAnUnknownSerial_Gives1()
+		[Theory]
+		[InlineData("NOSUCH", 2, 1, "Could not connect to device: 403B938 - NOSUCH :: Device not found")]
+		[InlineData(null, 3, 1, "Could not connect to device: Unsupported firmware version - v0.5.3.0")]
+		[InlineData(null, 2, 0, null)]
+		public void DoDownload_RefusesAnUnknownSerialAndOtherFirmware_AndAnEmptyDeviceIsNoData(string serial, int revision, int code, string popup)
 		{
 			using (StandIn device = new StandIn())
 			using (Popups popups = new Popups())
 			{
-				Seed.Firmware(device, 0, 5, 2);
-				Assert.Equal(1, DoDownload("NOSUCH", ""));
-				Assert.EndsWith("NOSUCH :: Device not found", popups.Seen.Single());
+				Seed.Factory(device, revision);
+				Assert.Equal(code, DoDownload(serial ?? device.Serial, ""));
+				Assert.Equal(popup == null ? new string[0] : new[] { popup }, popups.Seen);
 			}
 		}
 	}
