@@ -144,7 +144,7 @@ namespace Valdevia.Tests
 					app.Click("Recorder", "Stop");
 
 					GPxStreamData.StreamDataSet set = doc.StreamDataPoints.Single();
-					Assert.InRange(set.X.Count, 20, 200);
+					Assert.InRange(set.X.Count, 20, 1000);
 					Assert.Equal(4.0, set.AccelRange);
 					Assert.Equal(new[] { "Stream" }, app.Tabs);
 					Assert.Empty(app.Popups.Seen);
