@@ -14,7 +14,7 @@ runner=$(ls "${NUGET_PACKAGES:-$HOME/.nuget/packages}"/xunit.runner.console/2.9.
 tests=tests/Valdevia.Tests/bin/Debug/net48/Valdevia.Tests.dll
 # The runner runs from the test output, so Application.StartupPath is that folder (7days.ttf...).
 cp -u "$(dirname "$runner")"/* "$(dirname "$tests")"/ && runner="$(dirname "$tests")/xunit.console.exe"
-run() { mono "$runner" "$tests" -parallel none -noshadow "$@"; }
+run() { timeout 1500 mono "$runner" "$tests" -parallel none -noshadow "$@"; }
 if [ -z "${DISPLAY:-}" ]; then
   out=$(xvfb-run -a -s "-screen 0 1280x1024x24" bash -c "$(declare -f run); runner='$runner' tests='$tests'; run" 2>&1)
 else

@@ -776,6 +776,8 @@ namespace Valdevia
                 if (winloc.Y < 0)
                     winloc.Y = 0;
 
+                // Without a manual start position the form ignores the restored location.
+                this.StartPosition = FormStartPosition.Manual;
                 this.Location = winloc;
                 this.Size = winsize;
             }

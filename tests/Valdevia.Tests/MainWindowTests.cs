@@ -56,11 +56,13 @@ namespace Valdevia.Tests
 				Priv.WaitFor(() => app.Main.Location == new Point(40, 30), 2);
 				app.Main.Close();
 			}
-			// The place is kept; the form's default start position still picks where it opens.
 			object settings = typeof(frmWare).Assembly.GetType("Valdevia.Properties.Settings").GetProperty("Default").GetValue(null);
 			Assert.Equal(new Point(40, 30), settings.GetType().GetProperty("MainWindowLocation").GetValue(settings));
 			using (App app = new App())
+			{
 				Assert.Equal(new Size(1100, 800), app.Main.Size);
+				Assert.Equal(new Point(40, 30), app.Main.Location);
+			}
 		}
 
 		[Fact]
