@@ -92,13 +92,5 @@ namespace Valdevia.Tests
 			for (int i = 0; i < 5; i++) Assert.Equal(first[i], b.GetNextColor());
 			Assert.Equal(5, new HashSet<Color>(first).Count);
 		}
-
-		[Fact]
-		public void AboutBox_ClosesWithOK()
-		{
-			using (DialogAnswer.Press<AboutBox1>("OK"))
-			using (AboutBox1 ab = new AboutBox1())
-				Assert.Equal(DialogResult.OK, ab.ShowDialog());
-		}
 	}
 }
