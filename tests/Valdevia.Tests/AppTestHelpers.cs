@@ -211,12 +211,21 @@ namespace Valdevia.Tests
 			Poke(device, "flash.bin", (long)(first + 1) * PageSize, EventPage(1, 10, 100));
 			Poke(device, "flash.bin", (long)(first + 2) * PageSize, EventPage(2, 5, 500));
 
+			MonitorInfo(device, 1, 3, 3, 65);
+		}
+
+		/// <summary>
+		/// The monitor info record a recording leaves: epoch, data pages and records, event pages
+		/// and samples.
+		/// </summary>
+		public static void MonitorInfo(StandIn device, int dataPages, int records, int eventPages, int samples)
+		{
 			SensorDevice.cmdmaker rec = new SensorDevice.cmdmaker();
 			rec.add_u16(60);
-			rec.add_u16(1);
-			rec.add_u32(3);
-			rec.add_u16(3);
-			rec.add_u32(65);
+			rec.add_u16((ushort)dataPages);
+			rec.add_u32((uint)records);
+			rec.add_u16((ushort)eventPages);
+			rec.add_u32((uint)samples);
 			Poke(device, "fram.bin", 0x0C00, rec.ToArrayCRC());
 		}
 
@@ -224,7 +233,7 @@ namespace Valdevia.Tests
 		/// A raw data page: CRC, page number, count, seconds from the init time, temperature, then
 		/// samples whose X count is 2098.
 		/// </summary>
-		private static byte[] EventPage(int number, int count, uint offset)
+		public static byte[] EventPage(int number, int count, uint offset)
 		{
 			SensorDevice.cmdmaker page = new SensorDevice.cmdmaker();
 			page.add_u16((ushort)number);

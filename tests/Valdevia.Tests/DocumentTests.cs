@@ -13,27 +13,6 @@ namespace Valdevia.Tests
 {
 	public class DocumentTests
 	{
-		/// <summary>Stands in for frmWare, which does not build yet: it keeps the views by tab name.</summary>
-		private class Host : IHost
-		{
-			public Dictionary<string, IViewer> Views = new Dictionary<string, IViewer>();
-			public void DeviceConnectionChanged(bool con) { }
-			public void DeviceStatusUpdate(string status) { }
-			public bool PreNewDocument() { return true; }
-			public bool NewDocument(IDocument newdoc) { return true; }
-			public void AddView(IViewer view, string TabName) { Views.Add(TabName, view); }
-			public void RemoveView(IViewer view) { Views.Clear(); }
-			public void SetView(IViewer view) { }
-			public void DocumentNotify(DocumentNotifyConditions cond) { }
-		}
-
-		private static string TempFile(string name)
-		{
-			string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-			Directory.CreateDirectory(dir);
-			return Path.Combine(dir, name);
-		}
-
 		private static readonly DateTime Start = new DateTime(2024, 3, 15, 13, 45, 0, DateTimeKind.Utc);
 
 		/// <summary>
@@ -138,7 +117,7 @@ namespace Valdevia.Tests
 		{
 			GP1EpochData doc = MakeDoc(3, 2);
 			Assert.Equal("Bridge 7", doc.SuggestFileName);
-			doc.DocumentFileName = TempFile("mission.snr");
+			doc.DocumentFileName = Host.TempFile("mission.snr");
 			Assert.True(doc.SaveFile());
 			Assert.False(doc.DocumentChanged);
 
@@ -162,7 +141,7 @@ namespace Valdevia.Tests
 		public void GP1EpochData_AFileWithAChangedByte_FailsItsMD5CheckAndDoesNotOpen()
 		{
 			GP1EpochData doc = MakeDoc(3, 1);
-			doc.DocumentFileName = TempFile("mission.snr");
+			doc.DocumentFileName = Host.TempFile("mission.snr");
 			Assert.True(doc.SaveFile());
 			using (FileStream f = File.Open(doc.DocumentFileName, FileMode.Open))
 			{
@@ -182,7 +161,7 @@ namespace Valdevia.Tests
 		[Fact]
 		public void GP1EpochData_ExportFile_WritesTheCsv_AndSplitsPast65000RowsWhenAsked()
 		{
-			string file = TempFile("mission.csv");
+			string file = Host.TempFile("mission.csv");
 			Assert.True(MakeDoc(3, 1).ExportFile(file));
 			string[] lines = File.ReadAllLines(file);
 			Assert.Equal("Device Configuration", lines[0]);
@@ -194,7 +173,7 @@ namespace Valdevia.Tests
 			Assert.Contains("Event Recorder,5,records,1,events", lines);
 			Assert.Contains("0,0,03/15/2024, 13:45:00.00,0.000,0.000,1.000,1.000,22.5,knock 0", lines);
 
-			file = TempFile("big.csv");
+			file = Host.TempFile("big.csv");
 			using (DialogAnswer.Press<Form>("Yes"))
 				Assert.True(MakeDoc(65001, 0).ExportFile(file));
 			string dir = Path.GetDirectoryName(file);
@@ -209,7 +188,7 @@ namespace Valdevia.Tests
 		{
 			Host host = new Host();
 			GP1EpochData doc = MakeDoc(3, 1);
-			doc.DocumentFileName = TempFile("mission.snr");
+			doc.DocumentFileName = Host.TempFile("mission.snr");
 			Assert.True(doc.SaveFile());
 			doc.DocumentHost = host;
 			Assert.Equal(new[] { "Summary", "Data Recorder", "Event Recorder" }, host.Views.Keys);
@@ -297,7 +276,7 @@ namespace Valdevia.Tests
 		public void GPxStreamData_SavedAndOpenedAgain_HasItsSegments()
 		{
 			GPxStreamData doc = MakeStream(120, 30);
-			doc.DocumentFileName = TempFile("stream.snr");
+			doc.DocumentFileName = Host.TempFile("stream.snr");
 			Assert.True(doc.SaveFile());
 			Assert.False(doc.DocumentChanged);
 
@@ -313,7 +292,7 @@ namespace Valdevia.Tests
 		[Fact]
 		public void GPxStreamData_ExportFile_SplitsPast65000RowsWhenAsked()
 		{
-			string file = TempFile("stream.csv");
+			string file = Host.TempFile("stream.csv");
 			using (DialogAnswer.Press<Form>("Yes"))
 				Assert.True(MakeStream(65000, 1).ExportFile(file));
 			string dir = Path.GetDirectoryName(file);

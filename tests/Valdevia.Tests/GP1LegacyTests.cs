@@ -19,26 +19,6 @@ namespace Valdevia.Tests
 
 	public class GP1LegacyTests
 	{
-		private class Host : IHost
-		{
-			public Dictionary<string, IViewer> Views = new Dictionary<string, IViewer>();
-			public void DeviceConnectionChanged(bool con) { }
-			public void DeviceStatusUpdate(string status) { }
-			public bool PreNewDocument() { return true; }
-			public bool NewDocument(IDocument newdoc) { return true; }
-			public void AddView(IViewer view, string TabName) { Views.Add(TabName, view); }
-			public void RemoveView(IViewer view) { Views.Clear(); }
-			public void SetView(IViewer view) { }
-			public void DocumentNotify(DocumentNotifyConditions cond) { }
-		}
-
-		private static string TempFile(string ext)
-		{
-			string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-			Directory.CreateDirectory(dir);
-			return Path.Combine(dir, "doc" + ext);
-		}
-
 		/// <summary>A downloaded legacy document: three epoch records, the second one invalid.</summary>
 		private static GP1EpochData MakeDoc()
 		{
@@ -97,7 +77,7 @@ namespace Valdevia.Tests
 		public void SavedFile_OpensInANewDocumentWithTheSameValues_AndOtherFilesAreRefused()
 		{
 			GP1EpochData doc = MakeDoc();
-			string file = TempFile(".snr");
+			string file = Host.TempFile("doc.snr");
 			doc.DocumentFileName = file;
 			Assert.True(doc.SaveFile());
 			Assert.False(doc.DocumentChanged);
@@ -106,7 +86,7 @@ namespace Valdevia.Tests
 			Assert.Equal(doc.CreationTime, back.CreationTime);
 			AssertSameRecords(doc, back);
 
-			string other = TempFile(".snr");
+			string other = Host.TempFile("doc.snr");
 			File.WriteAllText(other, "SNR is not enough: this is a text file");
 			Assert.False(new GP1EpochData().CanOpenFile(other));
 		}
@@ -128,7 +108,7 @@ namespace Valdevia.Tests
 		public void Version1FileOfTheOldTtrAssembly_Opens()
 		{
 			GP1EpochData doc = MakeDoc();
-			string file = TempFile(".snr");
+			string file = Host.TempFile("doc.snr");
 			using (FileStream fs = File.Create(file))
 			{
 				fs.Write(new byte[] { (byte)'S', (byte)'N', (byte)'R', 0, 0, 0, 1, 0, 0, 0, 1, 0, 0, 0, 1 }, 0, 15);
@@ -151,7 +131,7 @@ namespace Valdevia.Tests
 		[Fact]
 		public void ExportFile_WritesTheDeviceBlocksAndACsvRowPerRecord()
 		{
-			string csv = TempFile(".csv");
+			string csv = Host.TempFile("doc.csv");
 			Assert.True(MakeDoc().ExportFile(csv));
 			string[] lines = File.ReadAllLines(csv);
 			Assert.Contains("SerialNumber, GP1-0042", lines);

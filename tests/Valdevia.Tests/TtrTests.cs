@@ -14,39 +14,12 @@ namespace Valdevia.Tests
 	public class TtrTests
 	{
 		private const int FramConfig = 0x0A00;
-		private const int FramMonitorInfo = 0x0C00;
-		private const int DataPage = 256;
-		private const int PageSize = 264;
 
 		private static ttr Connect(string password = "")
 		{
 			ttr tt = new ttr();
 			tt.Connect(tt.ListDevices()[0], password);
 			return tt;
-		}
-
-		private static void Poke(StandIn device, string file, long offset, byte[] data)
-		{
-			using (FileStream f = new FileStream(Path.Combine(device.Folder, file), FileMode.Open, FileAccess.Write))
-			{
-				f.Seek(offset, SeekOrigin.Begin);
-				f.Write(data, 0, data.Length);
-			}
-		}
-
-		/// <summary>
-		/// The monitor info record a recording leaves: epoch, data pages and records, event pages
-		/// and samples.
-		/// </summary>
-		private static void PokeMonitorInfo(StandIn device, int dataPages, int records, int eventPages, int samples)
-		{
-			SensorDevice.cmdmaker rec = new SensorDevice.cmdmaker();
-			rec.add_u16(60);
-			rec.add_u16((ushort)dataPages);
-			rec.add_u32((uint)records);
-			rec.add_u16((ushort)eventPages);
-			rec.add_u32((uint)samples);
-			Poke(device, "fram.bin", FramMonitorInfo, rec.ToArrayCRC());
 		}
 
 		[Fact]
@@ -86,7 +59,7 @@ namespace Valdevia.Tests
 				config.valid = true;
 				Assert.Equal(config.ToString(), read.ToString());
 
-				Poke(device, "fram.bin", FramConfig + 40, new byte[] { 0x5A });
+				Seed.Poke(device, "fram.bin", FramConfig + 40, new byte[] { 0x5A });
 				Assert.False(other.GetDeviceConfig().valid);
 				other.Disconnect();
 			}
@@ -176,8 +149,8 @@ namespace Valdevia.Tests
 					bits.Pack_s32(128 * 21 + 64, 16);
 					bits.Pack_s32(i == 1 ? 1 : 0, 1);
 				}
-				Poke(device, "flash.bin", DataPage * PageSize, bits.ToArray());
-				PokeMonitorInfo(device, 1, 3, 0, 0);
+				Seed.Poke(device, "flash.bin", Seed.DataPage * Seed.PageSize, bits.ToArray());
+				Seed.MonitorInfo(device, 1, 3, 0, 0);
 
 				List<double> progress = new List<double>();
 				List<ttr.EpochDataRecord> records = tt.DownloadEpochData((p, ctx) => { progress.Add(p); return false; }, null);
@@ -227,11 +200,11 @@ namespace Valdevia.Tests
 
 				// Event pages follow the data recorder's: two pages of one event at 100 s, one of
 				// another at 500 s.
-				int first = DataPage + config.Data_Flash_Max_Pages;
-				Poke(device, "flash.bin", (long)first * PageSize, EventPage(0, 50, 100));
-				Poke(device, "flash.bin", (long)(first + 1) * PageSize, EventPage(1, 10, 100));
-				Poke(device, "flash.bin", (long)(first + 2) * PageSize, EventPage(2, 5, 500));
-				PokeMonitorInfo(device, 0, 0, 3, 65);
+				int first = Seed.DataPage + config.Data_Flash_Max_Pages;
+				Seed.Poke(device, "flash.bin", (long)first * Seed.PageSize, Seed.EventPage(0, 50, 100));
+				Seed.Poke(device, "flash.bin", (long)(first + 1) * Seed.PageSize, Seed.EventPage(1, 10, 100));
+				Seed.Poke(device, "flash.bin", (long)(first + 2) * Seed.PageSize, Seed.EventPage(2, 5, 500));
+				Seed.MonitorInfo(device, 0, 0, 3, 65);
 
 				int calls = 0;
 				Assert.Empty(tt.DownloadRawData((p, ctx) => ++calls > 0, null));
@@ -249,24 +222,6 @@ namespace Valdevia.Tests
 				Assert.False(events[0][21].Trigger);
 				Assert.Equal(0.5, events[0][55].X);
 			}
-		}
-
-		/// <summary>
-		/// A SensorDevice raw data page: CRC, page number, count, seconds from the init time,
-		/// temperature, then samples whose X count is 2098.
-		/// </summary>
-		private static byte[] EventPage(int number, int count, uint offset)
-		{
-			SensorDevice.cmdmaker page = new SensorDevice.cmdmaker();
-			page.add_u16((ushort)number);
-			page.add_u16((ushort)count);
-			page.add_u32(offset);
-			page.add_s16(25 * 128);
-			ttr.RawDataRecord sample = new ttr.RawDataRecord();
-			sample.XCount = 2098;
-			for (int i = 0; i < count; i++) page.add_array(sample.CreateDataRecord());
-			page.add_pad(0, 252 - count * 5);
-			return page.ToArrayCRC();
 		}
 
 		[Fact]
