@@ -11,22 +11,24 @@ namespace Valdevia.Tests
 {
 	/// <summary>
 	/// Answers every ObdaLin message popup from a timer on the calling thread, as a user would,
-	/// and keeps their texts: Yes to a question, OK otherwise, unless the answer is given.
+	/// and keeps their texts: Yes to a question, OK otherwise, unless the answer (Reply) is given.
 	/// </summary>
 	public sealed class Popups : IDisposable
 	{
 		private readonly Timer timer = new Timer();
 		public readonly List<string> Seen = new List<string>();
+		public string Reply;
 
 		public Popups(string answer = null)
 		{
+			Reply = answer;
 			timer.Interval = 50;
 			timer.Tick += delegate
 			{
 				MessageDlg dlg = Application.OpenForms.OfType<MessageDlg>().FirstOrDefault(f => f.Visible);
 				if (dlg == null) return;
 				Button[] buttons = DialogAnswer.AllControls(dlg).OfType<Button>().ToArray();
-				Button btn = buttons.FirstOrDefault(b => b.Text == (answer ?? "Yes")) ?? buttons.FirstOrDefault(b => b.Text == "OK");
+				Button btn = buttons.FirstOrDefault(b => b.Text == (Reply ?? "Yes")) ?? buttons.FirstOrDefault(b => b.Text == "OK");
 				if (btn == null) return;
 				Seen.Add(dlg.DisplayMessage);
 				btn.PerformClick();

@@ -1,3 +1,6 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using Dormelia;
@@ -147,6 +150,81 @@ namespace Valdevia.Tests
 					Assert.InRange(set.X.Count, 20, 1000);
 					Assert.Equal(4.0, set.AccelRange);
 					Assert.Equal(new[] { "Stream" }, app.Tabs);
+					Assert.Empty(app.Popups.Seen);
+				}
+			}
+		}
+
+		[Fact]
+		public void Status_ShowsTheDevicesDetailsAndAxes_InTheDeviceInformationDialog()
+		{
+			using (StandIn device = new StandIn())
+			{
+				Seed.Recording(device);
+				using (App app = new App())
+				{
+					app.Connect();
+					List<StatusList.lineitem> rows = null;
+					string[] axes = null;
+					bool same = false;
+					Answer shown;
+					using (shown = Answer.When<DeviceStatus>(dlg =>
+					{
+						// The rows the dialog makes of the device's answers; what it shows is their picture.
+						ttr tt = dlg.tt;
+						rows = (List<StatusList.lineitem>)Priv.Call(dlg, "MakeInfo", tt.GetPercentBat(), tt.GetDeviceStatus(), tt.GetAlerts(), tt.GetDeviceInfo(), ((sdcomm)tt).Identify(), tt.GetDeviceConfig(), tt.GetDeviceCaps(), tt.GetDevicePassword(), tt.GetScratchPadString());
+						// The width may change once the list scrolls; the text stands at the same places.
+						StatusList list = Priv.Get<StatusList>(dlg, "lstDetail");
+						PictureViewer.Viewer viewer = Priv.Get<PictureViewer.Viewer>(list, "viewer1");
+						Bitmap first = (Bitmap)viewer.Image;
+						list.UpdateStatus(rows);
+						Bitmap made = (Bitmap)viewer.Image;
+						int width = Math.Min(first.Width, made.Width);
+						same = first.Height == made.Height && Enumerable.Range(0, width * made.Height).All(i => first.GetPixel(i % width, i / width) == made.GetPixel(i % width, i / width));
+						axes = new[] { "labX", "labY", "labZ", "labTemp" }.Select(n => Answer.Find<Label>(dlg, n).Text).ToArray();
+						return Answer.Click(dlg, "Ok");
+					}))
+						app.Click("Device", "Status");
+
+					Assert.True(shown.Done);
+					Assert.True(same);
+					Func<string, string> row = name => rows.First(r => r.name == name).value;
+					Assert.Equal(device.Serial, row("Serial Number"));
+					Assert.Equal("0.5.3.0", row("Firmware Version"));
+					Assert.Equal("Monitoring", row("Tracking Status"));
+					Assert.Equal("100%", row("Free Data Memory"));
+					Assert.Equal("Bridge 7", row("Mission ID"));
+					Assert.Equal(new[] { "X:   0.0g", "Y:   0.0g", "Z:   1.0g", "Temperature:  25.0°C" }, axes);
+					Assert.Empty(app.Popups.Seen);
+				}
+			}
+		}
+
+		[Fact]
+		public void Disconnect_RemovesTheDevicesMenusAndClosesItsSession_SoItConnectsAgain()
+		{
+			using (StandIn device = new StandIn())
+			{
+				Seed.Factory(device);
+				using (App app = new App())
+				{
+					ToolStripItemCollection toolbar = Priv.Get<ToolStrip>(app.Main, "ts_ToolStrip").Items;
+					string[] bare = toolbar.Cast<ToolStripItem>().Select(i => i.Text).ToArray();
+					app.Connect();
+					ttr tt = Session(app);
+					Assert.Contains("Initialize", app.Menu("Device").DropDownItems.Cast<ToolStripItem>().Select(i => i.Text));
+					Assert.Contains("Device Status", toolbar.Cast<ToolStripItem>().Select(i => i.Text));
+
+					app.Click("Device", "Disconnect");
+					Assert.Null(app.Device);
+					Assert.False(tt.Connected);
+					Assert.Equal("No device connected", app.StatusBar);
+					Assert.DoesNotContain("Initialize", app.Menu("Device").DropDownItems.Cast<ToolStripItem>().Select(i => i.Text));
+					Assert.Equal(bare, toolbar.Cast<ToolStripItem>().Select(i => i.Text));
+
+					// The stand-in opens a device only while no one holds it.
+					app.Connect();
+					Assert.Equal(device.Serial, Session(app).GetDeviceInfo().SerialNumber);
 					Assert.Empty(app.Popups.Seen);
 				}
 			}

@@ -47,6 +47,48 @@ namespace Valdevia.Tests
 		}
 
 		[Fact]
+		public void FileClose_RemovesTheDocumentAndItsTabs_AskingFirstAboutAnUnsavedChange()
+		{
+			string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".snr");
+			try
+			{
+				using (StandIn device = new StandIn())
+				{
+					Seed.Recording(device);
+					using (App app = new App())
+					{
+						app.Connect();
+						app.Click("Device", "Download");
+						app.Document.DocumentFileName = file;
+						app.Click("File", "Save");
+						app.Click("File", "Close");
+						Assert.Null(app.Document);
+						Assert.Empty(app.Tabs);
+						Assert.Equal("Valdevia", app.Main.Text);
+						Assert.Empty(app.Popups.Seen);
+
+						// Opened again from the list, then changed as a note edit changes it.
+						app.Click("File", "Recent Files", file);
+						((GP1EpochData)app.Document).DataChanged();
+						app.Popups.Reply = "Cancel";
+						app.Click("File", "Close");
+						Assert.Equal(new[] { "Summary", "Data Recorder", "Event Recorder" }, app.Tabs);
+						Assert.Equal(file, app.Document.DocumentFileName);
+						app.Popups.Reply = "No";
+						app.Click("File", "Close");
+						Assert.Null(app.Document);
+						Assert.Empty(app.Tabs);
+						Assert.Equal(new[] { "Would you like to save changes?", "Would you like to save changes?" }, app.Popups.Seen);
+					}
+				}
+			}
+			finally
+			{
+				File.Delete(file);
+			}
+		}
+
+		[Fact]
 		public void ClosingTheWindow_RemembersItsPlaceAndSize_ForTheNextStart()
 		{
 			using (App app = new App())
