@@ -235,20 +235,10 @@ namespace Valdevia.Tests
 			Assert.True(summary.PrintView(false));
 
 			// The preview opens on the pages and is closed as a user would.
-			bool previewed = false;
-			using (Timer t = new Timer { Interval = 200 })
-			{
-				t.Tick += delegate
-				{
-					PrintPreviewDialog p = Application.OpenForms.OfType<PrintPreviewDialog>().FirstOrDefault(f => f.Visible);
-					if (p == null) return;
-					previewed = true;
-					p.Close();
-				};
-				t.Start();
+			Answer preview;
+			using (preview = Answer.When<PrintPreviewDialog>(p => { p.Close(); return true; }))
 				Assert.True(summary.PrintView(true));
-			}
-			Assert.True(previewed);
+			Assert.True(preview.Done);
 		}
 		/// <summary>A recorded stream document: segments of 10 ms samples lying still, 1 g on Z.</summary>
 		private static GPxStreamData MakeStream(params int[] samples)

@@ -169,20 +169,10 @@ namespace Valdevia.Tests
 			Assert.True(printed(), "no PDF in " + outDir);
 
 			// The preview opens on the pages and is closed as a user would.
-			bool previewed = false;
-			using (System.Windows.Forms.Timer t = new System.Windows.Forms.Timer { Interval = 200 })
-			{
-				t.Tick += delegate
-				{
-					PrintPreviewDialog p = Application.OpenForms.OfType<PrintPreviewDialog>().FirstOrDefault(f => f.Visible);
-					if (p == null) return;
-					previewed = true;
-					p.Close();
-				};
-				t.Start();
+			Answer preview;
+			using (preview = Answer.When<PrintPreviewDialog>(p => { p.Close(); return true; }))
 				Assert.True(summary.PrintView(true));
-			}
-			Assert.True(previewed);
+			Assert.True(preview.Done);
 		}
 	}
 }
