@@ -11,6 +11,15 @@ namespace Valdevia.Tests
 	/// </summary>
 	public class MainWindowTests
 	{
+		// The device's recording downloaded into a new document, saved as file.
+		private static void DownloadAndSave(App app, string file)
+		{
+			app.Connect();
+			app.Click("Device", "Download");
+			app.Document.DocumentFileName = file;
+			app.Click("File", "Save");
+		}
+
 		[Fact]
 		public void FileNamedOnTheCommandLine_OpensIntoSummaryDataAndEventTabs()
 		{
@@ -22,10 +31,7 @@ namespace Valdevia.Tests
 					Seed.Recording(device);
 					using (App app = new App())
 					{
-						app.Connect();
-						app.Click("Device", "Download");
-						app.Document.DocumentFileName = file;
-						app.Click("File", "Save");
+						DownloadAndSave(app, file);
 					}
 				}
 
@@ -57,10 +63,7 @@ namespace Valdevia.Tests
 					Seed.Recording(device);
 					using (App app = new App())
 					{
-						app.Connect();
-						app.Click("Device", "Download");
-						app.Document.DocumentFileName = file;
-						app.Click("File", "Save");
+						DownloadAndSave(app, file);
 						app.Click("File", "Close");
 						Assert.Null(app.Document);
 						Assert.Empty(app.Tabs);
