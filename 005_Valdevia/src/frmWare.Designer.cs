@@ -253,6 +253,8 @@ namespace Valdevia
 
         public void RemoveView(IViewer view)
         {
+            // Mono's TabControl fails to remove the page that holds the focus: give it to the tabs.
+            tabViewer.Focus();
             if (view == null)
             {
                 tabViewer.TabPages.Clear();

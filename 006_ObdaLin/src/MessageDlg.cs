@@ -54,11 +54,14 @@ namespace ObdaLin
                     break;
             }
             // Sized from the measured text: under Mono an auto-sized form gives its docked label
-            // and buttons no width, and a wrapped auto-size label comes out a line short.
+            // and buttons no width, a wrapped auto-size label comes out a line short, and an
+            // auto-sized button row grows to two rows under the label.
             AutoSize = false;
             lblMessage.AutoSize = false;
             Size text = TextRenderer.MeasureText(DisplayMessage, lblMessage.Font, new Size(376, 0), TextFormatFlags.WordBreak);
             Size buttons = pnlButtons.GetPreferredSize(Size.Empty);
+            pnlButtons.AutoSize = false;
+            pnlButtons.Height = buttons.Height;
             lblMessage.Height = text.Height + 24;
             ClientSize = new Size(System.Math.Max(text.Width + 24, buttons.Width), lblMessage.Height + buttons.Height);
             base.OnLoad(e);

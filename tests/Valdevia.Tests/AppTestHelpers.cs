@@ -58,7 +58,7 @@ namespace Valdevia.Tests
 			a.timer.Interval = 50;
 			a.timer.Tick += delegate
 			{
-				T form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible && !(f is MessageDlg));
+				T form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible && (typeof(T) == typeof(MessageDlg) || !(f is MessageDlg)));
 				if (form == null || a.Done) return;
 				a.Done = act(form);
 				if (a.Done) a.timer.Stop();

@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Windows.Forms;
 using Xunit;
 
 namespace Valdevia.Tests
@@ -42,7 +43,7 @@ namespace Valdevia.Tests
 					Assert.Equal(new[] { "Summary", "Data Recorder", "Event Recorder" }, app.Tabs);
 					Assert.Equal(new[] { 1.50, 1.51, 1.52 }, doc.RecordData.Select(r => r.X_Max));
 					Assert.Equal("Valdevia - " + Path.GetFileName(file), app.Main.Text);
-					Assert.Contains(file, app.Menu("File", "Recent Files").DropDownItems.Cast<System.Windows.Forms.ToolStripItem>().Select(i => i.Text));
+					Assert.Contains(file, app.Menu("File", "Recent Files").DropDownItems.Cast<ToolStripItem>().Select(i => i.Text));
 					Assert.Empty(app.Popups.Seen);
 				}
 			}
@@ -70,9 +71,17 @@ namespace Valdevia.Tests
 						Assert.Equal("Valdevia", app.Main.Text);
 						Assert.Empty(app.Popups.Seen);
 
-						// Opened again from the list, then changed as a note edit changes it.
+						// Opened again from the list, then a note edited on the Data Recorder tab,
+						// where the focus stays.
 						app.Click("File", "Recent Files", file);
-						((GP1EpochData)app.Document).DataChanged();
+						TabControl tabs = Priv.Get<TabControl>(app.Main, "tabViewer");
+						tabs.SelectedIndex = 1;
+						DataGridView grid = Answer.Find<DataGridView>(tabs.SelectedTab, "dgvData");
+						Assert.True(Priv.WaitFor(() => grid.Focus() && grid.Focused, 2));
+						grid.CurrentCell = grid.Rows[0].Cells["NOTES"];
+						Assert.True(grid.BeginEdit(false));
+						grid.EditingControl.Text = "checked";
+						Assert.True(grid.EndEdit());
 						app.Popups.Reply = "Cancel";
 						app.Click("File", "Close");
 						Assert.Equal(new[] { "Summary", "Data Recorder", "Event Recorder" }, app.Tabs);
@@ -81,6 +90,7 @@ namespace Valdevia.Tests
 						app.Click("File", "Close");
 						Assert.Null(app.Document);
 						Assert.Empty(app.Tabs);
+						Assert.True(app.Main.Visible);
 						Assert.Equal(new[] { "Would you like to save changes?", "Would you like to save changes?" }, app.Popups.Seen);
 					}
 				}

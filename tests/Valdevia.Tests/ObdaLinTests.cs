@@ -1,4 +1,6 @@
+using System.Drawing;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using ObdaLin;
 using Xunit;
@@ -46,6 +48,28 @@ namespace Valdevia.Tests
 		{
 			using (DialogAnswer.Press<MessageDlg>(press))
 				Assert.Equal(expected, MessagePopup.Show(null, "Save changes?", "Valdevia", type));
+		}
+
+		[Fact]
+		public void MessageDlg_ShowsEveryButtonBelowTheTextInsideTheWindow()
+		{
+			Rectangle client = Rectangle.Empty, text = Rectangle.Empty;
+			Rectangle[] buttons = null;
+			using (Answer.When<MessageDlg>(dlg =>
+			{
+				client = dlg.ClientRectangle;
+				text = dlg.Controls.OfType<Label>().Single().Bounds;
+				Control row = dlg.Controls.OfType<FlowLayoutPanel>().Single();
+				buttons = row.Controls.Cast<Control>().Select(b => new Rectangle(row.Left + b.Left, row.Top + b.Top, b.Width, b.Height)).ToArray();
+				return Answer.Click(dlg, "No");
+			}))
+				Assert.Equal(DialogResult.No, MessagePopup.Show(null, "The document has changes.\nWould you like to save changes?", "Valdevia", MessagePopup.TYPE_YES_NO_CANCEL));
+			Assert.Equal(3, buttons.Length);
+			foreach (Rectangle b in buttons)
+			{
+				Assert.True(client.Contains(b), b + " outside " + client);
+				Assert.False(b.IntersectsWith(text), b + " under the text " + text);
+			}
 		}
 
 		[Fact]
