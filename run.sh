@@ -24,7 +24,7 @@ if [ ! -f "$stamp" ] || [ ! -f "$out/Valdevia.exe" ] || [ ! -f "$plugin/Download
 fi
 so=stubs/ftd2xx/libFTD2XX.so
 if [ ! -f $so ] || [ stubs/ftd2xx/ftd2xx.c -nt $so ]; then
-  gcc -shared -fPIC -fvisibility=hidden -O2 -Wall -o $so stubs/ftd2xx/ftd2xx.c -lpthread || exit 1
+  gcc -shared -fPIC -fvisibility=hidden -O2 -Wall -o $so stubs/ftd2xx/ftd2xx.c -lpthread -lm || exit 1
 fi
 cp -u $so "$out/" && cp -u $so "$plugin/"
 [ -f stubs/printer/setup.sh ] && bash stubs/printer/setup.sh

@@ -3,7 +3,7 @@
 set -u
 cd "$(dirname "$0")"
 bash stubs/printer/setup.sh
-gcc -shared -fPIC -fvisibility=hidden -O2 -Wall -o stubs/ftd2xx/libFTD2XX.so stubs/ftd2xx/ftd2xx.c -lpthread \
+gcc -shared -fPIC -fvisibility=hidden -O2 -Wall -o stubs/ftd2xx/libFTD2XX.so stubs/ftd2xx/ftd2xx.c -lpthread -lm \
   || { echo "0 passed, 1 failed"; exit 1; }
 dotnet build Valdevia.sln -c Debug -nologo -v q || { echo "0 passed, 1 failed"; exit 1; }
 # Mono finds the stand-in for "FTD2XX.dll" on LD_LIBRARY_PATH; its memory never goes under $HOME here.

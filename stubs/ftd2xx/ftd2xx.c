@@ -12,12 +12,15 @@
  * Settings (environment, read each time the device is listed or opened):
  *   FTD2XX_STANDIN_DIR     folder holding the memory files (default $HOME/.ftd2xx-standin)
  *   FTD2XX_STANDIN_SERIAL  serial number of the device, at most 15 characters (default DG000001)
+ * The device's button reads pressed while a file named "button" exists in FTD2XX_STANDIN_DIR.
  * Another folder or serial is another device: opening it unplugs the one before and plugs it
  * in (power-up state).
  *
  * The device: FTDI ID 0x0403B938 (VID 0x0403, PID 0xB938), description "Dormelia GP1".
  * Its memories are plain files in FTD2XX_STANDIN_DIR, created blank when absent, mapped
- * shared so every process sees the same device, and written back after each write:
+ * shared so every process sees the same device, and written back after each write. A new FRAM
+ * gets what the factory writes there (device info with the serial and the day, caps), a new
+ * data flash the factory calibration (offset 2048, the gains of counts_per_g on every range):
  *   fram.bin   8192 bytes     FRAM. SensorDevice's map ends with the caps record at 0x1900 and
  *                             its protect value 0x84 (BP0) guards the upper quarter from 0x1800,
  *                             so 8 KiB. Blank is 0x00.
@@ -43,7 +46,8 @@
  *     no answer (the host times out and resends).
  *   - Changing the accelerometer range and enabling tracking need a valid calibration record
  *     (data flash from page 0). Samples accrue at 100 Hz from power-up or the purge command;
- *     up to 50 are buffered, the rest are counted as missed.
+ *     up to 50 are buffered, the rest are counted as missed. Each follows the device's clock:
+ *     it lies with 1 g on Z and swings on X, 0.5 g at 0.5 Hz.
  *   - The GP1 recorders (Dormelia.ttr): monitor enable writes a fresh monitor info record and
  *     waits for the software trigger when the ttr config asks for a remote or delayed start,
  *     else records; streaming on and off; erase clears the monitor info record. The status
@@ -65,12 +69,13 @@
  * To add a command: its function byte in the enum, any state it keeps in struct device (reset
  * in mcu_start), and a case in the switch in command().
  *
- * Build: gcc -shared -fPIC -fvisibility=hidden -O2 -o libFTD2XX.so ftd2xx.c -lpthread
+ * Build: gcc -shared -fPIC -fvisibility=hidden -O2 -o libFTD2XX.so ftd2xx.c -lpthread -lm
  */
 #define _GNU_SOURCE
 #include <errno.h>
 #include <fcntl.h>
 #include <limits.h>
+#include <math.h>
 #include <pthread.h>
 #include <stdint.h>
 #include <stdio.h>
@@ -169,7 +174,7 @@ enum { MON_IDLE, MON_WAIT_TRIGGER, MON_WAIT_PREPROCESS, MON_RECORD, MON_STREAMIN
 #define BSL_VERSION      0x1E
 #define BSL_BAUD         0x20
 
-/* The accelerometer at rest: 1 g on Z, in mg. Samples are sent in mg plus 16348, or as 12-bit
+/* The accelerometer at rest: 1 g on Z, in mg; it swings on X (motion_mg). Samples are sent in mg plus 16348, or as 12-bit
  * counts around 2048 with a sensitivity per range (MMA7260: 800/600/300/200 mV/g on a 3.0 V,
  * 12-bit converter). The device takes 100 samples a second and buffers up to 50. */
 #define SAMPLE_OFFSET    16348
@@ -268,8 +273,9 @@ static uint64_t now_ms(void)
 
 /* ---------------------------------------------------------------- 3. memory */
 
-/* Maps one memory file, creating it or filling a short one with the blank value. */
-static uint8_t *map_file(const char *name, size_t size, int blank)
+/* Maps one memory file, creating it or filling a short one with the blank value; *created
+ * tells a new (empty) file. */
+static uint8_t *map_file(const char *name, size_t size, int blank, int *created)
 {
 	char path[PATH_MAX + 32];
 	struct stat st;
@@ -286,6 +292,7 @@ static uint8_t *map_file(const char *name, size_t size, int blank)
 	mem = mmap(NULL, size, PROT_READ | PROT_WRITE, MAP_SHARED, fd, 0);
 	close(fd);
 	if (mem == MAP_FAILED) return NULL;
+	*created = st.st_size == 0;
 	if ((size_t)st.st_size < size) {
 		memset(mem + st.st_size, blank, size - st.st_size);
 		msync(mem, size, MS_SYNC);
@@ -400,6 +407,42 @@ static int config_ok(void) { return record_ok(d.fram + FRAM_CONFIG, CONFIG_LEN);
 static int devinfo_ok(void) { return record_ok(d.fram + FRAM_DEVINFO, 67); }
 static int cal_ok(void) { return record_ok(d.flash, CAL_LEN); }
 
+/* What the factory writes into a new device: device info (serial, day of manufacture) and caps
+ * (MMA7260 accelerometer, AT45DB081B flash: both 0) in FRAM. */
+static void factory_fram(void)
+{
+	uint8_t *info = d.fram + FRAM_DEVINFO, *caps = d.fram + FRAM_DEVCAPS;
+	time_t t = time(NULL);
+
+	memcpy(info + 2, d.serial, strlen(d.serial));
+	strftime((char *)info + 34, 32, "%m/%d/%Y", gmtime(&t));
+	put16(info, crc16(info + 2, 65));
+	put16(caps, crc16(caps + 2, 2));
+	msync(d.fram, FRAM_SIZE, MS_SYNC);
+}
+
+/* The factory calibration in data flash from page 0 (SensorDevice.DeviceCal): temperature, low
+ * battery threshold, then for each range offset and slope of X, Y and Z at every temperature.
+ * g = (count - 2048) / -slope on X and Y, / slope on Z, so the slopes are the gains. */
+static void factory_cal(void)
+{
+	uint8_t *c = d.flash;
+	time_t t = time(NULL);
+
+	memset(c, 0, CAL_LEN);
+	put16(c + 2, 25 * 128);
+	put16(c + 4, 1800 * 4095 / 3000);
+	for (int r = 0; r < 4; r++)
+		for (int a = 0; a < 3; a++)
+			for (int i = 0; i < 100; i++) {
+				put16(c + 6 + (r * 6 + a * 2) * 200 + i * 2, 2048);
+				put16(c + 206 + (r * 6 + a * 2) * 200 + i * 2, (uint16_t)(a == 2 ? counts_per_g[r] : -counts_per_g[r]));
+			}
+	strftime((char *)c + 4806, 32, "%m/%d/%Y %H:%M:%S", gmtime(&t));
+	put16(c, crc16(c + 2, CAL_LEN - 2));
+	msync(d.flash, FLASH_SIZE, MS_SYNC);
+}
+
 static int password_enabled(void)
 {
 	return record_ok(d.fram + FRAM_PASSWORD, 19) && d.fram[FRAM_PASSWORD + 2] != 0;
@@ -497,21 +540,29 @@ static void app_rx(uint8_t b)
 
 /* ---------------------------------------------------------------- 5. application */
 
-/* Samples taken at 100 Hz since the last call; beyond the buffer they are missed. */
-static int take_samples(int max, int *missed)
+/* Samples taken at 100 Hz since the last call, the first at *first ms; beyond the buffer they
+ * are missed. */
+static int take_samples(int max, int *missed, uint64_t *first)
 {
 	uint64_t now = now_ms();
 	uint64_t k = (now - d.sample_ms) / SAMPLE_MS;
 
+	*first = d.sample_ms;
 	d.sample_ms += k * SAMPLE_MS;
 	if (d.accel_sleep) k = 0;
 	*missed = k > (uint64_t)max ? (k - max > 0xFFFF ? 0xFFFF : (int)(k - max)) : 0;
 	return k > (uint64_t)max ? max : (int)k;
 }
 
-static unsigned accel_count(int axis)
+/* The device's motion in mg at a time of its clock: at rest, and swinging on X. */
+static int motion_mg(int axis, uint64_t ms)
 {
-	return (unsigned)(2048 + rest_mg[axis] * counts_per_g[d.accel_range] / 1000);
+	return rest_mg[axis] + (axis ? 0 : (int)lround(500 * sin(M_PI * (double)(ms % 2000) / 1000.0)));
+}
+
+static unsigned accel_count(int axis, uint64_t ms)
+{
+	return (unsigned)(2048 + motion_mg(axis, ms) * counts_per_g[d.accel_range] / 1000);
 }
 
 static uint16_t vbat_raw(void)
@@ -593,7 +644,8 @@ static void command(uint8_t fn, const uint8_t *p, size_t n)
 	static uint8_t out[OUT_MAX];
 	const uint8_t *ti = track_info();
 	int remote = config_ok() && d.fram[FRAM_CONFIG + 325];
-	int k, miss, i, a;
+	int k, miss, i, a, v[3];
+	uint64_t t;
 
 	if (d.locked && !allowed_when_locked(fn)) {
 		reply(CMD_LOCKED, NULL, 0);
@@ -717,7 +769,7 @@ static void command(uint8_t fn, const uint8_t *p, size_t n)
 	case CMD_ADC:           /* valid, X, Y, Z, battery, then sample buffer miss/count/head/tail */
 		NEED(0);
 		out[0] = 1;
-		for (a = 0; a < 3; a++) put16(out + 1 + a * 2, accel_count(a));
+		for (a = 0; a < 3; a++) put16(out + 1 + a * 2, accel_count(a, now_ms()));
 		put16(out + 7, vbat_raw());
 		reply(fn, out, 17);
 		break;
@@ -753,28 +805,30 @@ static void command(uint8_t fn, const uint8_t *p, size_t n)
 
 	case CMD_SAMPLES:       /* lp, hp, g flags; count, orientation, 0, then X Y Z VM in mg + 16348 */
 		NEED(3);
-		k = take_samples(SAMPLE_BUF, &miss);
+		k = take_samples(SAMPLE_BUF, &miss, &t);
 		out[0] = (uint8_t)k;
 		out[1] = ORT_Z_POS;
 		for (i = 0; i < k; i++) {
-			for (a = 0; a < 3; a++) put16(out + 3 + i * 8 + a * 2, SAMPLE_OFFSET + (p[1] ? 0 : rest_mg[a]));
-			put16(out + 9 + i * 8, p[1] ? 0 : 1000);   /* the high-pass removes the 1 g at rest */
+			/* the high-pass removes the 1 g at rest and keeps the swing */
+			for (a = 0; a < 3; a++) v[a] = motion_mg(a, t + i * SAMPLE_MS) - (p[1] ? rest_mg[a] : 0);
+			for (a = 0; a < 3; a++) put16(out + 3 + i * 8 + a * 2, (uint16_t)(SAMPLE_OFFSET + v[a]));
+			put16(out + 9 + i * 8, (uint16_t)lround(sqrt((double)v[0] * v[0] + v[1] * v[1] + v[2] * v[2])));
 		}
 		reply(fn, out, 3 + k * 8);
 		break;
 	case CMD_RAWSAMPLES:    /* count, missed U16, temperature, range, then 5-byte count records */
 		NEED(0);
-		k = take_samples(SAMPLE_BUF, &miss);
+		k = take_samples(SAMPLE_BUF, &miss, &t);
 		out[0] = (uint8_t)k;
 		put16(out + 1, (unsigned)miss);
 		put16(out + 3, (uint16_t)d.temperature);
 		out[5] = (uint8_t)d.accel_range;
-		for (i = 0; i < k; i++) pack_counts(out + 6 + i * 5, accel_count(0), accel_count(1), accel_count(2));
+		for (i = 0; i < k; i++, t += SAMPLE_MS) pack_counts(out + 6 + i * 5, accel_count(0, t), accel_count(1, t), accel_count(2, t));
 		reply(fn, out, 6 + k * 5);
 		break;
 	case CMD_RTSAMPLES:     /* current X Y Z in mg + 16348 */
 		NEED(0);
-		for (a = 0; a < 3; a++) put16(out + a * 2, SAMPLE_OFFSET + rest_mg[a]);
+		for (a = 0; a < 3; a++) put16(out + a * 2, (uint16_t)(SAMPLE_OFFSET + motion_mg(a, now_ms())));
 		reply(fn, out, 6);
 		break;
 
@@ -904,9 +958,10 @@ static void command(uint8_t fn, const uint8_t *p, size_t n)
 		out[0] = (uint8_t)d.button;
 		reply(fn, out, 1);
 		break;
-	case CMD_SWITCH:        /* 1: the button is not pressed */
+	case CMD_SWITCH:        /* 1: the button is not pressed, 0 while the file "button" exists */
 		NEED(0);
-		out[0] = 1;
+		snprintf((char *)out, PATH_MAX + 8, "%s/button", d.dir);
+		out[0] = access((char *)out, F_OK) != 0;
 		reply(fn, out, 1);
 		break;
 
@@ -1161,19 +1216,23 @@ static void host_byte(uint8_t b)
 /* Plugs in the device named by the settings: maps its memories and powers it up. */
 static int plug_in(const char *dir, const char *serial)
 {
+	int new_fram, new_flash, new_code;
+
 	unmap_all();
 	d.plugged++;
 	d.open = 0;
 	snprintf(d.dir, sizeof d.dir, "%s", dir);
 	snprintf(d.serial, sizeof d.serial, "%s", serial);
 	mkdir(d.dir, 0755);
-	d.fram = map_file("fram.bin", FRAM_SIZE, 0x00);
-	d.flash = map_file("flash.bin", FLASH_SIZE, 0xFF);
-	d.code = map_file("code.bin", CODE_SIZE, 0x00);
+	d.fram = map_file("fram.bin", FRAM_SIZE, 0x00, &new_fram);
+	d.flash = map_file("flash.bin", FLASH_SIZE, 0xFF, &new_flash);
+	d.code = map_file("code.bin", CODE_SIZE, 0x00, &new_code);
 	if (!d.fram || !d.flash || !d.code) {
 		unmap_all();
 		return -1;
 	}
+	if (new_fram) factory_fram();
+	if (new_flash) factory_cal();
 	d.tck = d.rst = 1;
 	mcu_start(MCU_APP);
 	return 0;

@@ -159,34 +159,12 @@ namespace Valdevia.Tests
 		}
 
 		/// <summary>
-		/// A device with firmware 0.5.revision and the factory records: info, caps and a
-		/// calibration of 100 counts a g on every range. Call it before the first driver call.
-		/// </summary>
-		public static void Factory(StandIn device, int revision = 3)
-		{
-			Firmware(device, 0, 5, revision);
-			SensorDevice sd = new SensorDevice();
-			sd.Connect(device.Serial);
-			SensorDevice.DeviceInfo info = new SensorDevice.DeviceInfo();
-			info.SerialNumber = device.Serial;
-			info.DateOfManufacture = "2026-01-15";
-			sd.SetDeviceInfo(info);
-			sd.SetDeviceCaps(new SensorDevice.DeviceCaps());
-			SensorDevice.DeviceCal cal = new SensorDevice.DeviceCal();
-			foreach (FieldInfo f in typeof(SensorDevice.DeviceCal).GetFields().Where(f => f.FieldType == typeof(short[])))
-				for (int i = 0; i < ((short[])f.GetValue(cal)).Length; i++)
-					((short[])f.GetValue(cal))[i] = (short)(f.Name.StartsWith("Offset") ? 2048 : 100);
-			sd.SetDeviceCal(cal);
-			sd.Disconnect();
-		}
-
-		/// <summary>
 		/// A recording of both recorders: three epoch records of X max (12 bits, centi-g) and
 		/// temperature (16 bits, 1/128 degree), and two events of 60 and 5 samples.
 		/// </summary>
 		public static void Recording(StandIn device, int revision = 3)
 		{
-			Factory(device, revision);
+			Firmware(device, 0, 5, revision);
 			ttr.DeviceConfig config = new ttr.DeviceConfig();
 			config.Notes = "Bridge 7";
 			config.Epoch = 60;

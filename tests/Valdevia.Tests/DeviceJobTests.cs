@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using Dormelia;
@@ -24,7 +25,7 @@ namespace Valdevia.Tests
 		{
 			using (StandIn device = new StandIn())
 			{
-				Seed.Factory(device);
+				Seed.Firmware(device, 0, 5, 3);
 				using (App app = new App())
 				{
 					app.Connect();
@@ -93,7 +94,7 @@ namespace Valdevia.Tests
 		{
 			using (StandIn device = new StandIn())
 			{
-				Seed.Factory(device);
+				Seed.Firmware(device, 0, 5, 3);
 				using (App app = new App())
 				{
 					ttr tt = new ttr();
@@ -132,7 +133,7 @@ namespace Valdevia.Tests
 		{
 			using (StandIn device = new StandIn())
 			{
-				Seed.Factory(device);
+				Seed.Firmware(device, 0, 5, 3);
 				using (App app = new App())
 				{
 					app.Connect();
@@ -146,10 +147,43 @@ namespace Valdevia.Tests
 					Priv.WaitFor(() => false, 1);
 					app.Click("Recorder", "Stop");
 
+					// The device lies with 1 g on Z and swings on X.
 					GPxStreamData.StreamDataSet set = doc.StreamDataPoints.Single();
 					Assert.InRange(set.X.Count, 20, 1000);
+					Assert.InRange(set.Z.Average(), 0.95, 1.05);
+					Assert.InRange(set.X.Max() - set.X.Min(), 0.1, 1.0);
 					Assert.Equal(4.0, set.AccelRange);
 					Assert.Equal(new[] { "Stream" }, app.Tabs);
+					Assert.Empty(app.Popups.Seen);
+				}
+			}
+		}
+
+		[Fact]
+		public void RealTimeCapture_TheDevicesButtonStartsAndStopsRecording()
+		{
+			using (StandIn device = new StandIn())
+			{
+				Seed.Firmware(device, 0, 5, 3);
+				using (App app = new App())
+				{
+					app.Connect();
+					app.Click("Device", "Real Time Data Capture");
+					GPxStreamData doc = Assert.IsType<GPxStreamData>(app.Document);
+					Assert.True(app.Menu("Recorder", "Allow button to start/stop").Checked);
+					Func<bool> recording = () => app.Menu("Recorder").DropDownItems.Cast<ToolStripItem>().Any(i => i.Text == "Stop");
+					string button = Path.Combine(device.Folder, "button");
+
+					File.WriteAllText(button, "");
+					Assert.True(Priv.WaitFor(recording, 5));
+					File.Delete(button);
+					Priv.WaitFor(() => false, 0.5);
+					Assert.True(recording());
+					File.WriteAllText(button, "");
+					Assert.True(Priv.WaitFor(() => !recording(), 5));
+					File.Delete(button);
+
+					Assert.NotEmpty(doc.StreamDataPoints.Single().X);
 					Assert.Empty(app.Popups.Seen);
 				}
 			}
@@ -194,7 +228,8 @@ namespace Valdevia.Tests
 					Assert.Equal("Monitoring", row("Tracking Status"));
 					Assert.Equal("100%", row("Free Data Memory"));
 					Assert.Equal("Bridge 7", row("Mission ID"));
-					Assert.Equal(new[] { "X:   0.0g", "Y:   0.0g", "Z:   1.0g", "Temperature:  25.0°C" }, axes);
+					Assert.Matches(@"^X: +-?0\.[0-5]g$", axes[0]);
+					Assert.Equal(new[] { "Y:   0.0g", "Z:   1.0g", "Temperature:  25.0°C" }, axes.Skip(1));
 					Assert.Empty(app.Popups.Seen);
 				}
 			}
@@ -205,7 +240,7 @@ namespace Valdevia.Tests
 		{
 			using (StandIn device = new StandIn())
 			{
-				Seed.Factory(device);
+				Seed.Firmware(device, 0, 5, 3);
 				using (App app = new App())
 				{
 					ToolStripItemCollection toolbar = Priv.Get<ToolStrip>(app.Main, "ts_ToolStrip").Items;

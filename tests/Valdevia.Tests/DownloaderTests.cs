@@ -89,7 +89,7 @@ namespace Valdevia.Tests
 			using (StandIn device = new StandIn())
 			using (Popups popups = new Popups())
 			{
-				Seed.Factory(device, revision);
+				Seed.Firmware(device, 0, 5, revision);
 				Assert.Equal(code, DoDownload(serial ?? device.Serial, ""));
 				Assert.Equal(popup == null ? new string[0] : new[] { popup }, popups.Seen);
 			}
