@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Windows.Forms;
@@ -170,7 +171,7 @@ namespace Valdevia
             g.SetClip(area);
             foreach (Plot p in plots.Values)
             {
-                PointF[] pts = PlotPoints(area, p.Data);
+                PointF[] pts = p.Data.Select((v, i) => new PointF(X(area, i), Y(area, v))).ToArray();
                 using (Pen pen = new Pen(p.Color))
                 {
                     if (pts.Length > 1)
@@ -189,41 +190,6 @@ namespace Valdevia
                 }
             }
             g.ResetClip();
-        }
-
-        /// <summary>
-        /// Points to draw for a series. Samples that fall in one pixel column are reduced to
-        /// their lowest and highest value, so long series draw as fast as short ones.
-        /// </summary>
-        private PointF[] PlotPoints(Rectangle area, double[] data)
-        {
-            List<PointF> pts = new List<PointF>();
-            float col = float.NaN;
-            double lo = 0, hi = 0;
-            for (int i = 0; i < data.Length; i++)
-            {
-                float x = (float)Math.Floor(X(area, i));
-                if (x == col)
-                {
-                    lo = Math.Min(lo, data[i]);
-                    hi = Math.Max(hi, data[i]);
-                    continue;
-                }
-                AddColumn(pts, area, col, lo, hi);
-                col = x;
-                lo = hi = data[i];
-            }
-            AddColumn(pts, area, col, lo, hi);
-            return pts.ToArray();
-        }
-
-        private void AddColumn(List<PointF> pts, Rectangle area, float col, double lo, double hi)
-        {
-            if (float.IsNaN(col))
-                return;
-            pts.Add(new PointF(col, Y(area, lo)));
-            if (hi != lo)
-                pts.Add(new PointF(col, Y(area, hi)));
         }
     }
 }

@@ -97,16 +97,7 @@ namespace Valdevia
             if (DataFile.RecordData.Count == 0)
                 return false;
 
-            List<Metafile> pages;
-            try
-            {
-                pages = MakeReport(DataFile);
-            }
-            catch (Exception ex)
-            {
-                MessagePopup.Show(null, string.Format("Could not display summary: {0}", ex.Message));
-                return false;
-            }
+            List<Metafile> pages = MakeReport(DataFile);
             foreach (Metafile mf in emfSummary.pages)
                 mf.Dispose();
             emfSummary.pages = pages;

@@ -21,12 +21,6 @@ namespace Valdevia
         }
 
         /// <summary>
-        /// While recording, only the last 10 s (1000 samples at 0.01 s) are plotted, so each
-        /// batch costs the same however long the segment grows.
-        /// </summary>
-        private const int StreamWindow = 1000;
-
-        /// <summary>
         /// Plot names, in checklist order; the first four are in g, the last in °C.
         /// </summary>
         private static readonly string[] PlotNames = { "X", "Y", "Z", "VM", "Temperature" };
@@ -170,34 +164,32 @@ namespace Valdevia
                 if (mDataFile.CurrentStreamSet == null)
                     return;
                 grpDisplayedVals.Text = "Displayed Values while recording";
-                PlotSet(mDataFile.CurrentStreamSet, mDataFile.CurrentDataView, StreamWindow);
+                PlotSet(mDataFile.CurrentStreamSet, mDataFile.CurrentDataView);
             }
             else if (dgvStream.SelectedRows.Count > 0)
             {
                 int i = dgvStream.SelectedRows[0].Index;
                 grpDisplayedVals.Text = string.Format("Displayed Values for segment #{0}", i);
-                PlotSet(mDataFile.StreamDataPoints[i], mDataFile.GUISettings.DataView[i], 0);
+                PlotSet(mDataFile.StreamDataPoints[i], mDataFile.GUISettings.DataView[i]);
             }
         }
 
-        private void PlotSet(GPxStreamData.StreamDataSet set, GPxStreamData.CGUISettings_DataView dv, int window)
+        private void PlotSet(GPxStreamData.StreamDataSet set, GPxStreamData.CGUISettings_DataView dv)
         {
             List<double>[] data = { set.X, set.Y, set.Z, set.VM, set.Temperature };
             bool g = dv.X || dv.Y || dv.Z || dv.VM;
             // Only one unit is plotted at a time: any g series hides the temperature.
             bool[] show = { dv.X, dv.Y, dv.Z, dv.VM, dv.Temp && !g };
-            int count = set.X.Count;
-            int start = ((window > 0) && (count > window)) ? count - window : 0;
 
             GraphStream.ClearPlots();
             for (int i = 0; i < PlotNames.Length; i++)
             {
                 cklStream.GetItem(i).Checked = show[i];
                 cklStream.EnableItem(i, i < 4 ? !show[4] : !g);
-                if (show[i] && (count > start))
+                if (show[i] && (set.X.Count > 0))
                 {
-                    GraphStream.SetPlotTimeParameters(set.Timestamp.ToLocalTime().AddSeconds(start * 0.01), 0.01, i < 4 ? "g" : "°C");
-                    GraphStream.AddPlot(PlotNames[i], data[i].GetRange(start, count - start).ToArray(), mColors[i]);
+                    GraphStream.SetPlotTimeParameters(set.Timestamp.ToLocalTime(), 0.01, i < 4 ? "g" : "°C");
+                    GraphStream.AddPlot(PlotNames[i], data[i].ToArray(), mColors[i]);
                 }
             }
             GraphStream.AutoScale();

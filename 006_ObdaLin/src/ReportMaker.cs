@@ -494,6 +494,7 @@ namespace ObdaLin
             r2.Y = Footer.Top + (Footer.Height - s2.Height) / 2;
             RectangleF r4 = new RectangleF(Footer.Location, s4);
             r4.X = Footer.Left + (Footer.Width - s4.Width) / 2;
+            // s4.Height: Mono cannot take the Height of a font from a file (FontFamilyNotFound), so no report was made.
             r4.Y = r2.Top - s4.Height;
             RectangleF r3 = new RectangleF(Footer.Location, s3);
             r3.X = Footer.Left + (Footer.Width - s3.Width) / 2;

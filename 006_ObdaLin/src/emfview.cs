@@ -209,6 +209,7 @@ namespace ObdaLin
                 DestinationRectangle.Width = SourceRectangle.Width;
                 DestinationRectangle.Height = SourceRectangle.Height;
 
+                // Without the source rectangle: Mono cannot draw part of a Metafile (NotImplemented), so the Summary tab failed to paint.
                 gfx.DrawImage((Image)pages[CurPage], DestinationRectangle);
 
 

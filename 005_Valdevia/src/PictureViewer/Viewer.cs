@@ -5,8 +5,8 @@ using System.Windows.Forms;
 namespace PictureViewer
 {
     /// <summary>
-    /// Shows one image, either at full size with scroll bars when it is larger than the control
-    /// (Scrollable), or fitted to the control keeping its aspect ratio (RatioStretch).
+    /// Shows one image at full size, with scroll bars when it is larger than the control
+    /// (Scrollable, the mode its caller selects).
     /// </summary>
     public class Viewer : ScrollableControl
     {
@@ -33,19 +33,14 @@ namespace PictureViewer
         public SizeMode ImageSizeMode
         {
             get { return sizeMode; }
-            set
-            {
-                sizeMode = value;
-                UpdateScrollSize();
-                Invalidate();
-            }
+            set { sizeMode = value; }
         }
 
         private void UpdateScrollSize()
         {
             // The scroll bars appear exactly when the image at full size is larger than the
             // client area.
-            AutoScrollMinSize = (image != null && sizeMode == SizeMode.Scrollable) ? image.Size : Size.Empty;
+            AutoScrollMinSize = image != null ? image.Size : Size.Empty;
         }
 
         protected override void OnPaint(PaintEventArgs e)
@@ -53,19 +48,7 @@ namespace PictureViewer
             base.OnPaint(e);
             if (image == null)
                 return;
-
-            if (sizeMode == SizeMode.Scrollable)
-            {
-                e.Graphics.DrawImage(image, AutoScrollPosition.X, AutoScrollPosition.Y, image.Width, image.Height);
-            }
-            else
-            {
-                Rectangle area = ClientRectangle;
-                float scale = Math.Min((float)area.Width / image.Width, (float)area.Height / image.Height);
-                int w = (int)(image.Width * scale);
-                int h = (int)(image.Height * scale);
-                e.Graphics.DrawImage(image, area.Left + (area.Width - w) / 2, area.Top + (area.Height - h) / 2, w, h);
-            }
+            e.Graphics.DrawImage(image, AutoScrollPosition.X, AutoScrollPosition.Y, image.Width, image.Height);
         }
     }
 }
