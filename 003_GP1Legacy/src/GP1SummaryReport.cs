@@ -92,9 +92,8 @@ namespace GP1Legacy
         }
 
         /// <summary>
-        /// Lays out the document's identity and configuration the way Valdevia's summary lays out
-        /// its document: a line without a comma is a section title, any other line a key and its
-        /// values.
+        /// Lays out the document's identity and configuration as report sections, the way
+        /// Valdevia's summary lays out its document.
         /// </summary>
         private List<Metafile> MakeReport(GP1EpochData DataFile)
         {
@@ -107,25 +106,9 @@ namespace GP1Legacy
             using (Pen linePen = new Pen(Color.Black, 3))
             {
                 rm.StartReport();
-                int section = 0;
-                string csv = DataFile.IdentifyToCSV(DataFile.DeviceID, DataFile.DeviceCaps) +
-                             DataFile.DeviceConfigToCSV(DataFile.DeviceConfig, DataFile.DeviceCaps, DataFile.DeviceNotes);
-                foreach (string line in csv.Split('\n'))
-                {
-                    if (line == "")
-                        continue;
-                    string[] fields = line.Split(',');
-                    if (fields.Length == 1)
-                    {
-                        if (section++ > 0)
-                            rm.AddSpace(60);
-                        rm.AddText(line, titleFont, Brushes.Black, 0, 2400);
-                        rm.AddLine(75, 2400, linePen);
-                        rm.AddSpace(20);
-                        continue;
-                    }
-                    rm.AddText(fields[0], string.Join(" ", fields, 1, fields.Length - 1).Trim(), textFont, Brushes.Black, null, 50, 750, 1600);
-                }
+                rm.AddSections(DataFile.IdentifyToCSV(DataFile.DeviceID, DataFile.DeviceCaps) +
+                               DataFile.DeviceConfigToCSV(DataFile.DeviceConfig, DataFile.DeviceCaps, DataFile.DeviceNotes),
+                               titleFont, textFont, linePen, section => " ");
                 return rm.EndReport(DateTime.UtcNow);
             }
         }

@@ -108,9 +108,7 @@ namespace Valdevia
         #endregion
 
         /// <summary>
-        /// Lays out DeviceConfigToCSV: a line without a comma is a section title, any other line
-        /// is a key and its values. In the first section the values are one list; in the
-        /// per-feature sections from GP1Common each "name=value" gets its own line.
+        /// Lays out DeviceConfigToCSV as report sections.
         /// </summary>
         private List<Metafile> MakeReport(GP1EpochData DataFile)
         {
@@ -124,24 +122,9 @@ namespace Valdevia
             using (Pen linePen = new Pen(Color.Black, 3))
             {
                 rm.StartReport();
-                int section = 0;
-                foreach (string line in DataFile.DeviceConfigToCSV().Split('\n'))
-                {
-                    if (line == "")
-                        continue;
-                    string[] fields = line.Split(',');
-                    if (fields.Length == 1)
-                    {
-                        if (section++ > 0)
-                            rm.AddSpace(60);
-                        rm.AddText(line, titleFont, Brushes.Black, 0, 2400);
-                        rm.AddLine(75, 2400, linePen);
-                        rm.AddSpace(20);
-                        continue;
-                    }
-                    string value = string.Join(section > 1 ? "\n" : ", ", fields, 1, fields.Length - 1);
-                    rm.AddText(fields[0], value, textFont, Brushes.Black, null, 50, 750, 1600);
-                }
+                // In the first section the values are one list; in the per-feature sections from
+                // GP1Common each "name=value" gets its own line.
+                rm.AddSections(DataFile.DeviceConfigToCSV(), titleFont, textFont, linePen, section => section > 1 ? "\n" : ", ");
                 return rm.EndReport(DateTime.UtcNow);
             }
         }

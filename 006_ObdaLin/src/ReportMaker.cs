@@ -258,6 +258,32 @@ namespace ObdaLin
             Y += pen.Width;
             if (Y >= Body.Bottom) AddNewPage();
         }
+
+        /// <summary>
+        /// Lays out a document's CSV lines, as both summary reports do: a line without a comma is
+        /// a section title over a rule, any other line a key and its values, joined by
+        /// join(section) (sections count from 1).
+        /// </summary>
+        public void AddSections(string csv, Font titleFont, Font textFont, Pen linePen, Func<int, string> join)
+        {
+            int section = 0;
+            foreach (string line in csv.Split('\n'))
+            {
+                if (line == "")
+                    continue;
+                string[] fields = line.Split(',');
+                if (fields.Length == 1)
+                {
+                    if (section++ > 0)
+                        AddSpace(60);
+                    AddText(line, titleFont, Brushes.Black, 0, 2400);
+                    AddLine(75, 2400, linePen);
+                    AddSpace(20);
+                    continue;
+                }
+                AddText(fields[0], string.Join(join(section), fields, 1, fields.Length - 1), textFont, Brushes.Black, null, 50, 750, 1600);
+            }
+        }
         
         /// <summary>
         /// data is read row by row, cols.Length cells per row, with column widths taken in order.

@@ -10,42 +10,36 @@ using ObdaLin;
 namespace Valdevia.Tests
 {
 	/// <summary>
-	/// Answers every ObdaLin message popup from a timer on the calling thread, as a user would,
-	/// and keeps their texts: Yes to a question, OK otherwise, unless the answer (Reply) is given.
+	/// Answers every ObdaLin message popup, as a user would, and keeps their texts: Yes to a
+	/// question, OK otherwise, unless the answer (Reply) is given.
 	/// </summary>
 	public sealed class Popups : IDisposable
 	{
-		private readonly Timer timer = new Timer();
+		private readonly Answer answer;
 		public readonly List<string> Seen = new List<string>();
 		public string Reply;
 
-		public Popups(string answer = null)
+		public Popups()
 		{
-			Reply = answer;
-			timer.Interval = 50;
-			timer.Tick += delegate
+			// Never done: every popup is answered.
+			answer = Answer.When<MessageDlg>(dlg =>
 			{
-				MessageDlg dlg = Application.OpenForms.OfType<MessageDlg>().FirstOrDefault(f => f.Visible);
-				if (dlg == null) return;
-				Button[] buttons = DialogAnswer.AllControls(dlg).OfType<Button>().ToArray();
-				Button btn = buttons.FirstOrDefault(b => b.Text == (Reply ?? "Yes")) ?? buttons.FirstOrDefault(b => b.Text == "OK");
-				if (btn == null) return;
-				Seen.Add(dlg.DisplayMessage);
-				btn.PerformClick();
-			};
-			timer.Start();
+				if (Answer.Click(dlg, Reply ?? "Yes") || Answer.Click(dlg, "OK"))
+					Seen.Add(dlg.DisplayMessage);
+				return false;
+			});
 		}
 
 		public void Dispose()
 		{
-			timer.Stop();
-			timer.Dispose();
+			answer.Dispose();
 		}
 	}
 
 	/// <summary>
 	/// Acts on the next visible form of type T from a timer on the calling thread, as a user
-	/// would; act returns false to be asked again on the next tick.
+	/// would; act returns false to be asked again on the next tick. Message popups are answered
+	/// only by an Answer for MessageDlg.
 	/// </summary>
 	public sealed class Answer : IDisposable
 	{
@@ -77,15 +71,32 @@ namespace Valdevia.Tests
 
 		public static bool Click(Form f, string text)
 		{
-			Button b = DialogAnswer.AllControls(f).OfType<Button>().FirstOrDefault(x => x.Text == text);
+			Button b = AllControls(f).OfType<Button>().FirstOrDefault(x => x.Text == text);
 			if (b == null || !b.Enabled) return false;
 			b.PerformClick();
 			return true;
 		}
 
+		/// <summary>
+		/// A user's click: it reaches a control as OnClick.
+		/// </summary>
+		public static void UserClick(Control c)
+		{
+			typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(c, new object[] { EventArgs.Empty });
+		}
+
 		public static T Find<T>(Control parent, string name) where T : Control
 		{
-			return DialogAnswer.AllControls(parent).OfType<T>().First(c => c.Name == name);
+			return AllControls(parent).OfType<T>().First(c => c.Name == name);
+		}
+
+		public static IEnumerable<Control> AllControls(Control c)
+		{
+			foreach (Control child in c.Controls)
+			{
+				yield return child;
+				foreach (Control g in AllControls(child)) yield return g;
+			}
 		}
 
 		public void Dispose()

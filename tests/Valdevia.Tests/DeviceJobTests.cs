@@ -129,7 +129,7 @@ namespace Valdevia.Tests
 		}
 
 		[Fact]
-		public void RealTimeCapture_RecordsSamplesIntoAStreamDocument_AtTheChosenRange()
+		public void RealTimeCapture_RecordsSamplesIntoAStreamDocument_AtTheChosenRange_AndTheButtonStartsAndStops()
 		{
 			using (StandIn device = new StandIn())
 			{
@@ -154,26 +154,11 @@ namespace Valdevia.Tests
 					Assert.InRange(set.X.Max() - set.X.Min(), 0.1, 1.0);
 					Assert.Equal(4.0, set.AccelRange);
 					Assert.Equal(new[] { "Stream" }, app.Tabs);
-					Assert.Empty(app.Popups.Seen);
-				}
-			}
-		}
 
-		[Fact]
-		public void RealTimeCapture_TheDevicesButtonStartsAndStopsRecording()
-		{
-			using (StandIn device = new StandIn())
-			{
-				Seed.Firmware(device, 0, 5, 3);
-				using (App app = new App())
-				{
-					app.Connect();
-					app.Click("Device", "Real Time Data Capture");
-					GPxStreamData doc = Assert.IsType<GPxStreamData>(app.Document);
+					// The device's button, pressed, released and pressed again.
 					Assert.True(app.Menu("Recorder", "Allow button to start/stop").Checked);
 					Func<bool> recording = () => app.Menu("Recorder").DropDownItems.Cast<ToolStripItem>().Any(i => i.Text == "Stop");
 					string button = Path.Combine(device.Folder, "button");
-
 					File.WriteAllText(button, "");
 					Assert.True(Priv.WaitFor(recording, 5));
 					File.Delete(button);
@@ -182,8 +167,7 @@ namespace Valdevia.Tests
 					File.WriteAllText(button, "");
 					Assert.True(Priv.WaitFor(() => !recording(), 5));
 					File.Delete(button);
-
-					Assert.NotEmpty(doc.StreamDataPoints.Single().X);
+					Assert.Equal(2, doc.StreamDataPoints.Count);
 					Assert.Empty(app.Popups.Seen);
 				}
 			}

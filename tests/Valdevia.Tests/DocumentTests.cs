@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using Dormelia;
 using ObdaLin;
@@ -67,36 +66,6 @@ namespace Valdevia.Tests
 			return d;
 		}
 
-		/// <summary>Runs act, which must refuse with a message; returns the message, answered with OK.</summary>
-		private static string Refusal(Func<bool> act)
-		{
-			string msg = null;
-			using (Timer t = new Timer { Interval = 50 })
-			{
-				t.Tick += delegate
-				{
-					MessageDlg m = Application.OpenForms.OfType<MessageDlg>().FirstOrDefault(f => f.Visible);
-					if (m == null) return;
-					msg = m.DisplayMessage;
-					m.Close();
-				};
-				t.Start();
-				Assert.False(act());
-			}
-			return msg;
-		}
-
-		private static T Find<T>(Control view, string name) where T : Control
-		{
-			return (T)view.Controls.Find(name, true).Single();
-		}
-
-		/// <summary>Clicks an item of a CheckList as the user does.</summary>
-		private static void Click(CheckList list, int item)
-		{
-			typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(list.GetItem(item), new object[] { EventArgs.Empty });
-		}
-
 		/// <summary>Types a note into the Notes cell of a row, as the user does.</summary>
 		private static void EditNote(Control view, DataGridView grid, int row, string text)
 		{
@@ -122,7 +91,7 @@ namespace Valdevia.Tests
 			Assert.False(doc.DocumentChanged);
 
 			GP1EpochData back = new GP1EpochData();
-			using (DialogAnswer.Press<MessageDlg>("OK"))
+			using (Answer.Press<MessageDlg>("OK"))
 				Assert.True(back.OpenFile(doc.DocumentFileName));
 			Assert.False(back.DocumentChanged);
 			Assert.Equal(doc.CreationTime, back.CreationTime);
@@ -153,7 +122,10 @@ namespace Valdevia.Tests
 				f.WriteByte((byte)(b ^ 1));
 			}
 			GP1EpochData back = new GP1EpochData();
-			Assert.Contains("MD5 Sum Fail", Refusal(() => back.OpenFile(doc.DocumentFileName)));
+			string refusal = null;
+			using (Answer.When<MessageDlg>(m => { refusal = m.DisplayMessage; return Answer.Click(m, "OK"); }))
+				Assert.False(back.OpenFile(doc.DocumentFileName));
+			Assert.Contains("MD5 Sum Fail", refusal);
 			Assert.Null(back.DeviceConfig);
 			Assert.Null(back.RecordData);
 		}
@@ -174,7 +146,7 @@ namespace Valdevia.Tests
 			Assert.Contains("0,0,03/15/2024, 13:45:00.00,0.000,0.000,1.000,1.000,22.5,knock 0", lines);
 
 			file = Host.TempFile("big.csv");
-			using (DialogAnswer.Press<Form>("Yes"))
+			using (Answer.Press<Form>("Yes"))
 				Assert.True(MakeDoc(65001, 0).ExportFile(file));
 			string dir = Path.GetDirectoryName(file);
 			Assert.Equal(new[] { "big-000.csv", "big-001.csv" }, Directory.GetFiles(dir).Select(Path.GetFileName).OrderBy(n => n));
@@ -193,11 +165,11 @@ namespace Valdevia.Tests
 			doc.DocumentHost = host;
 			Assert.Equal(new[] { "Summary", "Data Recorder", "Event Recorder" }, host.Views.Keys);
 			Control view = host.Views["Data Recorder"].ViewerControl;
-			DataGridView grid = Find<DataGridView>(view, "dgvData");
+			DataGridView grid = Answer.Find<DataGridView>(view, "dgvData");
 			Assert.Equal(3, grid.Rows.Count);
-			CheckList list = Find<CheckList>(view, "cklMeasurements");
-			Click(list, 0);
-			Assert.Equal(1, Find<DataGraph>(view, "GraphData").GetPlotCount());
+			CheckList list = Answer.Find<CheckList>(view, "cklMeasurements");
+			Answer.UserClick(list.GetItem(0));
+			Assert.Equal(1, Answer.Find<DataGraph>(view, "GraphData").GetPlotCount());
 
 			EditNote(view, grid, 1, "checked");
 			Assert.Equal("checked", doc.RecordNotes[1]);
@@ -211,12 +183,12 @@ namespace Valdevia.Tests
 			GP1EpochData doc = MakeDoc(3, 2);
 			doc.DocumentHost = host;
 			Control view = host.Views["Event Recorder"].ViewerControl;
-			DataGridView grid = Find<DataGridView>(view, "dgvEvent");
+			DataGridView grid = Answer.Find<DataGridView>(view, "dgvEvent");
 			Assert.Equal(2, grid.Rows.Count);
-			CheckList list = Find<CheckList>(view, "cklEvent");
-			Click(list, 0);
-			Click(list, 3);
-			Assert.Equal(2, Find<DataGraph>(view, "GraphEvent").GetPlotCount());
+			CheckList list = Answer.Find<CheckList>(view, "cklEvent");
+			Answer.UserClick(list.GetItem(0));
+			Answer.UserClick(list.GetItem(3));
+			Assert.Equal(2, Answer.Find<DataGraph>(view, "GraphEvent").GetPlotCount());
 			// Temperature is in other units than the plotted X and VM.
 			Assert.False(list.GetItem(4).Enabled);
 
@@ -231,7 +203,7 @@ namespace Valdevia.Tests
 			MakeDoc(3, 1).DocumentHost = host;
 			IViewer summary = host.Views["Summary"];
 			Assert.True(summary.SupportPrint);
-			Assert.NotEmpty(Find<emfview>(summary.ViewerControl, "emfSummary").pages);
+			Assert.NotEmpty(Answer.Find<emfview>(summary.ViewerControl, "emfSummary").pages);
 			Assert.True(summary.PrintView(false));
 
 			// The preview opens on the pages and is closed as a user would.
@@ -271,7 +243,7 @@ namespace Valdevia.Tests
 			Assert.False(doc.DocumentChanged);
 
 			GPxStreamData back = new GPxStreamData();
-			using (DialogAnswer.Press<MessageDlg>("OK"))
+			using (Answer.Press<MessageDlg>("OK"))
 				Assert.True(back.OpenFile(doc.DocumentFileName));
 			Assert.Equal(Start, back.CreationTime);
 			Assert.Equal(2, back.GUISettings.DataView.Count);
@@ -283,7 +255,7 @@ namespace Valdevia.Tests
 		public void GPxStreamData_ExportFile_SplitsPast65000RowsWhenAsked()
 		{
 			string file = Host.TempFile("stream.csv");
-			using (DialogAnswer.Press<Form>("Yes"))
+			using (Answer.Press<Form>("Yes"))
 				Assert.True(MakeStream(65000, 1).ExportFile(file));
 			string dir = Path.GetDirectoryName(file);
 			Assert.Equal(new[] { "stream-000.csv", "stream-001.csv" }, Directory.GetFiles(dir).Select(Path.GetFileName).OrderBy(n => n));
@@ -299,14 +271,14 @@ namespace Valdevia.Tests
 			GPxStreamData doc = MakeStream(120, 30);
 			doc.DocumentHost = host;
 			GPxStreamView view = (GPxStreamView)host.Views["Stream"];
-			DataGridView grid = Find<DataGridView>(view, "dgvStream");
-			CheckList list = Find<CheckList>(view, "cklStream");
-			DataGraph graph = Find<DataGraph>(view, "GraphStream");
+			DataGridView grid = Answer.Find<DataGridView>(view, "dgvStream");
+			CheckList list = Answer.Find<CheckList>(view, "cklStream");
+			DataGraph graph = Answer.Find<DataGraph>(view, "GraphStream");
 			Assert.Equal(2, grid.Rows.Count);
 			// The newest segment shows; its g series hide the temperature.
 			Assert.Equal(4, graph.GetPlotCount());
 			Assert.False(list.GetItem(4).Checked);
-			Click(list, 0);
+			Answer.UserClick(list.GetItem(0));
 			Assert.Equal(3, graph.GetPlotCount());
 			Assert.False(doc.GUISettings.DataView[1].X);
 

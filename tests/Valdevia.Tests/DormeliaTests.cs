@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Dormelia;
 using Xunit;
 
@@ -5,6 +6,35 @@ namespace Valdevia.Tests
 {
 	public class DormeliaTests
 	{
+		[Fact]
+		public void SensorDevice_KeepsFramRecordsAndRefusesAWrongPassword()
+		{
+			using (StandIn device = new StandIn())
+			{
+				List<string> serials = new List<string>();
+				SensorDevice sd = new SensorDevice();
+				Assert.Equal(1, sd.ListDevices(ref serials));
+				Assert.Equal(new[] { device.Serial }, serials);
+
+				sd.Connect(device.Serial);
+				sd.SetScratchPad("notes kept on the device");
+				SensorDevice.DevicePassword pw = new SensorDevice.DevicePassword();
+				pw.enabled = true;
+				pw.password = "opensesame";
+				sd.SetDevicePassword(pw);
+				sd.Disconnect();
+
+				ttrbase.TTR_Exception e = Assert.Throws<ttrbase.TTR_Exception>(() => sd.Connect(device.Serial, "wrong"));
+				Assert.Equal(9, e.ErrorCode);
+				Assert.False(sd.Connected);
+
+				sd.Connect(device.Serial, "opensesame");
+				Assert.Equal("notes kept on the device", sd.GetScratchPadString());
+				Assert.True(sd.GetDevicePassword().enabled);
+				sd.Disconnect();
+			}
+		}
+
 		[Fact]
 		public void VersionInfo_ComparesBuildOnlyWhenNeitherSideIgnoresIt()
 		{

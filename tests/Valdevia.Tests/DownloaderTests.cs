@@ -28,7 +28,7 @@ namespace Valdevia.Tests
 			return Answer.When<Form>(f =>
 			{
 				if (f.Text != "Save Data") return false;
-				DialogAnswer.AllControls(f).OfType<ComboBox>().First(c => c.GetType() == typeof(ComboBox) && !c.Text.Contains("(*.")).Text = file;
+				Answer.AllControls(f).OfType<ComboBox>().First(c => c.GetType() == typeof(ComboBox) && !c.Text.Contains("(*.")).Text = file;
 				return Answer.Click(f, "Save");
 			});
 		}

@@ -1,7 +1,6 @@
 using System;
 using System.Drawing;
 using System.Linq;
-using System.Reflection;
 using System.Windows.Forms;
 using Dormelia;
 using Xunit;
@@ -25,39 +24,13 @@ namespace Valdevia.Tests
 		/// <summary>Shows the dialog modally and runs act on it once it is up, as a user would.</summary>
 		private static DialogResult Run(GP1Init dlg, Action act)
 		{
-			Exception err = null;
-			int ticks = 0;
-			using (Timer t = new Timer())
-			{
-				t.Interval = 50;
-				t.Tick += delegate
-				{
-					if (!dlg.Visible) return;
-					// A dialog still up long after act has run is closed, so a test fails, not hangs.
-					if (ticks++ > 0) { if (ticks > 40) dlg.Close(); return; }
-					try { act(); }
-					catch (Exception x) { err = x; dlg.Close(); }
-				};
-				t.Start();
-				DialogResult r = dlg.ShowDialog();
-				if (err != null) throw new Exception("acting on the dialog failed", err);
-				return r;
-			}
-		}
-
-		private static T Find<T>(Control parent, string name) where T : Control
-		{
-			return DialogAnswer.AllControls(parent).OfType<T>().First(c => c.Name == name);
+			using (Answer.When<GP1Init>(d => { act(); return true; }))
+				return dlg.ShowDialog();
 		}
 
 		private static Control XAxisPanel(GP1Init dlg)
 		{
-			return DialogAnswer.AllControls(dlg).OfType<AxisInitPanel>().First(p => p.Text == "X Axis");
-		}
-
-		private static void Click(Control c)
-		{
-			typeof(Control).GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(c, new object[] { EventArgs.Empty });
+			return Answer.AllControls(dlg).OfType<AxisInitPanel>().First(p => p.Text == "X Axis");
 		}
 
 		[Fact]
@@ -66,11 +39,11 @@ namespace Valdevia.Tests
 			GP1Init dlg = NewDialog();
 			DialogResult r = Run(dlg, delegate
 			{
-				Find<TextBox>(dlg, "txtMissionID").Text = "Bridge 4";
+				Answer.Find<TextBox>(dlg, "txtMissionID").Text = "Bridge 4";
 				Control x = XAxisPanel(dlg);
-				Click(Find<CheckBox>(x, "chkAlertMax"));
-				Find<TextBox>(x, "txtAlertMax").Text = "1.5";
-				Find<Button>(dlg, "btnOK").PerformClick();
+				Answer.UserClick(Answer.Find<CheckBox>(x, "chkAlertMax"));
+				Answer.Find<TextBox>(x, "txtAlertMax").Text = "1.5";
+				Answer.Find<Button>(dlg, "btnOK").PerformClick();
 			});
 
 			Assert.Equal(DialogResult.OK, r);
@@ -90,17 +63,17 @@ namespace Valdevia.Tests
 			DialogResult r = Run(dlg, delegate
 			{
 				Control x = XAxisPanel(dlg);
-				Click(Find<CheckBox>(x, "chkAlertMax"));
-				TextBox box = Find<TextBox>(x, "txtAlertMax");
+				Answer.UserClick(Answer.Find<CheckBox>(x, "chkAlertMax"));
+				TextBox box = Answer.Find<TextBox>(x, "txtAlertMax");
 				box.Text = "25";
-				Find<Button>(dlg, "btnOK").PerformClick();
+				Answer.Find<Button>(dlg, "btnOK").PerformClick();
 				Application.DoEvents();
 				openAfterOK = dlg.Visible && dlg.DialogResult == DialogResult.None;
 				marked = box.BackColor;
 
 				// Switched off, the X axis panel is not checked, so OK closes.
-				Find<CheckedListBox>(dlg, "lstMeasurements").SetItemChecked(0, false);
-				Find<Button>(dlg, "btnOK").PerformClick();
+				Answer.Find<CheckedListBox>(dlg, "lstMeasurements").SetItemChecked(0, false);
+				Answer.Find<Button>(dlg, "btnOK").PerformClick();
 			});
 
 			Assert.True(openAfterOK);

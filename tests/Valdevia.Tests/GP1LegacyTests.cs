@@ -50,7 +50,7 @@ namespace Valdevia.Tests
 		private static GP1EpochData Open(string file)
 		{
 			GP1EpochData d = new GP1EpochData();
-			using (DialogAnswer.Press<MessageDlg>("OK"))
+			using (Answer.Press<MessageDlg>("OK"))
 				Assert.True(d.OpenFile(file));
 			Assert.False(d.DocumentChanged);
 			return d;
@@ -152,12 +152,12 @@ namespace Valdevia.Tests
 			GP1EpochData doc = MakeDoc();
 			Host host = new Host();
 			// The Data view reports the invalid record in a message box.
-			using (DialogAnswer.Press<MessageDlg>("OK"))
+			using (Answer.Press<MessageDlg>("OK"))
 				doc.DocumentHost = host;
 			Assert.Equal(new[] { "Summary", "Data" }, host.Views.Keys);
 			IViewer summary = host.Views["Summary"];
 			Assert.True(summary.SupportPrint);
-			Assert.NotEmpty(DialogAnswer.AllControls(summary.ViewerControl).OfType<emfview>().Single().pages);
+			Assert.NotEmpty(Answer.AllControls(summary.ViewerControl).OfType<emfview>().Single().pages);
 
 			// cups-pdf writes each job to its folder for the user (stubs/printer/setup.sh).
 			string outDir = Path.Combine("/var/spool/cups-pdf", Environment.UserName);

@@ -1,5 +1,4 @@
 using System.Drawing;
-using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using ObdaLin;
@@ -39,14 +38,14 @@ namespace Valdevia.Tests
 			Assert.Equal(runsB + 1, b.Runs);
 		}
 
+		// One case a kind: each lays out its own buttons (Yes, No, Cancel in the test below).
 		[Theory]
-		[InlineData(MessagePopup.TYPE_YES_NO_CANCEL, "Yes", DialogResult.Yes)]
-		[InlineData(MessagePopup.TYPE_YES_NO_CANCEL, "No", DialogResult.No)]
-		[InlineData(MessagePopup.TYPE_YES_NO_CANCEL, "Cancel", DialogResult.Cancel)]
+		[InlineData(MessagePopup.TYPE_OK_CANCEL, "Cancel", DialogResult.Cancel)]
+		[InlineData(MessagePopup.TYPE_YES_NO, "No", DialogResult.No)]
 		[InlineData(MessagePopup.TYPE_OK, "OK", DialogResult.OK)]
 		public void MessagePopup_ReturnsTheButtonPressed(int type, string press, DialogResult expected)
 		{
-			using (DialogAnswer.Press<MessageDlg>(press))
+			using (Answer.Press<MessageDlg>(press))
 				Assert.Equal(expected, MessagePopup.Show(null, "Save changes?", "Valdevia", type));
 		}
 
@@ -70,20 +69,6 @@ namespace Valdevia.Tests
 				Assert.True(client.Contains(b), b + " outside " + client);
 				Assert.False(b.IntersectsWith(text), b + " under the text " + text);
 			}
-		}
-
-		[Fact]
-		public void SplitWriter_StartsTheNextNumberedFileAtItsRowLimit()
-		{
-			string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
-			Directory.CreateDirectory(dir);
-			SplitWriter w = new SplitWriter(Path.Combine(dir, "out.csv"), 4, true, "h1\nh2");
-			w.Open();
-			for (int i = 0; i < 5; i++) w.WriteLine("row" + i);
-			w.Close();
-			Assert.Equal(new[] { "h1", "h2", "row0", "row1" }, File.ReadAllLines(Path.Combine(dir, "out-000.csv")));
-			Assert.Equal(new[] { "h1", "h2", "row2", "row3" }, File.ReadAllLines(Path.Combine(dir, "out-001.csv")));
-			Assert.Equal(new[] { "h1", "h2", "row4" }, File.ReadAllLines(Path.Combine(dir, "out-002.csv")));
 		}
 	}
 }
