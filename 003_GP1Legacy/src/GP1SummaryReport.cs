@@ -5,7 +5,6 @@ using System.Drawing.Imaging;
 using System.Windows.Forms;
 using ObdaLin;
 using PluginInterface;
-using ttr = Dormelia.SensorDevice;
 
 namespace GP1Legacy
 {

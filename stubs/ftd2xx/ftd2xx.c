@@ -174,8 +174,8 @@ enum { MON_IDLE, MON_WAIT_TRIGGER, MON_WAIT_PREPROCESS, MON_RECORD, MON_STREAMIN
 #define BSL_VERSION      0x1E
 #define BSL_BAUD         0x20
 
-/* The accelerometer at rest: 1 g on Z, in mg; it swings on X (motion_mg). Samples are sent in mg plus 16348, or as 12-bit
- * counts around 2048 with a sensitivity per range (MMA7260: 800/600/300/200 mV/g on a 3.0 V,
+/* The accelerometer at rest: 1 g on Z, in mg; it swings on X (motion_mg). Samples are sent in
+ * mg plus 16348, or as 12-bit counts around 2048 with a sensitivity per range (MMA7260: 800/600/300/200 mV/g on a 3.0 V,
  * 12-bit converter). The device takes 100 samples a second and buffers up to 50. */
 #define SAMPLE_OFFSET    16348
 #define SAMPLE_MS        10
@@ -273,8 +273,8 @@ static uint64_t now_ms(void)
 
 /* ---------------------------------------------------------------- 3. memory */
 
-/* Maps one memory file, creating it or filling a short one with the blank value; *created
- * tells a new (empty) file. */
+/* Maps one memory file, creating it or filling a short one with the blank value; *created, if
+ * asked, tells a new (empty) file. */
 static uint8_t *map_file(const char *name, size_t size, int blank, int *created)
 {
 	char path[PATH_MAX + 32];
@@ -292,7 +292,7 @@ static uint8_t *map_file(const char *name, size_t size, int blank, int *created)
 	mem = mmap(NULL, size, PROT_READ | PROT_WRITE, MAP_SHARED, fd, 0);
 	close(fd);
 	if (mem == MAP_FAILED) return NULL;
-	*created = st.st_size == 0;
+	if (created) *created = st.st_size == 0;
 	if ((size_t)st.st_size < size) {
 		memset(mem + st.st_size, blank, size - st.st_size);
 		msync(mem, size, MS_SYNC);
@@ -958,12 +958,14 @@ static void command(uint8_t fn, const uint8_t *p, size_t n)
 		out[0] = (uint8_t)d.button;
 		reply(fn, out, 1);
 		break;
-	case CMD_SWITCH:        /* 1: the button is not pressed, 0 while the file "button" exists */
+	case CMD_SWITCH: {      /* 1: the button is not pressed, 0 while the file "button" exists */
+		char path[PATH_MAX + 8];
 		NEED(0);
-		snprintf((char *)out, PATH_MAX + 8, "%s/button", d.dir);
-		out[0] = access((char *)out, F_OK) != 0;
+		snprintf(path, sizeof path, "%s/button", d.dir);
+		out[0] = access(path, F_OK) != 0;
 		reply(fn, out, 1);
 		break;
+	}
 
 	case CMD_PASSWORD:      /* 0 status, 1 unlock with the 16-byte password, 2 lock if enabled */
 		NEED(17);
@@ -1216,7 +1218,7 @@ static void host_byte(uint8_t b)
 /* Plugs in the device named by the settings: maps its memories and powers it up. */
 static int plug_in(const char *dir, const char *serial)
 {
-	int new_fram, new_flash, new_code;
+	int new_fram, new_flash;
 
 	unmap_all();
 	d.plugged++;
@@ -1226,7 +1228,7 @@ static int plug_in(const char *dir, const char *serial)
 	mkdir(d.dir, 0755);
 	d.fram = map_file("fram.bin", FRAM_SIZE, 0x00, &new_fram);
 	d.flash = map_file("flash.bin", FLASH_SIZE, 0xFF, &new_flash);
-	d.code = map_file("code.bin", CODE_SIZE, 0x00, &new_code);
+	d.code = map_file("code.bin", CODE_SIZE, 0x00, NULL);
 	if (!d.fram || !d.flash || !d.code) {
 		unmap_all();
 		return -1;

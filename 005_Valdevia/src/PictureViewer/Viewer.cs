@@ -11,7 +11,6 @@ namespace PictureViewer
     public class Viewer : ScrollableControl
     {
         private Image image = null;
-        private SizeMode sizeMode = SizeMode.Scrollable;
 
         public Viewer()
         {
@@ -30,11 +29,7 @@ namespace PictureViewer
             }
         }
 
-        public SizeMode ImageSizeMode
-        {
-            get { return sizeMode; }
-            set { sizeMode = value; }
-        }
+        public SizeMode ImageSizeMode { get; set; }
 
         private void UpdateScrollSize()
         {
