@@ -39,12 +39,14 @@ namespace Valdevia.Tests
 	/// <summary>
 	/// Acts on the next visible form of type T from a timer on the calling thread, as a user
 	/// would; act returns false to be asked again on the next tick. Message popups are answered
-	/// only by an Answer for MessageDlg.
+	/// only by an Answer for MessageDlg. An act that throws closes its form, so a test fails
+	/// instead of hanging, and Dispose throws what it threw.
 	/// </summary>
 	public sealed class Answer : IDisposable
 	{
 		private readonly Timer timer = new Timer();
 		public bool Done;
+		private Exception error;
 
 		public static Answer When<T>(Func<T, bool> act) where T : Form
 		{
@@ -54,7 +56,8 @@ namespace Valdevia.Tests
 			{
 				T form = Application.OpenForms.OfType<T>().FirstOrDefault(f => f.Visible && (typeof(T) == typeof(MessageDlg) || !(f is MessageDlg)));
 				if (form == null || a.Done) return;
-				a.Done = act(form);
+				try { a.Done = act(form); }
+				catch (Exception x) { a.error = x; a.Done = true; form.Close(); }
 				if (a.Done) a.timer.Stop();
 			};
 			a.timer.Start();
@@ -103,6 +106,7 @@ namespace Valdevia.Tests
 		{
 			timer.Stop();
 			timer.Dispose();
+			if (error != null) throw new Exception("acting on the dialog failed", error);
 		}
 	}
 
