@@ -254,6 +254,8 @@ namespace Valdevia
         public void RemoveView(IViewer view)
         {
             // Mono's TabControl fails to remove the page that holds the focus: give it to the tabs.
+            // A cell in edit mode ends its edit on the first try and its view takes the focus back.
+            tabViewer.Focus();
             tabViewer.Focus();
             if (view == null)
             {

@@ -86,6 +86,13 @@ namespace Valdevia.Tests
 						app.Click("File", "Close");
 						Assert.Equal(new[] { "Summary", "Data Recorder", "Event Recorder" }, app.Tabs);
 						Assert.Equal(file, app.Document.DocumentFileName);
+						// Closed while a note on the Event Recorder tab is still being typed.
+						tabs.SelectedIndex = 2;
+						grid = Answer.Find<DataGridView>(tabs.SelectedTab, "dgvEvent");
+						Assert.True(Priv.WaitFor(() => grid.Focus() && grid.Focused, 2));
+						grid.CurrentCell = grid.Rows[0].Cells["NOTES"];
+						Assert.True(grid.BeginEdit(false));
+						grid.EditingControl.Text = "typing";
 						app.Popups.Reply = "No";
 						app.Click("File", "Close");
 						Assert.Null(app.Document);
