@@ -39,8 +39,10 @@ namespace Valdevia
             // 
             // splitContainer1.Panel1
             // 
-            this.splitContainer1.Panel1.Controls.Add(this.grpDisplayedVals);
+            // Docked, the graph filling what the group box leaves, so it stays inside the panel.
             this.splitContainer1.Panel1.Controls.Add(this.GraphStream);
+            this.splitContainer1.Panel1.Controls.Add(this.grpDisplayedVals);
+            this.splitContainer1.Panel1.Padding = new System.Windows.Forms.Padding(3);
             this.splitContainer1.Panel1MinSize = 400;
             // 
             // splitContainer1.Panel2
@@ -53,8 +55,7 @@ namespace Valdevia
             // 
             // grpDisplayedVals
             // 
-            this.grpDisplayedVals.Anchor = ((System.Windows.Forms.AnchorStyles)(((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom)
-            | System.Windows.Forms.AnchorStyles.Left)));
+            this.grpDisplayedVals.Dock = System.Windows.Forms.DockStyle.Left;
             this.grpDisplayedVals.Controls.Add(this.cklStream);
             this.grpDisplayedVals.Location = new System.Drawing.Point(3, 3);
             this.grpDisplayedVals.Name = "grpDisplayedVals";
@@ -75,9 +76,7 @@ namespace Valdevia
             // 
             // GraphStream
             // 
-            this.GraphStream.Anchor = ((System.Windows.Forms.AnchorStyles)((((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Bottom)
-            | System.Windows.Forms.AnchorStyles.Left)
-            | System.Windows.Forms.AnchorStyles.Right)));
+            this.GraphStream.Dock = System.Windows.Forms.DockStyle.Fill;
             this.GraphStream.Location = new System.Drawing.Point(197, 2);
             this.GraphStream.MinimumSize = new System.Drawing.Size(747, 400);
             this.GraphStream.Name = "GraphStream";

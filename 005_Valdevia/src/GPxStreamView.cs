@@ -152,8 +152,8 @@ namespace Valdevia
         }
 
         /// <summary>
-        /// Plots the segment being recorded (its last StreamWindow samples) or the selected one,
-        /// with that segment's display set.
+        /// Plots the whole segment being recorded or the selected one, with that segment's display
+        /// set.
         /// </summary>
         private void ShowView()
         {

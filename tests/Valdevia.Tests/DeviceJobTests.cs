@@ -154,6 +154,8 @@ namespace Valdevia.Tests
 					Assert.InRange(set.X.Max() - set.X.Min(), 0.1, 1.0);
 					Assert.Equal(4.0, set.AccelRange);
 					Assert.Equal(new[] { "Stream" }, app.Tabs);
+					DataGraph graph = Answer.Find<DataGraph>(app.Main, "GraphStream");
+					Assert.True(graph.Parent.ClientRectangle.Contains(graph.Bounds), graph.Bounds + " outside " + graph.Parent.ClientRectangle);
 
 					// The device's button, pressed, released and pressed again.
 					Assert.True(app.Menu("Recorder", "Allow button to start/stop").Checked);
