@@ -14,7 +14,7 @@ namespace Downloader
         private DelegateThreadFinished DownloadFinished;
         private Thread dl = null;
         public ttr tt = null;
-        public ttrbase.TTR_Exception except = null;
+        public Exception except = null;
 
         protected override void Dispose(bool disposing)
         {
@@ -111,7 +111,7 @@ namespace Downloader
             {
                 DownloadData();
             }
-            catch (ttrbase.TTR_Exception e)
+            catch (Exception e)
             {
                 error = true;
                 except = e;

@@ -80,6 +80,21 @@ namespace Valdevia.Tests
 			}
 		}
 
+		private class FailingDownload : Downloader.Download
+		{
+			protected override void DownloadData() { throw new IOException("Disk full"); }
+		}
+
+		[Fact]
+		public void DownloadDialog_EndsInAbortWithTheError_WhenTheWorkFailsOtherThanTheDevice()
+		{
+			using (FailingDownload dlg = new FailingDownload())
+			{
+				Assert.Equal(DialogResult.Abort, dlg.ShowDialog());
+				Assert.Equal("Disk full", dlg.except.Message);
+			}
+		}
+
 		[Theory]
 		[InlineData("NOSUCH", 2, 1, "Could not connect to device: 403B938 - NOSUCH :: Device not found")]
 		[InlineData(null, 3, 1, "Could not connect to device: Unsupported firmware version - v0.5.3.0")]
