@@ -81,8 +81,8 @@ namespace GP1Legacy
         /// </summary>
         public bool UpdateView(GP1EpochData DataFile)
         {
-            // RecordNotes must hold exactly one entry per record, because row i reads
-            // RecordNotes[i] and edits write back to the same position.
+            // RecordNotes must hold exactly one entry per record, because the row of record i
+            // reads RecordNotes[i] and its edits write back to the same position.
             if (DataFile == null || DataFile.DeviceConfig == null || DataFile.RecordData == null || DataFile.RecordNotes == null || DataFile.RecordData.Count != DataFile.RecordNotes.Length)
             {
                 MessagePopup.Show((IWin32Window)null, "Could not display epoch data: missing data");
@@ -176,6 +176,11 @@ namespace GP1Legacy
                 dataGridView1.Columns[i].DefaultCellStyle.Format = "0.00";
             }
             dataGridView1.Columns[14].DefaultCellStyle.Format = "0.0";
+            // Date cells hold the record's time stamp and show its day, so a Date sort goes by the
+            // calendar: month-first text would put December before the January after it. Mono's
+            // sort raises no SortCompare and compares the cells as DateTime by their ValueType.
+            dataGridView1.Columns["Date"].CellTemplate.ValueType = typeof(DateTime);
+            dataGridView1.Columns["Date"].DefaultCellStyle.Format = "MM/dd/yyyy";
 
             if (!hasOrtData) dataGridView1.Columns["Orientation"].Visible = false;
             
@@ -195,7 +200,7 @@ namespace GP1Legacy
                 // sort tie-break casts it back to int.
                 int index = dataGridView1.Rows.Add(
                     i + 1,                                                                              //Number
-                    ((DataRecord)DataFile.RecordData[i]).TimeStamp.ToString("MM/dd/yyyy"),              //Date
+                    ((DataRecord)DataFile.RecordData[i]).TimeStamp,                                     //Date
                     ((DataRecord)DataFile.RecordData[i]).TimeStamp.ToString("HH:mm:ss"),                //Time
                     DataFile.RecordData[i].X_Max,                                                       //XMax
                     DataFile.RecordData[i].X_Min,                                                       //XMin
@@ -213,6 +218,8 @@ namespace GP1Legacy
                     DataFile.RecordData[i].Alerts.Button ? "Pressed" : " ",                             //Button
                     DataFile.RecordNotes[i]
                 );
+                // A sort moves the rows, so each row keeps the index of its record.
+                dataGridView1.Rows[index].Tag = i;
 
                 // Limit alerts are applied only to valid records. An invalid record instead gets a
                 // red row and an "Invalid Record" tooltip on every cell.
@@ -287,7 +294,8 @@ namespace GP1Legacy
         {
             // Edits are ignored until UpdateView has accepted a data file.
             if (mDataFile == null) return;
-            mDataFile.RecordNotes[e.RowIndex] = (string)dataGridView1.Rows[e.RowIndex].Cells[e.ColumnIndex].Value;
+            // The row's record, not its position: after a sort the two differ.
+            mDataFile.RecordNotes[(int)dataGridView1.Rows[e.RowIndex].Tag] = (string)dataGridView1.Rows[e.RowIndex].Cells[e.ColumnIndex].Value;
             // Marks the file as changed so the edited note is saved back.
             mDataFile.DataChanged();
         }
@@ -314,6 +322,10 @@ namespace GP1Legacy
                     // Math.Sign keeps fractional differences. For example, 0.25 - 0.20 = 0.05
                     // gives 1, where an int cast would give 0 and count the values as equal.
                     e.SortResult = Math.Sign((double)e.CellValue1 - (double)e.CellValue2);
+                }
+                else if (e.CellValue1 is DateTime)
+                {
+                    e.SortResult = DateTime.Compare((DateTime)e.CellValue1, (DateTime)e.CellValue2);
                 }
                 else
                 {

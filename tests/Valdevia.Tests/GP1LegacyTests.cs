@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Runtime.Serialization;
@@ -146,15 +147,53 @@ namespace Valdevia.Tests
 			Assert.EndsWith(",\"end, late\"", rows[2]);
 		}
 
+		/// <summary>The record Numbers of the Data view's rows, top to bottom.</summary>
+		private static int[] Numbers(DataGridView grid)
+		{
+			return grid.Rows.Cast<DataGridViewRow>().Select(r => (int)r.Cells["Number"].Value).ToArray();
+		}
+
 		[Fact]
-		public void OpenedDocument_ShowsSummaryAndData_AndTheSummaryPrintsOnThePdfPrinter()
+		public void OpenedDocument_ShowsSummaryAndData_WhoseSortsKeepNotesOnTheirRecords_AndTheSummaryPrintsOnThePdfPrinter()
 		{
 			GP1EpochData doc = MakeDoc();
+			// The recording runs over New Year.
+			DateTime[] times = { new DateTime(2023, 12, 30, 23, 0, 0), new DateTime(2023, 12, 31, 23, 0, 0), new DateTime(2024, 1, 1, 0, 30, 0) };
+			for (int i = 0; i < times.Length; i++)
+				doc.RecordData[i].TimeStamp = times[i];
 			Host host = new Host();
 			// The Data view reports the invalid record in a message box.
 			using (Answer.Press<MessageDlg>("OK"))
 				doc.DocumentHost = host;
 			Assert.Equal(new[] { "Summary", "Data" }, host.Views.Keys);
+
+			// A click on a column header sorts by it; a Date sort goes by the calendar, over the year's end.
+			Control data = host.Views["Data"].ViewerControl;
+			DataGridView grid = Answer.Find<DataGridView>(data, "dataGridView1");
+			Assert.Equal("12/30/2023", grid.Rows[0].Cells["Date"].FormattedValue);
+			grid.Sort(grid.Columns["Date"], ListSortDirection.Ascending);
+			Assert.Equal(new[] { 1, 2, 3 }, Numbers(grid));
+			grid.Sort(grid.Columns["Date"], ListSortDirection.Descending);
+			Assert.Equal(new[] { 3, 2, 1 }, Numbers(grid));
+
+			// A note typed into a sorted table goes to the record of its row, and is saved there.
+			grid.Sort(grid.Columns["Number"], ListSortDirection.Descending);
+			using (Form f = new Form())
+			{
+				f.Controls.Add(data);
+				f.Show();
+				grid.CurrentCell = grid.Rows[0].Cells["Notes"];
+				Assert.True(grid.BeginEdit(false));
+				grid.EditingControl.Text = "checked";
+				Assert.True(grid.EndEdit());
+				f.Controls.Remove(data);
+			}
+			Assert.Equal(new[] { "start", "", "checked" }, doc.RecordNotes);
+			Assert.True(doc.DocumentChanged);
+			doc.DocumentFileName = Host.TempFile("doc.snr");
+			Assert.True(doc.SaveFile());
+			Assert.Equal(new[] { "start", "", "checked" }, Open(doc.DocumentFileName).RecordNotes);
+
 			IViewer summary = host.Views["Summary"];
 			Assert.True(summary.SupportPrint);
 			Assert.NotEmpty(Answer.AllControls(summary.ViewerControl).OfType<emfview>().Single().pages);
