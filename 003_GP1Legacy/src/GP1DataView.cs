@@ -295,7 +295,7 @@ namespace GP1Legacy
             // Edits are ignored until UpdateView has accepted a data file.
             if (mDataFile == null) return;
             // The row's record, not its position: after a sort the two differ.
-            mDataFile.RecordNotes[(int)dataGridView1.Rows[e.RowIndex].Tag] = (string)dataGridView1.Rows[e.RowIndex].Cells[e.ColumnIndex].Value;
+            mDataFile.RecordNotes[(int)dataGridView1.Rows[e.RowIndex].Tag] = Convert.ToString(dataGridView1.Rows[e.RowIndex].Cells[e.ColumnIndex].Value);
             // Marks the file as changed so the edited note is saved back.
             mDataFile.DataChanged();
         }

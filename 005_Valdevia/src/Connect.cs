@@ -377,6 +377,7 @@ namespace Valdevia
             finally
             {
                 ttb_bsl.Disconnect();
+                updForm.Dispose();
             }
 
             // Gives the device time to restart before it is queried. Querying too early can fail
@@ -565,9 +566,9 @@ namespace Valdevia
                     if (!VerifyDeviceAvailable(device))
                     {
                         // A removed device rebuilds the list, which fires SelectedIndexChanged and
-                        // re-enters this method for the new selection.
-                        UpdateDeviceList();
+                        // re-enters this method for the new selection, so its buttons are set last.
                         SetButtons(false, false);
+                        UpdateDeviceList();
                         return;
                     }
                     else

@@ -63,6 +63,7 @@ namespace Valdevia
                 percentbat = tt.GetPercentBat();
                 notes = tt.GetScratchPadString();
             } catch (Dormelia.ttrbase.TTR_Exception e) {
+                EnableTimers(false);
                 MessagePopup.Show(this, String.Format("Could not get device information: {0}", e.Message));
                 return;
             }

@@ -203,6 +203,11 @@ namespace Valdevia
                 MessagePopup.Show(this, string.Format("Data corruption detected. {0} bad record{1} found.", blacklist, blacklist > 1 ? "s" : ""));
             }
 
+            // A file shown before is replaced: its columns, rows, plot list and plots go first.
+            dgvData.Columns.Clear();
+            DataRecordPlot.Clear();
+            GraphData.ClearPlots();
+
             // The three fixed columns come first and the Notes column last. PopulateDataTable
             // relies on this layout and on each enabled measure adding its columns in this same
             // sequence.
@@ -643,6 +648,7 @@ namespace Valdevia
                 cklMeasurements.GetItem(index).ForeColor = idr.GColor;
                 index++;
             }
+            cklMeasurements.ItemClicked -= new CheckList.ObjectDelegate(cklMeasurements_ItemClicked);
             cklMeasurements.ItemClicked += new CheckList.ObjectDelegate(cklMeasurements_ItemClicked);
 
             // Nothing is plotted yet, so every item starts enabled.
@@ -906,7 +912,7 @@ namespace Valdevia
             // e.RowIndex is used directly as the record index. This holds because rows are added
             // in record order, header sorting is disabled and users cannot add or delete rows.
             // Column reordering by the user changes display order only, not e.ColumnIndex.
-            mDataFile.RecordNotes[e.RowIndex] = (string)dgvData.Rows[e.RowIndex].Cells[e.ColumnIndex].Value;
+            mDataFile.RecordNotes[e.RowIndex] = Convert.ToString(dgvData.Rows[e.RowIndex].Cells[e.ColumnIndex].Value);
             mDataFile.DataChanged();
         }
 	}

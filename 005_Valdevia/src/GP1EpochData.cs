@@ -212,9 +212,9 @@ namespace Valdevia
 			{
 				bail = true;
 			}
-			// The completeness check above only sets a flag. If DeviceConfig is null, this line
-			// still dereferences it.
-			if (DeviceConfig.Data_Enable)
+			// Once the completeness check has failed, DeviceConfig may be null: the checks below
+			// are skipped and the missing-data message is shown.
+			if (!bail && DeviceConfig.Data_Enable)
 			{
 				if ((RecordData == null) || (RecordNotes == null))
 				{
@@ -228,7 +228,7 @@ namespace Valdevia
 						RecordCount = RecordData.Count;
 				}
 			}
-			if (DeviceConfig.Event_Enable)
+			if (!bail && DeviceConfig.Event_Enable)
 			{
 				if ((EventData == null) || (EventNotes == null))
 				{
@@ -243,7 +243,7 @@ namespace Valdevia
 				}
 			}
 			//what if no data is enabled???
-			if (!DeviceConfig.Data_Enable && !DeviceConfig.Event_Enable)
+			if (!bail && !DeviceConfig.Data_Enable && !DeviceConfig.Event_Enable)
 				bail = true;
 			
 			if (bail)
@@ -457,7 +457,7 @@ namespace Valdevia
 					return false;
 
 		        // Read the file into memory
-				stream = File.Open(FileName, FileMode.Open);
+				stream = File.Open(FileName, FileMode.Open, FileAccess.Read);
 				sr = new BinaryReader(stream);
 
 				Header = SNRFileUtilities.Read_SNR_Header(sr);
@@ -706,7 +706,7 @@ namespace Valdevia
 			{
 				bail = true;
 			}
-			if (DeviceConfig.Data_Enable)
+			if (!bail && DeviceConfig.Data_Enable)
 			{
 				if ((RecordData == null) || (RecordNotes == null))
 				{
@@ -718,7 +718,7 @@ namespace Valdevia
 						bail = true;
 				}
 			}
-			if (DeviceConfig.Event_Enable)
+			if (!bail && DeviceConfig.Event_Enable)
 			{
 				if ((EventData == null) || (EventNotes == null))
 				{
@@ -731,7 +731,7 @@ namespace Valdevia
 				}
 			}
 			//what if no data is enabled???
-			if (!DeviceConfig.Data_Enable && !DeviceConfig.Event_Enable)
+			if (!bail && !DeviceConfig.Data_Enable && !DeviceConfig.Event_Enable)
 				bail = true;
 			
 			if (bail)
@@ -1144,17 +1144,22 @@ namespace Valdevia
 			dc += string.Format("Recorders Enabled,{0}\n", RecorderString(DeviceConfig));
 			if (DeviceConfig.Data_Enable)
 			{
-				// First and last records are indexed directly, which assumes at least one data
-				// record when the data recorder is enabled.
-				DateTime d1 = RecordData[0].TimeStamp;
-				DateTime d2 = RecordData[RecordData.Count - 1].TimeStamp;
-				string md = MissionDuration(d1, d2, DeviceConfig.Epoch);
+				// Without a data record yet, the first and last record and the duration read "No Data".
+				string first = "No Data", last = "No Data", md = "No Data";
+				if (RecordData.Count > 0)
+				{
+					DateTime d1 = RecordData[0].TimeStamp;
+					DateTime d2 = RecordData[RecordData.Count - 1].TimeStamp;
+					md = MissionDuration(d1, d2, DeviceConfig.Epoch);
+					first = LocalTime(d1);
+					last = LocalTime(d2);
+				}
 				dc += string.Format("Measurements Enabled,{0}\n", MeasurementString());
 				dc += string.Format("Epoch Setting,{0} Seconds\n",DeviceConfig.Epoch);
 				dc += string.Format("Programmed Alerts,{0}\n", ProgramAlertString(DeviceConfig));
 				dc += string.Format("Init Time,{0} UTC\n", DeviceInitTime.Time_Date.ToString("MM/dd/yyyy HH:mm:ss"));
-				dc += string.Format("First Mission Record,{0}\n", LocalTime(d1));
-				dc += string.Format("Last Mission Record,{0}\n", LocalTime(d2));
+				dc += string.Format("First Mission Record,{0}\n", first);
+				dc += string.Format("Last Mission Record,{0}\n", last);
 				dc += string.Format("Mission Duration,{0}\n", md);
 				dc += string.Format("Temperature Range,{0}\n", TempRange(RecordData));
 				dc += string.Format("Mission VM Max,{0}\n", VMMaxGRange(RecordData));

@@ -115,6 +115,8 @@ namespace Valdevia
                 MessagePopup.Show(this, string.Format("Data corruption detected. {0} bad record{1} found.", bad, bad > 1 ? "s" : ""));
             }
 
+            // A file shown before is replaced: its columns and rows go first.
+            dgvEvent.Columns.Clear();
             // Columns must be added in this order because PopulateEventTable fills cells by
             // position, not by name.
             dgvEvent.Columns.Add("Number", "Number");
@@ -440,7 +442,7 @@ namespace Valdevia
 
             // RowIndex equals the event index, so the edited text replaces that event's note, and
             // DataChanged reports the change.
-            mDataFile.EventNotes[e.RowIndex] = (string)dgvEvent.Rows[e.RowIndex].Cells[e.ColumnIndex].Value;
+            mDataFile.EventNotes[e.RowIndex] = Convert.ToString(dgvEvent.Rows[e.RowIndex].Cells[e.ColumnIndex].Value);
             mDataFile.DataChanged();
         }
 

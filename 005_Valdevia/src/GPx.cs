@@ -886,7 +886,7 @@ namespace Valdevia
                 epd.DeviceInitTime = tt.GetInitTime();
                 // Status polling is paused while the download dialogs talk to the device, so timer
                 // reads never interleave with the transfer. The finally block turns polling back
-                // on for every exit path.
+                // on for every exit path that leaves the device connected.
                 StatusPollEnable(false);
                 if (epd.DeviceConfig.Data_Enable)
                 {
@@ -934,7 +934,7 @@ namespace Valdevia
             finally
             {
                 Cursor.Current = lastCursor;
-                StatusPollEnable(true);
+                StatusPollEnable(tt.Connected);
             }
 
             // One empty note is added per downloaded record, so the notes list lines up index for

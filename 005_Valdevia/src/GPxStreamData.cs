@@ -391,7 +391,7 @@ namespace Valdevia
                 if (!CanOpenFile(FileName, true))
                     return false;
 
-                fStream = File.Open(FileName, FileMode.Open);
+                fStream = File.Open(FileName, FileMode.Open, FileAccess.Read);
                 br = new BinaryReader(fStream);
                 sH = ObdaLin.SNRFileUtilities.Read_SNR_Header(br);    // Device Version Version
                 bool Compressed = br.ReadBoolean();

@@ -365,7 +365,7 @@ namespace Valdevia
             Boolean OK = true;
 
             if (!NZG_txtThresh.ValueValid) OK = false;
-            if (!NZG_txtDuration.ValueValid) OK = false;
+            if (NZG_txtDuration.Enabled && !NZG_txtDuration.ValueValid) OK = false;
 
             return OK;
         }

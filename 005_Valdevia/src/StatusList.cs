@@ -127,6 +127,7 @@ namespace Valdevia
             }
 
             TempG.Dispose();
+            TempBMP.Dispose();
 
             // Determine the overall width of the image. Match the
             // viewport size if possible; scroll horizontally if worse comes
@@ -186,6 +187,8 @@ namespace Valdevia
             TempG.DrawLine(SystemPens.Control, NameWid, 0, NameWid, TempBMP.Height - 1);
 
             TempG.Dispose();
+            RegFont.Dispose();
+            SmallFont.Dispose();
             return TempBMP;
         }
 
@@ -303,6 +306,7 @@ namespace Valdevia
                     OldMaxWidth -= SystemInformation.VerticalScrollBarWidth;
             }
             TempG.Dispose();
+            TempBMP.Dispose();
 
             float MaxWid = Math.Max(MaxValWidth + MaxColWidth, (float)OldMaxWidth);
             MaxWid = Math.Max(MaxWid, MaxColWidth);

@@ -15,9 +15,10 @@ namespace Valdevia
             /// Sets System Time Zone.
             /// </summary>
             /// <param name="tzi">New Time Zone.</param>
-            public static void SetTimeZone(TimeZoneInformation tzi)
+            /// <returns>False if the system refused the change.</returns>
+            public static bool SetTimeZone(TimeZoneInformation tzi)
             {
-                SetTimeZoneInformation(ref tzi);
+                return SetTimeZoneInformation(ref tzi);
             }
             
             /// <summary>
@@ -109,7 +110,10 @@ namespace Valdevia
                     // Entries are keyed by display text. Add throws on a duplicate key, and on a
                     // key that has no Display value.
                     timezones.Add(tzi.daylightName,tzi);
+                    nextkey.Close();
                 }
+                time.Close();
+                localmachine.Close();
                 return timezones;
             }
         }

@@ -1115,6 +1115,7 @@ namespace Valdevia
                 SizeF bandNameSize = g.MeasureString(brandName, brandFont, clientArea.Width, new StringFormat());
 
                 fontSize /= (bandNameSize.Width) / (clientArea.Width * 0.8f);
+                brandFont.Dispose();
                 brandFont = new Font(fontFam, fontSize, FontStyle.Bold | FontStyle.Italic, GraphicsUnit.Pixel);
                 bandNameSize = g.MeasureString(brandName, brandFont, clientArea.Width, new StringFormat());
                 Font taglineFont = new Font("Palatino Linotype", fontSize * 0.35f, FontStyle.Regular, GraphicsUnit.Pixel);
@@ -1134,6 +1135,11 @@ namespace Valdevia
                 g.Clear(brandC0);
                 g.DrawString(brandName, brandFont, brandBrush, titlePos, new StringFormat());
                 g.DrawString(brandTag, taglineFont, brandBrush, tagPos, new StringFormat());
+                brandFont.Dispose();
+                taglineFont.Dispose();
+                brandBrush.Dispose();
+                fontFam.Dispose();
+                pfc.Dispose();
             }
         }
 

@@ -104,6 +104,15 @@ namespace Valdevia.Tests
 			Assert.Equal(doc.EventNotes, back.EventNotes);
 			Assert.Equal(doc.EventData.SelectMany(e => e).Select(r => new { r.TimeStamp, r.X, r.Y, r.Z, r.Temperature, r.valid }),
 				back.EventData.SelectMany(e => e).Select(r => new { r.TimeStamp, r.X, r.Y, r.Z, r.Temperature, r.valid }));
+
+			// A document whose device records are not there yet is refused with a message.
+			GP1EpochData empty = new GP1EpochData();
+			empty.DocumentFileName = Host.TempFile("empty.snr");
+			using (Popups popups = new Popups())
+			{
+				Assert.False(empty.SaveFile());
+				Assert.EndsWith("empty.snr: missing data", popups.Seen.Single());
+			}
 		}
 
 		[Fact]
@@ -145,6 +154,15 @@ namespace Valdevia.Tests
 			Assert.Contains("Event Recorder,5,records,1,events", lines);
 			Assert.Contains("0,0,03/15/2024, 13:45:00.00,0.000,0.000,1.000,1.000,22.5,knock 0", lines);
 
+			// A mission with no data record yet still exports; one without its device records does not.
+			Assert.True(MakeDoc(0, 1).ExportFile(file));
+			Assert.Contains("First Mission Record,No Data", File.ReadAllLines(file));
+			using (Popups popups = new Popups())
+			{
+				Assert.False(new GP1EpochData().ExportFile(file));
+				Assert.EndsWith("mission.csv: missing data", popups.Seen.Single());
+			}
+
 			file = Host.TempFile("big.csv");
 			using (Answer.Press<Form>("Yes"))
 				Assert.True(MakeDoc(65001, 0).ExportFile(file));
@@ -174,6 +192,15 @@ namespace Valdevia.Tests
 			EditNote(view, grid, 1, "checked");
 			Assert.Equal("checked", doc.RecordNotes[1]);
 			Assert.True(doc.DocumentChanged);
+
+			// Another file replaces the grid, the list and the graph.
+			Assert.True(((GP1DataView)host.Views["Data Recorder"]).UpdateView(MakeDoc(2, 0)));
+			Assert.Equal(2, grid.Rows.Count);
+			Assert.Equal(7, grid.Columns.Count);
+			Assert.Equal(3, Answer.AllControls(list).OfType<CheckBox>().Count());
+			Assert.Equal(0, Answer.Find<DataGraph>(view, "GraphData").GetPlotCount());
+			Answer.UserClick(list.GetItem(0));
+			Assert.Equal(1, Answer.Find<DataGraph>(view, "GraphData").GetPlotCount());
 		}
 
 		[Fact]
@@ -194,6 +221,11 @@ namespace Valdevia.Tests
 
 			EditNote(view, grid, 1, "door slam");
 			Assert.Equal(new[] { "knock 0", "door slam" }, doc.EventNotes);
+
+			// Another file replaces the grid: one row per event, under the same five columns.
+			Assert.True(((GP1EventView)host.Views["Event Recorder"]).UpdateView(MakeDoc(3, 1)));
+			Assert.Equal(1, grid.Rows.Count);
+			Assert.Equal(5, grid.Columns.Count);
 		}
 
 		[Fact]
