@@ -198,7 +198,8 @@ namespace ObdaLin
         /// <summary>
         /// Draws a key column and a wrapped value column side by side at X from the body's left
         /// edge. The block is kept whole: if its taller column would reach Body.Bottom, a new page
-        /// is started and both columns are measured again against the new room.
+        /// is started and both columns are measured again against the new room. A block taller
+        /// than the body is drawn from the top of a page and cut off at Body.Bottom.
         /// </summary>
         public void AddText(string textkey, string textvalue, Font font, Brush brush, Pen pen, float X, float Wkey, float Wvalue)
         {
@@ -214,7 +215,7 @@ namespace ObdaLin
                 rtangleV = new RectangleF(rtangleK.Left + Wkey, Y, sizeV.Width, sizeV.Height);
                 // Y advances by the taller of the two columns, so the next line starts below both.
                 maxY = Math.Max(rtangleK.Height, rtangleV.Height);
-                if (maxY + Y >= Body.Bottom) AddNewPage();
+                if (maxY + Y >= Body.Bottom && Y > Body.Top) AddNewPage();
                 else break;
             }
             gfx.DrawString(textkey, font, brush, rtangleK, new StringFormat(0));
@@ -288,8 +289,8 @@ namespace ObdaLin
         /// <summary>
         /// data is read row by row, cols.Length cells per row, with column widths taken in order.
         /// For example, 3 columns and 7 strings give rows of 3, 3 and 1. The heading row in cols
-        /// and every data row are kept whole on one page. When a row does not fit, the frame drawn
-        /// so far is closed and the row is drawn again on a new page.
+        /// and every data row are kept whole on one page, cut to the body if taller. When a row does
+        /// not fit, the frame drawn so far is closed and the row is drawn again on a new page.
         /// </summary>
         public void AddTable(string[] cols, float[] colwidth, Font font, Pen pen, Brush brush, int[] justify, string[] data, float linespace, uint borders)
         {
@@ -405,7 +406,8 @@ namespace ObdaLin
         /// <summary>
         /// Returns the height of the tallest cell, or minus that height without drawing anything if
         /// it exceeds maxhgt. Cells are measured first so that every cell of a row is centred
-        /// against the same row height.
+        /// against the same row height. A cell taller than the body is cut to the body's height, so
+        /// it fits on a new page.
         /// </summary>
         private float DrawTextTangleRow(Font font, Brush brush, RectangleF[] rect, int[] justify, string[] text, float maxhgt)
         {
@@ -417,6 +419,7 @@ namespace ObdaLin
             for (n = 0; n < Math.Min(rect.Length, text.Length); ++n)
             {
                 size[n] = gfx.MeasureString(text[n], font, (int)rect[n].Width, new StringFormat(0));
+                if (size[n].Height > Body.Height) size[n].Height = Body.Height;
                 if (size[n].Height > rowhgt) rowhgt = size[n].Height;
             }
             if (rowhgt > maxhgt) return -rowhgt;

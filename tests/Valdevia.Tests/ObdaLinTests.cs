@@ -1,5 +1,7 @@
+using System;
 using System.Drawing;
 using System.Linq;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using ObdaLin;
 using Xunit;
@@ -68,6 +70,28 @@ namespace Valdevia.Tests
 			{
 				Assert.True(client.Contains(b), b + " outside " + client);
 				Assert.False(b.IntersectsWith(text), b + " under the text " + text);
+			}
+		}
+
+		// A table row, a heading or a key and value taller than the whole body is cut to the body
+		// on one page: the table on two pages, the text on a third.
+		[Fact]
+		public void ReportMaker_PutsARowOrTextTallerThanTheBodyOnOnePage()
+		{
+			string tall = string.Join("\n", Enumerable.Repeat("line", 100));
+			using (Control owner = new Control())
+			using (Font font = new Font("Times", 42, FontStyle.Regular, GraphicsUnit.Pixel))
+			{
+				ReportMaker rm = new ReportMaker(owner);
+				var build = Task.Run(() =>
+				{
+					rm.StartReport();
+					rm.AddTable(new[] { tall }, new float[] { 2400 }, font, Pens.Black, Brushes.Black, new int[0], new[] { tall }, 0, ReportMaker.BORDER_ALL);
+					rm.AddText("Notes", tall, font, Brushes.Black, null, 50, 750, 1600);
+					return rm.EndReport(DateTime.UtcNow);
+				});
+				Assert.True(build.Wait(20000), "the report never ends");
+				Assert.Equal(3, build.Result.Count);
 			}
 		}
 	}
