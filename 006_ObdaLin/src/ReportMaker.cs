@@ -186,6 +186,12 @@ namespace ObdaLin
             SizeF size = gfx.MeasureString(text, font, new SizeF(Body.Width,font.Height), new StringFormat(StringFormatFlags.NoWrap));
             /* construct a RecTangle to set the size and location of the string */
             RectangleF rtangle = new RectangleF(Body.Left, Y, size.Width, size.Height);
+            // A line that would cross the body bottom moves to a new page.
+            if (rtangle.Bottom > Body.Bottom)
+            {
+                AddNewPage();
+                rtangle.Y = Y;
+            }
             
             /* if the string is smaller than the body, center it horizontally */
             if (size.Width < Body.Width) { rtangle.X += (Body.Width - size.Width) / 2; }
@@ -398,6 +404,7 @@ namespace ObdaLin
                     if (size.Height < rect.Height) strRect.Y += (rect.Height - size.Height) / 2;
                     break;
                 case TXT_JUSTIFY_RIGHT:
+                    if (size.Width < rect.Width) strRect.X += rect.Width - size.Width;
                     break;
             }
             gfx.DrawString(text, font, brush, strRect, new StringFormat(0));
@@ -435,6 +442,7 @@ namespace ObdaLin
                         if (size[n].Height < rowhgt) strRect.Y += (rowhgt - size[n].Height) / 2;
                         break;
                     case TXT_JUSTIFY_RIGHT:
+                        if (size[n].Width < rect[n].Width) strRect.X += rect[n].Width - size[n].Width;
                         break;
                 }
                 gfx.DrawString(text[n], font, brush, strRect, new StringFormat(0));
@@ -462,7 +470,7 @@ namespace ObdaLin
             // taller than the body always starts a new page.
             if ((Y + height) > Body.Bottom) { AddNewPage(); }
             pdest.Y = (int)Y;
-            pdest.X = ((Body.Width - pdest.Width) / 2);
+            pdest.X = Body.Left + ((Body.Width - pdest.Width) / 2);
             gfx.DrawImageUnscaledAndClipped(img, pdest);
             Y += pdest.Height;                               // Y is now under the bottom of the image
         }
@@ -484,7 +492,7 @@ namespace ObdaLin
             // first line starts 18 pixels below Header.Top.
             float dy = Header.Height - (s1.Height + s2.Height);
             if (dy > 0) { r1.Y = Header.Top + (dy/2); }
-            else { r1.Y = Header.Top; r2.Height = s2.Height - s1.Height; }
+            else { r1.Y = Header.Top; r2.Height = Header.Height - s1.Height; }
             r2.Y = r1.Bottom;
             gfx.DrawString(header1, h1Font, Brushes.Black, r1, new StringFormat(StringFormatFlags.NoWrap));
             gfx.DrawString(header2, h1Font, Brushes.Black, r2, new StringFormat(0));
