@@ -19,14 +19,16 @@ namespace ObdaLin
         }
         public static System.Windows.Forms.DialogResult Show(System.Windows.Forms.IWin32Window Owner, string DisplayMessage, string Caption, int Type)
         {
-            MessageDlg dlg = new MessageDlg();
-            
-            dlg.DisplayMessage = DisplayMessage;
-            dlg.DialogType = Type;
-            dlg.Text = Caption;
+            using (MessageDlg dlg = new MessageDlg())
+            {
+                dlg.DisplayMessage = DisplayMessage;
+                dlg.DialogType = Type;
+                dlg.Text = Caption;
 
-            // The user's choice is whatever ShowDialog returns for this owner.
-            return dlg.ShowDialog(Owner);
+                // The user's choice is whatever ShowDialog returns for this owner. The dialog is
+                // disposed once it closes.
+                return dlg.ShowDialog(Owner);
+            }
         }
         /// <summary>
         /// The WinForms button sets are mapped to the TYPE_ values, whose numbers differ (YesNo is

@@ -135,7 +135,10 @@ namespace ObdaLin
         /* Start a new report */
         public void StartReport()
         {
-            // Pages left from an earlier report are dropped without being disposed.
+            // Pages left from an earlier report that was not ended are disposed, after the drawing
+            // on its last page is closed.
+            if (gfx != null) gfx.Dispose();
+            foreach (Metafile mf in _pages) mf.Dispose();
             _pages.Clear();
             AddNewPage();
         }
@@ -496,6 +499,7 @@ namespace ObdaLin
             r2.Y = r1.Bottom;
             gfx.DrawString(header1, h1Font, Brushes.Black, r1, new StringFormat(StringFormatFlags.NoWrap));
             gfx.DrawString(header2, h1Font, Brushes.Black, r2, new StringFormat(0));
+            h1Font.Dispose();
         }
 
         /* Constructs a footer on each page */
@@ -549,6 +553,13 @@ namespace ObdaLin
             gfx.DrawString(urltxt, urlFont, Brushes.Black, r3, new StringFormat(StringFormatFlags.NoWrap));
             gfx.DrawString(quotetxt, quoteFont, Brushes.Black, r2, new StringFormat(StringFormatFlags.NoWrap));
             gfx.DrawString(timestamp, timestampFont, Brushes.Black, r5, new StringFormat(StringFormatFlags.NoWrap));
+            pageFont.Dispose();
+            dormeliaFont.Dispose();
+            urlFont.Dispose();
+            quoteFont.Dispose();
+            timestampFont.Dispose();
+            f7days.Dispose();
+            pfonts.Dispose();
         }
         private void DrawRectangleF(Pen pen, System.Drawing.RectangleF rect)
         {

@@ -217,6 +217,7 @@ namespace ObdaLin
                 StartY += (int)(DocHeight * ScaleRatio) + 10;
                 CurPage++;
             }
+            ShadowPen.Dispose();
         }
 
         /// <summary>
