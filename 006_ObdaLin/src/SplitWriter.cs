@@ -106,14 +106,14 @@ namespace ObdaLin
 
 		public void WriteLine(string line)
 		{
+			// Rollover happens when a line arrives at a full file, so no file is left holding only
+			// its header.
+			if (mSplit && mRowCount >= mMaxRows)
+				ReOpen();
 			mWriter.WriteLine(line);
 			if (mSplit)
 			{
 				mRowCount += 1;
-				// Rollover happens as soon as the limit is reached, so the next file is opened
-				// before another line arrives.
-				if (mRowCount >= mMaxRows)
-					ReOpen();
 			}
 		}
 	}
