@@ -3345,8 +3345,12 @@ namespace Dormelia {
                 return ret;
             }
 
+            /// <summary>
+            /// A page does not hold its axes, so without a mask only the header is read; the
+            /// records are parsed by the overload that takes the configured mask.
+            /// </summary>
             public override bool ParseDataPage(byte[] data, int idx) {
-                return ParseDataPage(data, AxisMask, idx);
+                return base.ParseDataPage(data, idx);
             }
 
             public bool ParseDataPage(byte[] data, AxisEnable Mask, int idx) {
@@ -3836,9 +3840,9 @@ namespace Dormelia {
 
             //Parse the pages again with the configured axes
             foreach (TiltDataPage page in pages) {
-                // Pages were first parsed with the default three-axis mask. They are parsed again
-                // here from the stored bytes using the configured mask, which changes the record
-                // count and layout.
+                // Pages were first read by their header only. Their records are parsed here from
+                // the stored bytes using the configured mask, which sets the record count and
+                // layout.
                 page.ParseDataPage(page.Data, config.AxisMask, 0);
             }
 

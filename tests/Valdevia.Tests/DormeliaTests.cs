@@ -36,6 +36,41 @@ namespace Valdevia.Tests
 		}
 
 		[Fact]
+		public void SensorDevice_DownloadsAOneAxisTiltPageOfMoreThan86Records()
+		{
+			using (StandIn device = new StandIn())
+			{
+				SensorDevice sd = new SensorDevice();
+				sd.Connect(device.Serial);
+				SensorDevice.DeviceConfig config = new SensorDevice.DeviceConfig();
+				config.Mode = SensorDevice.DeviceConfig.MODE_TILT;
+				config.AxisMask.Axis = SensorDevice.AxisEnable.AXIS_X;
+				sd.SetDeviceConfig(config);
+
+				// One flash page (number 0) of 100 one-byte records, and track info counting it.
+				SensorDevice.cmdmaker page = new SensorDevice.cmdmaker();
+				page.add_u16(0);
+				page.add_u16(100);
+				for (int i = 0; i < 258; i++) page.add_u8((byte)(i < 100 ? i : 0));
+				Seed.Poke(device, "flash.bin", Seed.DataPage * Seed.PageSize, page.ToArrayCRC());
+				SensorDevice.cmdmaker track = new SensorDevice.cmdmaker();
+				track.add_u8(1);
+				track.add_u8(0);
+				track.add_u32(0);
+				track.add_u16(1);
+				track.add_u16(0);
+				sd.Fram_Write(0x0500, track.ToArrayCRC());
+				sd.Disconnect();
+
+				sd.Connect(device.Serial);
+				List<SensorDevice.TiltDataRecord> records = sd.DownloadTiltData(null, null);
+				sd.Disconnect();
+				Assert.Equal(100, records.Count);
+				Assert.Equal(99.0, records[99].X, 6);
+			}
+		}
+
+		[Fact]
 		public void VersionInfo_ComparesBuildOnlyWhenNeitherSideIgnoresIt()
 		{
 			sdcomm.VersionInfo a = new sdcomm.VersionInfo(0, 5, 3, 10);
