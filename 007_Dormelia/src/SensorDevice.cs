@@ -702,11 +702,11 @@ namespace Dormelia {
         }
 
         /// <summary>
-        /// Filter 0 is selected here with reset left false, so the reset flag byte is never set by
-        /// this helper.
+        /// Sends a zero sample to filter 0 with the reset flag set, which the device takes to
+        /// clear its filter state.
         /// </summary>
         public int FilterSample_Reset() {
-            return FilterSample(0, 0, false);
+            return FilterSample(0, 0, true);
         }
 
         public int FilterSample_HP(Int16 sample) {

@@ -71,6 +71,22 @@ namespace Valdevia.Tests
 		}
 
 		[Fact]
+		public void SensorDevice_FilterSampleReset_StartsTheFilterAfresh()
+		{
+			using (StandIn device = new StandIn())
+			{
+				SensorDevice sd = new SensorDevice();
+				sd.Connect(device.Serial);
+				sd.SetFilters(1.0, 40.0);
+				int first = sd.FilterSample_HP(1000);
+				sd.FilterSample_HP(-500);
+				sd.FilterSample_Reset();
+				Assert.Equal(first, sd.FilterSample_HP(1000));
+				sd.Disconnect();
+			}
+		}
+
+		[Fact]
 		public void VersionInfo_ComparesBuildOnlyWhenNeitherSideIgnoresIt()
 		{
 			sdcomm.VersionInfo a = new sdcomm.VersionInfo(0, 5, 3, 10);
