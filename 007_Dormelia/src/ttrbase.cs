@@ -327,11 +327,10 @@ namespace Dormelia
 		/// </summary>
 		public int ReceiveData(byte[] Data, int count)   //Receives lesser of (Data.Length, count)
 		{
+			if (Data.Length < count) count=Data.Length;
 			byte[] data = new byte[count];
 			int ret=0;
 			int retsize=0;
-
-			if (Data.Length < count) count=Data.Length;
 
 			do
 			{

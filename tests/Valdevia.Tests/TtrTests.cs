@@ -127,6 +127,20 @@ namespace Valdevia.Tests
 		}
 
 		[Fact]
+		public void ReceiveData_ForMoreThanTheBufferHolds_FillsOnlyTheBuffer()
+		{
+			using (StandIn device = new StandIn())
+			{
+				ttr tt = Connect();
+				tt.SendCommand(new byte[] { 0x01, 0x00, 0x00 });  // ping; the answer is 7 bytes
+				byte[] data = new byte[4];
+				Assert.Equal(4, tt.ReceiveData(data, 64));
+				Assert.Equal(0xF4, data[0]);
+				tt.Disconnect();
+			}
+		}
+
+		[Fact]
 		public void Records_OfAnotherSerializeVersion_ThrowCode12()
 		{
 			ttr.DeviceConfig config = new ttr.DeviceConfig();
