@@ -448,12 +448,12 @@ namespace Dormelia
 				{
 					switch (rxbuffer[i])
 					{
-					// A new start byte restarts the frame; fidx is not reset, so bytes gathered
-					// before it stay in Frame.
+					// A new start byte restarts the frame; bytes gathered before it are dropped.
 					case START_BYTE_RESP:
 						inframe = true;
 						stuffed = false;
 						wscount = 0;
+						fidx = 0;
 						break;
 
 					// Two stuff bytes in a row inside a frame are illegal.
