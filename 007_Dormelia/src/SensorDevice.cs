@@ -758,8 +758,8 @@ namespace Dormelia {
 
         /// <summary>
         /// Write protection is lifted only around the erase-all command. The length check comes
-        /// after protection is restored, so a bad reply still leaves the flash protected. An
-        /// exception thrown by the erase itself skips the re-protect.
+        /// after protection is restored, so a bad reply still leaves the flash protected, as does
+        /// an exception thrown by the erase itself.
         /// </summary>
         public void Flash_EraseAll() {
             byte[] resp = new byte[0];
@@ -768,8 +768,12 @@ namespace Dormelia {
             if (!connected) throw new ttrbase.TTR_Exception("Flash_EraseAll: Device not connected", ttrbase.TTR_EXCEPTION_TYPE.DEVICE_NOT_CONNECTED);
 
             Flash_Protect(false);
-            ExecuteFunction(CMD_FLASH_ERASE, cmd, ref resp);
-            Flash_Protect(true);
+            try {
+                ExecuteFunction(CMD_FLASH_ERASE, cmd, ref resp);
+            }
+            finally {
+                Flash_Protect(true);
+            }
 
             hexprint(2, "Flash_EraseAll", resp);
 
@@ -2612,15 +2616,18 @@ namespace Dormelia {
             //Devices have FLASH write protection so unlock them
             Flash_Protect(false);
 
-            for (int i = 0; i < 19; i++) {
-                count = buffer.Length - dataidx > 264 ? 264 : buffer.Length - dataidx;
-                Array.Copy(buffer, dataidx, data, 0, count);
-                Flash_Write(i, data);
-                dataidx += count;
+            try {
+                for (int i = 0; i < 19; i++) {
+                    count = buffer.Length - dataidx > 264 ? 264 : buffer.Length - dataidx;
+                    Array.Copy(buffer, dataidx, data, 0, count);
+                    Flash_Write(i, data);
+                    dataidx += count;
+                }
             }
-
-            //Enable Flash write protection
-            Flash_Protect(true);
+            finally {
+                //Enable Flash write protection
+                Flash_Protect(true);
+            }
 
             //Store it in cache
             DeviceCache.cal = cal;
