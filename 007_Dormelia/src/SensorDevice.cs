@@ -3505,7 +3505,7 @@ namespace Dormelia {
                     if (flashpage >= 3840) flashpage = 0;
                     downloaded++;
                     if (prog != null) {
-                        if (prog(Math.Min((double)downloaded / (double)(track.FlashCount - lastcount) * progscale, 1.0), ctx)) {
+                        if (prog(Math.Min((double)downloaded / (double)track.FlashCount * progscale, 1.0), ctx)) {
                             return new List<T>();
                         }
                     }
