@@ -138,11 +138,10 @@ namespace Dormelia {
                     }
                 }
             }
-            catch (Exception ex) {
+            catch (Exception) {
                 Disconnect();
-                // Rethrowing with "throw ex" resets the stack trace to this line. The Disconnect
-                // before it runs even when an inner branch has already disconnected.
-                throw ex;
+                // The Disconnect runs even when an inner branch has already disconnected.
+                throw;
             }
         }
 
