@@ -119,11 +119,10 @@ namespace Dormelia
 				return (this == (VersionInfo)obj);
 			}
 			/// <summary>
-			/// Uses the reference hash while Equals compares by value, so two equal versions can
-			/// hash differently; hashed collections will treat them as separate keys.
+			/// Leaves the build out, as Equals may ignore it, so equal versions hash alike.
 			/// </summary>
 			public override int GetHashCode() {
-				return base.GetHashCode ();
+				return (VersionMajor<<16) ^ (VersionMinor<<8) ^ VersionRevision;
 			}
 			public override string ToString()
 			{
@@ -476,7 +475,7 @@ namespace Dormelia
 					case STOP_BYTE:
 						if (inframe)   //If we are in a frame and we are stuffed we have an issue, otherwise a stop
 						{
-							if (stuffed)  //Stop can not be stuffed
+							if (stuffed || fidx < 2)  //Stop can not be stuffed, nor end a frame too short for its word sum
 							{
 								Frame = new byte[0];
 								return 2;  //There is an issue with the structure of the frame
