@@ -263,7 +263,8 @@ namespace Dormelia
 		}
 		/// <summary>
 		/// Reconnecting to the same serial is a no-op; another serial disconnects first. connected
-		/// is set only after every setup step succeeds, so a failure leaves it false.
+		/// is set only after every setup step succeeds, so a failure leaves it false and closes
+		/// the device again.
 		/// </summary>
 		protected void DeviceConnect(string Device)
 		{
@@ -303,6 +304,7 @@ namespace Dormelia
 			}
 			catch (d2xx.D2xx_Exception e)
 			{
+				Driver.D2xx_Disconnect();
 				throw new TTR_Exception("Connect",TTR_Exception.ERR_D2XX,e);
 			}
 			
