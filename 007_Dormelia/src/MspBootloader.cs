@@ -69,16 +69,17 @@ namespace Dormelia {
             i = 0;
             data = new byte[0];
             if (File.Exists(filename) == true) {
-                f = File.OpenRead(filename);
-                data = new byte[f.Length];
+                using (f = File.OpenRead(filename)) {
+                    data = new byte[f.Length];
 
-                len = data.Length;
-                while (len > 0) {
-                    n = f.Read(data, i, len);
-                    // A short read throws rather than returning a partly filled array.
-                    if (n <= 0) throw new EndOfStreamException(string.Format("End of stream reached with {0} bytes left to read", len));
-                    len -= n;
-                    i += n;
+                    len = data.Length;
+                    while (len > 0) {
+                        n = f.Read(data, i, len);
+                        // A short read throws rather than returning a partly filled array.
+                        if (n <= 0) throw new EndOfStreamException(string.Format("End of stream reached with {0} bytes left to read", len));
+                        len -= n;
+                        i += n;
+                    }
                 }
             }
             else {
