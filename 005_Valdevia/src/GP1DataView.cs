@@ -104,6 +104,7 @@ namespace Valdevia
 		public GP1DataView()
 		{
 			InitializeComponent();
+			cklMeasurements.ItemClicked += new CheckList.ObjectDelegate(cklMeasurements_ItemClicked);
 		}
 
         #region IViewer methods
@@ -648,8 +649,6 @@ namespace Valdevia
                 cklMeasurements.GetItem(index).ForeColor = idr.GColor;
                 index++;
             }
-            cklMeasurements.ItemClicked -= new CheckList.ObjectDelegate(cklMeasurements_ItemClicked);
-            cklMeasurements.ItemClicked += new CheckList.ObjectDelegate(cklMeasurements_ItemClicked);
 
             // Nothing is plotted yet, so every item starts enabled.
             HideShowItems(cklMeasurements, DataRecordPlot, MeasurementParameterUnits.None);

@@ -67,13 +67,13 @@ namespace Valdevia.Tests
 		}
 
 		/// <summary>Types a note into the Notes cell of a row, as the user does.</summary>
-		private static void EditNote(Control view, DataGridView grid, int row, string text)
+		internal static void EditNote(Control view, DataGridView grid, int row, string text, string column = "NOTES")
 		{
 			using (Form f = new Form())
 			{
 				f.Controls.Add(view);
 				f.Show();
-				grid.CurrentCell = grid.Rows[row].Cells["NOTES"];
+				grid.CurrentCell = grid.Rows[row].Cells[column];
 				Assert.True(grid.BeginEdit(false));
 				grid.EditingControl.Text = text;
 				Assert.True(grid.EndEdit());

@@ -178,16 +178,7 @@ namespace Valdevia.Tests
 
 			// A note typed into a sorted table goes to the record of its row, and is saved there.
 			grid.Sort(grid.Columns["Number"], ListSortDirection.Descending);
-			using (Form f = new Form())
-			{
-				f.Controls.Add(data);
-				f.Show();
-				grid.CurrentCell = grid.Rows[0].Cells["Notes"];
-				Assert.True(grid.BeginEdit(false));
-				grid.EditingControl.Text = "checked";
-				Assert.True(grid.EndEdit());
-				f.Controls.Remove(data);
-			}
+			DocumentTests.EditNote(data, grid, 0, "checked", "Notes");
 			Assert.Equal(new[] { "start", "", "checked" }, doc.RecordNotes);
 			Assert.True(doc.DocumentChanged);
 			doc.DocumentFileName = Host.TempFile("doc.snr");
