@@ -9,8 +9,12 @@ dotnet build Valdevia.sln -c Debug -nologo -v q || { echo "0 passed, 1 failed"; 
 # Mono finds the stand-in for "FTD2XX.dll" on LD_LIBRARY_PATH; its memory never goes under $HOME here.
 export LD_LIBRARY_PATH="$PWD/stubs/ftd2xx${LD_LIBRARY_PATH:+:$LD_LIBRARY_PATH}"
 export FTD2XX_STANDIN_DIR="$(mktemp -d)"
-trap 'rm -rf "$FTD2XX_STANDIN_DIR"' EXIT
+testhome="$(mktemp -d)"
+trap 'rm -rf "$FTD2XX_STANDIN_DIR" "$testhome"' EXIT
 runner=$(ls "${NUGET_PACKAGES:-$HOME/.nuget/packages}"/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe)
+# The tests run in a home of their own: Mono keeps the file dialogs' last folder and the program
+# keeps its settings under HOME, and a last folder that is gone opens the Save dialog behind an error box.
+export HOME="$testhome"
 tests=tests/Valdevia.Tests/bin/Debug/net48/Valdevia.Tests.dll
 # The runner runs from the test output, so Application.StartupPath is that folder (7days.ttf...).
 cp -u "$(dirname "$runner")"/* "$(dirname "$tests")"/ && runner="$(dirname "$tests")/xunit.console.exe"
