@@ -3,7 +3,7 @@
  *
  * Neither the device nor the driver exists on the machines this project is built and tested
  * on. This library takes the driver's place: Mono loads it as libFTD2XX.so for
- * DllImport("FTD2XX.dll") in 001_part/src/d2xx.cs (beside the program, or on LD_LIBRARY_PATH).
+ * DllImport("FTD2XX.dll") in Dormelia/d2xx.cs (beside the program, or on LD_LIBRARY_PATH).
  * It exports the FT_* entry points d2xx.cs reaches, with the argument shapes d2xx.cs declares,
  * and behind them simulates one plain GP1: a device with real memory that answers the sdcomm
  * protocol and, when started that way, the MSP430 bootloader. It is not a rebuilt firmware,
