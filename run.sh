@@ -8,7 +8,7 @@ set -u
 here=$PWD
 cd "$(dirname "$0")"
 root=$PWD
-out=$root/005_Valdevia/bin/Debug/net48
+out=$root/Valdevia/bin/Debug/net48
 plugin=$out/Plugins/Downloader/0.5.2
 case "${1:-}" in
   valdevia) exe=$out/Valdevia.exe ;;
@@ -18,7 +18,7 @@ esac
 shift
 stamp=$out/.built
 if [ ! -f "$stamp" ] || [ ! -f "$out/Valdevia.exe" ] || [ ! -f "$plugin/Downloader.exe" ] || \
-   [ -n "$(find 00*_* PluginInterface GP1Legacy Dormelia Downloader -path '*/bin' -prune -o -path '*/obj' -prune -o -type f -newer "$stamp" -print -quit)" ]; then
+   [ -n "$(find 00*_* Valdevia PluginInterface GP1Legacy Dormelia Downloader -path '*/bin' -prune -o -path '*/obj' -prune -o -type f -newer "$stamp" -print -quit)" ]; then
   dotnet build Valdevia.sln -c Debug -nologo -v q || exit 1
   touch "$stamp"
 fi
