@@ -18,7 +18,7 @@ esac
 shift
 stamp=$out/.built
 if [ ! -f "$stamp" ] || [ ! -f "$out/Valdevia.exe" ] || [ ! -f "$plugin/Downloader.exe" ] || \
-   [ -n "$(find 00*_* ObdaLin Valdevia PluginInterface GP1Legacy Dormelia Downloader -path '*/bin' -prune -o -path '*/obj' -prune -o -type f -newer "$stamp" -print -quit)" ]; then
+   [ -n "$(find Dormelia PluginInterface ObdaLin GP1Legacy Valdevia Downloader -path '*/bin' -prune -o -path '*/obj' -prune -o -type f -newer "$stamp" -print -quit)" ]; then
   dotnet build Valdevia.sln -c Debug -nologo -v q || exit 1
   touch "$stamp"
 fi
