@@ -288,7 +288,7 @@ public class d2xx {
         public override string ToString() {
             int ecode = errcode;
             string mystring = "D2xx_Exception: " + errcode.ToString() + " : ";
-            if (ecode < 0) ecode = (int)18;
+            if (ecode < 0) ecode = 18;
             if (ecode > 18) ecode = 18;
             mystring = mystring + errors[ecode] + " : " + base.Message;
             if (extraInfo != null)
@@ -320,7 +320,7 @@ public class d2xx {
         uint status = 0;
         byte[] pSN = new byte[100];
         byte[] pDesc = new byte[100];
-        int nx;
+        int length;
         System.Text.ASCIIEncoding enc =
           new System.Text.ASCIIEncoding();
 
@@ -329,25 +329,25 @@ public class d2xx {
           handle, ref Type, ref ID, pSN, pDesc, 0);
         // The message names FT_GetQueueStatus although the call is FT_GetDeviceInfo; ErrorCode
         // carries the real status.
-        if (status != (uint)0)
+        if (status != 0)
             throw new D2xx_Exception("FT_GetQueueStatus", status);
 
-        nx = 0;
+        length = 0;
         foreach (byte b in pSN) {
             if (b != 0)
-                nx++;
+                length++;
             else
                 break;
         }
-        SerialNumber = enc.GetString(pSN, 0, nx);
-        nx = 0;
+        SerialNumber = enc.GetString(pSN, 0, length);
+        length = 0;
         foreach (byte b in pDesc) {
             if (b != 0)
-                nx++;
+                length++;
             else
                 break;
         }
-        Description = enc.GetString(pDesc, 0, nx);
+        Description = enc.GetString(pDesc, 0, length);
     }
 
     public void D2xx_GetStatus(
@@ -357,7 +357,7 @@ public class d2xx {
         uint status = 0;
         if (!connected) throw new D2xx_Exception("Not connected to device", 0);
         status = FT_GetStatus(handle, ref RxBytes, ref TxBytes, ref EventDWord);
-        if (status != (uint)0)
+        if (status != 0)
             throw new D2xx_Exception("D2xx_GetStatus", status);
     }
 
@@ -374,7 +374,7 @@ public class d2xx {
         uint ver = 0;
         if (!connected) throw new D2xx_Exception("Not connected to device", 0);
         status = FT_GetDriverVersion(handle, ref ver);
-        if (status != (uint)0)
+        if (status != 0)
             throw new D2xx_Exception("D2xx_GetDriverVersion", status);
         Console.WriteLine("Driver = {0:X8}", ver);
         VersionMajor = (int)(ver >> 16) & 0xFF;
@@ -394,7 +394,7 @@ public class d2xx {
         uint ver = 0;
         if (!connected) throw new D2xx_Exception("Not connected to device", 0);
         status = FT_GetLibraryVersion(handle, ref ver);
-        if (status != (uint)0)
+        if (status != 0)
             throw new D2xx_Exception("D2xx_GetDllVersion", status);
         Console.WriteLine("Dll = {0:X8}", ver);
         VersionMajor = (int)(ver >> 16) & 0xFF;
@@ -407,7 +407,7 @@ public class d2xx {
         uint size = 0;
         if (!connected) throw new D2xx_Exception("Not connected to device", 0);
         status = FT_EE_UASize(handle, ref size);
-        if (status != (uint)0)
+        if (status != 0)
             throw new D2xx_Exception("D2xx_EE_UASize", status);
         return (int)size;
     }
@@ -420,7 +420,7 @@ public class d2xx {
         uint status = 0;
         if (!connected) throw new D2xx_Exception("Not connected to device", 0);
         status = FT_EE_UAWrite(handle, Data, Data.Length);
-        if (status != (uint)0)
+        if (status != 0)
             throw new D2xx_Exception("D2xx_EE_UAWrite", status);
     }
 
@@ -434,7 +434,7 @@ public class d2xx {
         uint n = 0;
         if (!connected) throw new D2xx_Exception("Not connected to device", 0);
         status = FT_EE_UARead(handle, Data, Data.Length, ref n);
-        if (status != (uint)0)
+        if (status != 0)
             throw new D2xx_Exception("D2xx_EE_UAWrite", status);
         // When n is zero the result is an empty array, not null.
         Array.Resize(ref Data, (int)n);
@@ -469,7 +469,7 @@ public class d2xx {
 
         if (!connected) throw new D2xx_Exception("Not connected to device", 0);
         status = FT_ReadEE(handle, address, ref myShort);
-        if (status != (uint)0)
+        if (status != 0)
             throw new D2xx_Exception("FT_ReadEE", status);
 
         return myShort;
@@ -486,7 +486,7 @@ public class d2xx {
         if (!connected) throw new D2xx_Exception("Not connected to device", 0);
         for (int i = 0; i < 64; i++)
         {
-            myShort = (UInt16)data[i * 2];
+            myShort = data[i * 2];
             // The shift is done on the int promotion of the byte, so bits 8..15 hold the high
             // byte; the cast to UInt16 drops nothing. For example, bytes 0x34, 0x12 give 0x1234.
             myShort |= (UInt16)(data[i * 2 + 1] << 8);
@@ -499,7 +499,7 @@ public class d2xx {
 
         if (!connected) throw new D2xx_Exception("Not connected to device", 0);
         status = FT_WriteEE(handle, address, data);
-        if (status != (uint)0)
+        if (status != 0)
             throw new D2xx_Exception("D2xx_WriteEE", status);
     }
 
@@ -508,7 +508,7 @@ public class d2xx {
         if (!connected) throw new D2xx_Exception("Not connected to device", 0);
 
         status = FT_EraseEE(handle);
-        if (status != (uint)0)
+        if (status != 0)
             throw new D2xx_Exception("D2xx_EraseEE", status);
     }
 
@@ -518,7 +518,7 @@ public class d2xx {
 
         if (!connected) throw new D2xx_Exception("Not connected to device", 0);
         status = FT_GetQueueStatus(handle, ref rx);
-        if (status != (uint)0)
+        if (status != 0)
             throw new D2xx_Exception("FT_GetQueueStatus", status);
 
         return rx;
@@ -530,7 +530,7 @@ public class d2xx {
 
         if (!connected) throw new D2xx_Exception("Not connected to device", 0);
         status = FT_GetBitMode(handle, ref mode);
-        if (status != (uint)0)
+        if (status != 0)
             throw new D2xx_Exception("FT_GetBitMode", status);
 
         return mode;
@@ -542,7 +542,7 @@ public class d2xx {
 
         if (!connected) throw new D2xx_Exception("Not connected to device", 0);
         status = FT_GetLatencyTimer(handle, ref mode);
-        if (status != (uint)0)
+        if (status != 0)
             throw new D2xx_Exception("FT_GetLatencyTimer", status);
 
         return mode;
@@ -556,7 +556,7 @@ public class d2xx {
 
         if (!connected) throw new D2xx_Exception("Not connected to device", 0);
         status = FT_Purge(handle, Mask);
-        if (status != (uint)0)
+        if (status != 0)
             throw new D2xx_Exception("FT_Purge", status);
     }
 
@@ -566,7 +566,7 @@ public class d2xx {
 
         if (!connected) throw new D2xx_Exception("Not connected to device", 0);
         status = FT_GetModemStatus(handle, ref mask);
-        if (status != (uint)0)
+        if (status != 0)
             throw new D2xx_Exception("FT_GetModemStatus", status);
 
         return mask;
@@ -576,7 +576,7 @@ public class d2xx {
         uint status = 0;
         if (!connected) throw new D2xx_Exception("Not connected to device", 0);
         status = FT_ClrDtr(handle);
-        if (status != (uint)0) 
+        if (status != 0) 
             throw new D2xx_Exception("FT_ClrDtr", status);
     }
 
@@ -584,7 +584,7 @@ public class d2xx {
         uint status = 0;
         if (!connected) throw new D2xx_Exception("Not connected to device", 0);
         status = FT_SetRts(handle);
-        if (status != (uint)0) 
+        if (status != 0) 
             throw new D2xx_Exception("FT_SetRts", status);
     }
 
@@ -592,7 +592,7 @@ public class d2xx {
         uint status = 0;
         if (!connected) throw new D2xx_Exception("Not connected to device", 0);
         status = FT_ClrRts(handle);
-        if (status != (uint)0) 
+        if (status != 0) 
             throw new D2xx_Exception("FT_ClrRts", status);
     }
 
@@ -600,7 +600,7 @@ public class d2xx {
         uint status = 0;
         if (!connected) throw new D2xx_Exception("Not connected to device", 0);
         status = FT_SetDtr(handle);
-        if (status != (uint)0) 
+        if (status != 0) 
             throw new D2xx_Exception("FT_SetDtr", status);
     }
 
@@ -608,7 +608,7 @@ public class d2xx {
         uint status = 0;
         if (!connected) throw new D2xx_Exception("Not connected to device", 0);
         status = FT_ResetDevice(handle);
-        if (status != (uint)0) 
+        if (status != 0) 
             throw new D2xx_Exception("FT_ResetDevice", status);
     }
 
@@ -616,7 +616,7 @@ public class d2xx {
 		uint status = 0;
 		if (!connected) throw new D2xx_Exception("Not connected to device", 0);
 		status = FT_SetBitMode(handle, Mask, Mode);
-		if (status != (uint)0) 
+		if (status != 0) 
 			throw new D2xx_Exception("FT_SetBitMode", status);
 	}
     
@@ -624,7 +624,7 @@ public class d2xx {
 		uint status = 0;
 		if (!connected) throw new D2xx_Exception("Not connected to device", 0);
 		status = FT_SetUSBParameters(handle, InTransferSize, OutTransferSize);
-		if (status != (uint)0) 
+		if (status != 0) 
 			throw new D2xx_Exception("FT_SetUSBParameters", status);
 	}
 	
@@ -632,7 +632,7 @@ public class d2xx {
         uint status = 0;
         if (!connected) throw new D2xx_Exception("Not connected to device", 0);
         status = FT_SetLatencyTimer(handle, Latency);
-        if (status != (uint)0) 
+        if (status != 0) 
             throw new D2xx_Exception("FT_SetLatencyTimer", status);
     }
     
@@ -640,7 +640,7 @@ public class d2xx {
         uint status = 0;
         if (!connected) throw new D2xx_Exception("Not connected to device", 0);
         status = FT_SetTimeouts(handle, ReadTimeout, WriteTimeout);
-        if (status != (uint)0) 
+        if (status != 0) 
             throw new D2xx_Exception("FT_SetTimeouts", status);
     }
 
@@ -653,7 +653,7 @@ public class d2xx {
         if (!connected) throw new D2xx_Exception("Not connected to device", 0);
         status = FT_SetChars(handle, EventChar,
           EventCharEnabled, ErrorChar, ErrorCharEnabled);
-        if (status != (uint)0) throw new D2xx_Exception("FT_SetChars", status);
+        if (status != 0) throw new D2xx_Exception("FT_SetChars", status);
     }
 
     /// <summary>
@@ -667,7 +667,7 @@ public class d2xx {
         uint status = 0;
         if (!connected) throw new D2xx_Exception("Not connected to device", 0);
         status = FT_SetFlowControl(handle, FlowControl, XonChar, XoffChar);
-        if (status != (uint)0) 
+        if (status != 0) 
             throw new D2xx_Exception("FT_SetFlowControl", status);
     }
 
@@ -682,7 +682,7 @@ public class d2xx {
         uint status = 0;
         if (!connected) throw new D2xx_Exception("Not connected to device", 0);
         status = FT_SetDataCharacteristics(handle, NumBits, StopBits, Parity);
-        if (status != (uint)0) throw 
+        if (status != 0) throw 
             new D2xx_Exception("FT_SetDataCharacteristics", status);
     }
 
@@ -690,7 +690,7 @@ public class d2xx {
         uint status = 0;
         if (!connected) throw new D2xx_Exception("Not connected to device", 0);
         status = FT_SetBaudRate(handle, BaudRate);
-        if (status != (uint)0) 
+        if (status != 0) 
             throw new D2xx_Exception("FT_SetBaudRate", status);
     }
 
@@ -703,7 +703,7 @@ public class d2xx {
         int bytesWritten = 0;
         if (!connected) throw new D2xx_Exception("Not connected to device", 0);
         status = FT_Write(handle, Buffer, count, ref bytesWritten);
-        if (status != (uint)0) 
+        if (status != 0) 
             throw new D2xx_Exception("FT_Write", status);
 
         return bytesWritten;
@@ -718,7 +718,7 @@ public class d2xx {
         int bytesReturned = 0;
         if (!connected) throw new D2xx_Exception("Not connected to device", 0);
         status = FT_Read(handle, Buffer, count, ref bytesReturned);
-        if (status != (uint)0) throw new D2xx_Exception("FT_Read", status);
+        if (status != 0) throw new D2xx_Exception("FT_Read", status);
 
         return bytesReturned;
     }
@@ -736,7 +736,7 @@ public class d2xx {
 
         if (connected) {
             status = FT_Close(handle);
-            if (status != (uint)0) 
+            if (status != 0) 
                 throw new D2xx_Exception("FT_Close", status);
             connected = false;
         }
@@ -755,7 +755,7 @@ public class d2xx {
 
         if (!connected) {
             status = FT_Open(index, ref handle);
-            if (status != (uint)0) 
+            if (status != 0) 
                 throw new D2xx_Exception("FT_Open", status);
             connected = true;
         }
@@ -769,7 +769,7 @@ public class d2xx {
 
         if (!connected) {
             status = FT_OpenEx(SerialNumber, FT_OPEN_BY_SERIAL_NUMBER, ref handle);
-            if (status != (uint)0) 
+            if (status != 0) 
                 throw new D2xx_Exception("FT_OpenEx", status);
             connected = true;
         }
@@ -794,10 +794,7 @@ public class d2xx {
         byte[] pSN;
         uint hdl = 0;
 
-        String SerialNumber;
-        String Description;
-
-        int nZeros = 0;
+        int length = 0;
         uint i;
 
         // newDevice is a struct, so each Add stores a copy; reusing one instance across iterations
@@ -819,7 +816,7 @@ public class d2xx {
 
         // get number of connected serial devices
         status = FT_CreateDeviceInfoList(ref numDevices);
-        if (status != (uint)0)
+        if (status != 0)
             throw new D2xx_Exception("FT_CreateDeviceInfoList", status);
         // Any failing device aborts the whole enumeration, with the entries added so far left in
         // devices.
@@ -828,7 +825,7 @@ public class d2xx {
             status = FT_GetDeviceInfoDetail(
               i, ref Flags, ref Type, ref ID, ref LocID,
               pSN, pDesc, ref hdl);
-            if (status != (uint)0)
+            if (status != 0)
                 throw new D2xx_Exception("FT_GetDeviceInfoDetail", status);
 
             newDevice.Flags = Flags;
@@ -838,19 +835,17 @@ public class d2xx {
             newDevice.Handle = hdl;
             newDevice.Index = i;
 
-            nZeros = 0;
+            length = 0;
             foreach (byte b in pSN)
-                if (b != 0) nZeros++;
+                if (b != 0) length++;
                 else break;
-            SerialNumber = enc.GetString(pSN, 0, nZeros);
-            newDevice.SerialNumber = SerialNumber;
+            newDevice.SerialNumber = enc.GetString(pSN, 0, length);
 
-            nZeros = 0;
+            length = 0;
             foreach (byte b in pDesc)
-                if (b != 0) nZeros++;
+                if (b != 0) length++;
                 else break;
-            Description = enc.GetString(pDesc, 0, nZeros);
-            newDevice.Description = Description;
+            newDevice.Description = enc.GetString(pDesc, 0, length);
 
             devices.Add(newDevice);
 
