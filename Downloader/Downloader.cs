@@ -66,7 +66,7 @@ namespace Downloader
             }
 
             // Declining returns 0, the same as no data. Any other answer goes on to download.
-            if (MessagePopup.Show(null, "This device contains data that will be erased during the update process. Would you like to save the data before proceeding?", "Save Data", 2) == DialogResult.No){
+            if (MessagePopup.Show(null, "This device contains data that will be erased during the update process. Would you like to save the data before proceeding?", "Save Data", MessagePopup.TYPE_YES_NO) == DialogResult.No){
                 return 0;
             }
 
