@@ -190,9 +190,9 @@ namespace Downloader
                     }
                     catch (ttrbase.TTR_Exception e)
                     {
-                        // ErrorCode 9 is the only code treated as a wrong password. Any other code
+                        // ERR_LOCKED is the only code treated as a wrong password. Any other code
                         // refreshes the device list and is rethrown to the caller.
-                        if (e.ErrorCode != 9)
+                        if (e.ErrorCode != ttrbase.TTR_Exception.ERR_LOCKED)
                         {
                             UpdateDeviceList();
                             throw;
