@@ -577,8 +577,8 @@ namespace Downloader
 
                     int version = r.ReadUInt16();       // version
 
-                    // Any version but 0 is rejected with code 12.
-                    if (version != 0) throw new ttrbase.TTR_Exception("Deserialize: Unsupported serial stream", 12);
+                    // Any version but 0 is rejected with BAD_SERIAL_STREAM.
+                    if (version != 0) throw new ttrbase.TTR_Exception("Deserialize: Unsupported serial stream", ttrbase.TTR_Exceptions.BAD_SERIAL_STREAM);
                 }
             };
         }
