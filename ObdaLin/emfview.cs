@@ -119,7 +119,7 @@ namespace ObdaLin
 
                     vScroll.Minimum = 0;
                     vScroll.LargeChange = (int)(pnlDoc.Height / ScaleRatio);
-                    vScroll.SmallChange = (int)(DocHeight / 50);
+                    vScroll.SmallChange = DocHeight / 50;
                     // Adding LargeChange lets SetScrollBar's top value, Maximum - LargeChange,
                     // equal MaxV, where the last page meets the panel bottom.
                     vScroll.Maximum = MaxV + vScroll.LargeChange;
@@ -169,7 +169,7 @@ namespace ObdaLin
                 OutlineLocation[0].X = 0;
                 // Offset of the first visible page inside its stride, negated and scaled, so that
                 // page starts above or at the panel top.
-                OutlineLocation[0].Y = (int)Math.Round((double)(-(vScroll.Value % (DocHeight + (int)Math.Round((double)(10.0F / ScaleRatio)))) * ScaleRatio)) + StartY;
+                OutlineLocation[0].Y = (int)Math.Round(-(vScroll.Value % (DocHeight + (int)Math.Round(10.0F / ScaleRatio))) * ScaleRatio) + StartY;
 
                 OutlineLocation[1].X = (int)Math.Round((DocWidth * ScaleRatio));
                 OutlineLocation[1].Y = OutlineLocation[0].Y;
@@ -205,12 +205,12 @@ namespace ObdaLin
 
                 DestinationRectangle.X = 0;
                 // Converted back to document units because of the scale transform above.
-                DestinationRectangle.Y = (int)Math.Round((double)(OutlineLocation[0].Y / ScaleRatio));
+                DestinationRectangle.Y = (int)Math.Round(OutlineLocation[0].Y / ScaleRatio);
                 DestinationRectangle.Width = SourceRectangle.Width;
                 DestinationRectangle.Height = SourceRectangle.Height;
 
                 // Without the source rectangle: Mono cannot draw part of a Metafile (NotImplemented), so the Summary tab failed to paint.
-                gfx.DrawImage((Image)pages[CurPage], DestinationRectangle);
+                gfx.DrawImage(pages[CurPage], DestinationRectangle);
 
 
                 // Move the start position down to the next page
