@@ -17,16 +17,16 @@ namespace ObdaLin
         public static void DisplayHelpPopup(Control ctrl, string ErrorMessage, string Description, string DescriptionLabel, string ValueRange)
         {
             // Each call builds a new popup; nothing here keeps, reuses or closes an earlier one.
-            Popup Popup1 = new Popup();
+            Popup popup = new Popup();
 
-            Popup1.ctrl = ctrl;
-            Popup1.Description = Description;
-            Popup1.ErrorMessage = ErrorMessage;
-            Popup1.ValueRange = ValueRange;
-            Popup1.DescriptionLabel = DescriptionLabel;
+            popup.ctrl = ctrl;
+            popup.Description = Description;
+            popup.ErrorMessage = ErrorMessage;
+            popup.ValueRange = ValueRange;
+            popup.DescriptionLabel = DescriptionLabel;
 
             // The same control is both the popup's target and the owner passed to Show.
-            Popup1.Show(ctrl);
+            popup.Show(ctrl);
         }
     }
 }
