@@ -50,7 +50,7 @@ namespace ObdaLin
 
         private void SetScrollBar(int ns)
         {
-            int tt;
+            int topValue;
 
             if (ns < vScroll.Minimum)
                 vScroll.Value = vScroll.Minimum;
@@ -59,11 +59,11 @@ namespace ObdaLin
                 // Values above Maximum - LargeChange would scroll past the end of the last page.
                 if (ns > (vScroll.Maximum - vScroll.LargeChange))
                 {
-                    tt = vScroll.Maximum - vScroll.LargeChange;
+                    topValue = vScroll.Maximum - vScroll.LargeChange;
 
-                    if (tt < vScroll.Minimum)
-                        tt = vScroll.Minimum;
-                    vScroll.Value = tt;
+                    if (topValue < vScroll.Minimum)
+                        topValue = vScroll.Minimum;
+                    vScroll.Value = topValue;
                 }
                 else
                     vScroll.Value = ns;
