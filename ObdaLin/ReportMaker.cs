@@ -287,7 +287,7 @@ namespace ObdaLin
                     if (section++ > 0)
                         AddSpace(60);
                     AddText(line, titleFont, Brushes.Black, 0, 2400);
-                    AddLine(75, 2400, linePen);
+                    AddLine(MARGIN_LEFT, 2400, linePen);
                     AddSpace(20);
                     continue;
                 }
