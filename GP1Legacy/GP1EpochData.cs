@@ -601,11 +601,11 @@ namespace GP1Legacy
         {
             switch (Mode)
             {
-                case 0: return "None";
-                case 1: return "Raw Samples";
-                case 2: return "Epoch";
-                case 3: return "Average";
-                case 4: return "Tilt";
+                case ttr.DeviceConfig.MODE_NONE: return "None";
+                case ttr.DeviceConfig.MODE_RAW: return "Raw Samples";
+                case ttr.DeviceConfig.MODE_EPOCH: return "Epoch";
+                case ttr.DeviceConfig.MODE_AVERAGE: return "Average";
+                case ttr.DeviceConfig.MODE_TILT: return "Tilt";
                 default: return "Invalid";
             }
         }
@@ -621,7 +621,7 @@ namespace GP1Legacy
             s += string.Format("Epoch,{0},Seconds\n", config.Epoch);
             // Mode 4 shows as "Tilt" in ModeString. Only that mode lists the enabled axes, each
             // with a leading space.
-            if (config.Mode == 4)
+            if (config.Mode == ttr.DeviceConfig.MODE_TILT)
             {
                 s += "Enabled Axis,";
                 if (config.AxisMask.X)
