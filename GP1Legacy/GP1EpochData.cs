@@ -641,7 +641,7 @@ namespace GP1Legacy
             string s = "Device Information\n";
             s += String.Format("Device Type,GP1,");
             // An Accelerometer value of 0 is labelled Low g; any other value is labelled High g.
-            if (caps.Accelerometer == 0)
+            if (caps.Accelerometer == ttr.DeviceCaps.ACCELEROMETER_MMA7260)
                 s += String.Format("Low g\n");
             else
                 s += String.Format("High g\n");
