@@ -394,7 +394,7 @@ namespace GP1Legacy
                 DeviceID = (sdcomm.DeviceIdentify)formatter.Deserialize(gs);
                 DeviceConfig = (ttr.DeviceConfig)formatter.Deserialize(gs);
                 DeviceNotes = (string)formatter.Deserialize(gs);
-                int rc = (int)formatter.Deserialize(gs);
+                int recordCount = (int)formatter.Deserialize(gs);
                 byte[] epochData = (byte[])formatter.Deserialize(gs);
                 bool[] recordValid = (bool[])formatter.Deserialize(gs);
                 DateTime[] epochTime = (DateTime[])formatter.Deserialize(gs);
@@ -405,17 +405,17 @@ namespace GP1Legacy
                 DeviceInfo = (ttr.DeviceInfo)formatter.Deserialize(gs);
 
                 // validate arrays
-                if (epochData.Length / 21 != rc)
+                if (epochData.Length / 21 != recordCount)
                     throw new SNR_Exception("File format incorrect", SNR_File_Error);
 
                 RecordData = new List<ttr.EpochDataRecord>();
-                for (int i = 0; i < rc; i++)
+                for (int i = 0; i < recordCount; i++)
                 {
                     ttr.EpochDataRecord data = new ttr.EpochDataRecord();
                     data.ParseDataRecord(epochData, i * 21);
                     // epochTime and recordValid are indexed by record number. If either is shorter
-                    // than rc, an exception escapes to OpenFile, which reports it and leaves the
-                    // document unchanged.
+                    // than recordCount, an exception escapes to OpenFile, which reports it and leaves
+                    // the document unchanged.
                     data.TimeStamp = epochTime[i];
                     data.valid = recordValid[i];
                     RecordData.Add(data);
