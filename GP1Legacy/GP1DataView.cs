@@ -103,13 +103,13 @@ namespace GP1Legacy
             // Orientation data exists only when the configured acceleration range tops out at 2.5g
             // or less. Otherwise the Orientation column is hidden and orientation alerts are
             // skipped.
-            bool hasOrtData = (DataFile.DeviceCaps.AccelRangeMaxValue((int)DataFile.DeviceConfig.AccelRange) <= 2.5);
+            bool hasOrtData = (DataFile.DeviceCaps.AccelRangeMaxValue(DataFile.DeviceConfig.AccelRange) <= 2.5);
 
             int DataErrors = 0;
 
             for (int i = 0; i < DataFile.RecordData.Count; i++)
             {
-                if (!((DataRecord)DataFile.RecordData[i]).valid) DataErrors++;
+                if (!DataFile.RecordData[i].valid) DataErrors++;
             }
 
             if (DataErrors > 0)
@@ -192,7 +192,7 @@ namespace GP1Legacy
 
         private void PopulateTable(GP1EpochData DataFile)
         {
-            bool hasOrtData = (DataFile.DeviceCaps.AccelRangeMaxValue((int)DataFile.DeviceConfig.AccelRange) <= 2.5);
+            bool hasOrtData = (DataFile.DeviceCaps.AccelRangeMaxValue(DataFile.DeviceConfig.AccelRange) <= 2.5);
 
             for (int i = 0; i < DataFile.RecordData.Count; i++)
             {
@@ -200,8 +200,8 @@ namespace GP1Legacy
                 // sort tie-break casts it back to int.
                 int index = dataGridView1.Rows.Add(
                     i + 1,                                                                              //Number
-                    ((DataRecord)DataFile.RecordData[i]).TimeStamp,                                     //Date
-                    ((DataRecord)DataFile.RecordData[i]).TimeStamp.ToString("HH:mm:ss"),                //Time
+                    DataFile.RecordData[i].TimeStamp,                                                   //Date
+                    DataFile.RecordData[i].TimeStamp.ToString("HH:mm:ss"),                              //Time
                     DataFile.RecordData[i].X_Max,                                                       //XMax
                     DataFile.RecordData[i].X_Min,                                                       //XMin
                     DataFile.RecordData[i].X_Average,                                                   //XAvg
@@ -223,7 +223,7 @@ namespace GP1Legacy
 
                 // Limit alerts are applied only to valid records. An invalid record instead gets a
                 // red row and an "Invalid Record" tooltip on every cell.
-                if (((DataRecord)DataFile.RecordData[i]).valid)
+                if (DataFile.RecordData[i].valid)
                 {
                     if (DataFile.RecordData[i].Alerts.XMax)
                         SetCellAlert(index, 3, string.Format("Limit = {0:0.00}g", DataFile.DeviceConfig.X_Max));
