@@ -85,7 +85,7 @@ namespace GP1Legacy
             // reads RecordNotes[i] and its edits write back to the same position.
             if (DataFile == null || DataFile.DeviceConfig == null || DataFile.RecordData == null || DataFile.RecordNotes == null || DataFile.RecordData.Count != DataFile.RecordNotes.Length)
             {
-                MessagePopup.Show((IWin32Window)null, "Could not display epoch data: missing data");
+                MessagePopup.Show(null, "Could not display epoch data: missing data");
                 return false;
             }
             // An empty record list is rejected silently, with no popup.

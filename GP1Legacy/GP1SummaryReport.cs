@@ -78,7 +78,7 @@ namespace GP1Legacy
             if (DataFile == null || DataFile.DeviceConfig == null || DataFile.DeviceCaps == null || DataFile.DeviceID == null || DataFile.DeviceNotes == null ||
                 DataFile.RecordData == null)
             {
-                MessagePopup.Show((IWin32Window)null, "Could not display summary: missing data");
+                MessagePopup.Show(null, "Could not display summary: missing data");
                 return false;
             }
             if (DataFile.RecordData.Count == 0) return false;
