@@ -903,7 +903,7 @@ namespace Valdevia
             GraphData.ClearPlots();
         }
 
-        private void dataGridView1_CellEndEdit(object sender, DataGridViewCellEventArgs e)
+        private void dgvData_CellEndEdit(object sender, DataGridViewCellEventArgs e)
         {
             if (mDataFile == null)
                 return;

@@ -117,7 +117,7 @@ namespace Valdevia
             this.dgvEvent.SelectionMode = System.Windows.Forms.DataGridViewSelectionMode.FullRowSelect;
             this.dgvEvent.Size = new System.Drawing.Size(993, 226);
             this.dgvEvent.TabIndex = 0;
-            this.dgvEvent.CellEndEdit += new System.Windows.Forms.DataGridViewCellEventHandler(this.dataGridView1_CellEndEdit);
+            this.dgvEvent.CellEndEdit += new System.Windows.Forms.DataGridViewCellEventHandler(this.dgvEvent_CellEndEdit);
             this.dgvEvent.SelectionChanged += new System.EventHandler(this.dgvEvent_SelectionChanged);
             // 
             // GP1EventView

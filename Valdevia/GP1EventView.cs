@@ -436,7 +436,7 @@ namespace Valdevia
         }
         #endregion
 
-        private void dataGridView1_CellEndEdit(object sender, DataGridViewCellEventArgs e)
+        private void dgvEvent_CellEndEdit(object sender, DataGridViewCellEventArgs e)
         {
             if (mDataFile == null) return;
 
