@@ -185,23 +185,23 @@ namespace Valdevia
         private void ProcessData(GP1EpochData DataFile)
         {
             string lformat = "0.00";
-            int i, blacklist = 0;
+            int i, badRecords = 0;
 
             // Check for unsorted/corrupted samples
-            blacklist = 0;
+            badRecords = 0;
             // Invalid records are only counted here. They are still shown, marked red by
             // PopulateDataTable, and included in plotted data.
             for (i = 0; i < DataFile.RecordData.Count; i++)
             {
                 if (!DataFile.RecordData[i].valid)
-                    blacklist++;
+                    badRecords++;
             }
 
-            if (blacklist > 0)
+            if (badRecords > 0)
             {
                 // For example, 3 invalid records give "Data corruption detected. 3 bad records
                 // found.", while a single one gives "record".
-                MessagePopup.Show(this, string.Format("Data corruption detected. {0} bad record{1} found.", blacklist, blacklist > 1 ? "s" : ""));
+                MessagePopup.Show(this, string.Format("Data corruption detected. {0} bad record{1} found.", badRecords, badRecords > 1 ? "s" : ""));
             }
 
             // A file shown before is replaced: its columns, rows, plot list and plots go first.
