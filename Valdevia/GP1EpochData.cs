@@ -1035,7 +1035,7 @@ namespace Valdevia
 			List<string> sl = new List<string>();
 			int e_count = 0;
 			int dataCount = 0;
-			bool n = true;
+			bool firstRow = true;
 			foreach (List<RawDataRecord> e in EventData)
 			{
 				foreach (RawDataRecord r in e)
@@ -1051,17 +1051,17 @@ namespace Valdevia
 					sl.Add(string.Format("{0:0.0}", r.Temperature));
 					// The event note is written only on the first row of each event. Later rows of
 					// that event have one fewer column.
-					if (n)
+					if (firstRow)
 					{
 						sl.Add(EventNotes[e_count]);
-						n = false;
+						firstRow = false;
 					}
 					sw.WriteLine(Utilities.ListString(sl, ","));
 					sl.Clear();
 					dataCount++;
 				}
 				e_count++;
-				n = true;
+				firstRow = true;
 			}
 		}
 		
