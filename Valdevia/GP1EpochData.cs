@@ -1151,8 +1151,8 @@ namespace Valdevia
 					DateTime d1 = RecordData[0].TimeStamp;
 					DateTime d2 = RecordData[RecordData.Count - 1].TimeStamp;
 					md = MissionDuration(d1, d2, DeviceConfig.Epoch);
-					first = LocalTime(d1);
-					last = LocalTime(d2);
+					first = UtcTimeString(d1);
+					last = UtcTimeString(d2);
 				}
 				dc += string.Format("Measurements Enabled,{0}\n", MeasurementString());
 				dc += string.Format("Epoch Setting,{0} Seconds\n",DeviceConfig.Epoch);
@@ -1534,7 +1534,7 @@ namespace Valdevia
 		/// </summary>
 		/// <param name="dt">The datetime, already in UTC.</param>
 		/// <returns>The datetime as a string.</returns>
-		private string LocalTime(DateTime dt)
+		private string UtcTimeString(DateTime dt)
 		{
 			string str = "";
 			str = dt.ToString("MM/dd/yyyy HH:mm:ss") + " UTC";
