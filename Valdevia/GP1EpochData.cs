@@ -1536,9 +1536,7 @@ namespace Valdevia
 		/// <returns>The datetime as a string.</returns>
 		private string UtcTimeString(DateTime dt)
 		{
-			string str = "";
-			str = dt.ToString("MM/dd/yyyy HH:mm:ss") + " UTC";
-			return str;
+			return dt.ToString("MM/dd/yyyy HH:mm:ss") + " UTC";
 		}
 		
 		private string ProgramAlertString(DeviceConfig config)
