@@ -569,8 +569,6 @@ namespace Valdevia
 							"Could not open file {0}: Invalid Epoch Data Records", _FileName));
 						return false;
 					}
-					//update the data record size
-					int size = (int)Math.Ceiling((double)DeviceConfig_t.DataRecordBitSize()/8);
 					for(int i = 0; i < RecordCount; i++)
 					{
 						EpochDataRecord r = new EpochDataRecord();
