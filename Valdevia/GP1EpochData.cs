@@ -1261,23 +1261,23 @@ namespace Valdevia
 		private string TimeSpanString(TimeSpan ts, bool fracsec)
 		{
 			List<string> sl = new List<string>();
-			bool d = false;
+			bool unitShown = false;
 			// Once a larger unit is shown, every smaller unit is shown even when zero. For
 			// example, 1 day and 5 seconds gives "1 Days 0 Hours 0 Minutes 5 Seconds".
 			if (ts.Days > 0)
 			{
 				sl.Add(string.Format("{0} Days", ts.Days));
-				d = true;
+				unitShown = true;
 			}
-			if (d || (ts.Hours > 0))
+			if (unitShown || (ts.Hours > 0))
 			{
 				sl.Add(string.Format("{0} Hours", ts.Hours));
-				d = true;
+				unitShown = true;
 			}
-			if (d || (ts.Minutes > 0))
+			if (unitShown || (ts.Minutes > 0))
 			{
 				sl.Add(string.Format("{0} Minutes", ts.Minutes));
-				d = true;
+				unitShown = true;
 			}
 			// A seconds entry is always added, so sl is never empty and "none" is never produced.
 			// Zero seconds prints "0 Second".
