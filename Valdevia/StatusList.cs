@@ -337,7 +337,7 @@ namespace Valdevia
                     TempG.DrawString(line.li.name, line.li.line_font, line.li.name_brush,
                         0, CurLineTop);
                     TempG.DrawString(line.li.value, line.li.line_font, line.li.value_brush,
-                        (float)MaxNameWidth, CurLineTop);
+                        MaxNameWidth, CurLineTop);
                 }
                 CurLineTop += line.li.line_font.Height;
             }
@@ -369,11 +369,11 @@ namespace Valdevia
                 // The message is only centred along an axis where it fits. For example, a
                 // 101-pixel-wide message in a 261-pixel viewport starts at X = 80. Otherwise it
                 // stays at 0.
-                RecToPrint.X += (float)(viewer1.ClientRectangle.Width - MsgSize.Width) / 2f;
+                RecToPrint.X += (viewer1.ClientRectangle.Width - MsgSize.Width) / 2f;
             }
             if (MsgSize.Height < viewer1.ClientRectangle.Height)
             {
-                RecToPrint.Y += (float)(viewer1.ClientRectangle.Height - MsgSize.Height) / 2f;
+                RecToPrint.Y += (viewer1.ClientRectangle.Height - MsgSize.Height) / 2f;
             }
 
             // NoWrap keeps the message on the lines it already has, matching the unwrapped
