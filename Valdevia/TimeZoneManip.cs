@@ -91,13 +91,13 @@ namespace Valdevia
                 Microsoft.Win32.RegistryKey time, nextkey;
                 string[] keynames;
                 string key = "Software\\Microsoft\\Windows NT\\CurrentVersion\\Time Zones";
-                time = (Microsoft.Win32.RegistryKey)localmachine.OpenSubKey(key);
+                time = localmachine.OpenSubKey(key);
                 keynames = time.GetSubKeyNames();
                 System.Collections.Hashtable timezones = new System.Collections.Hashtable();
                 TimeZoneInformation tzi; byte[] byteconv;
                 foreach(string keyname in keynames)
                 {
-                    nextkey = (Microsoft.Win32.RegistryKey)time.OpenSubKey(keyname);
+                    nextkey = time.OpenSubKey(keyname);
                     tzi = new TimeZoneInformation();
                     // The fields are reused: standardName holds the "Dlt" value and daylightName
                     // holds the display text.
