@@ -37,7 +37,7 @@ namespace Valdevia
 
         private void UpdateDeviceInfo()
         {
-            List<StatusList.lineitem> binds = new List<StatusList.lineitem>();
+            List<StatusList.lineitem> lines = new List<StatusList.lineitem>();
             Dormelia.sdcomm.DeviceIdentify id = null;
             Dormelia.ttr.DeviceInfo info = null;
             Dormelia.ttr.DeviceStatus status = null;
@@ -70,8 +70,8 @@ namespace Valdevia
 
             // MakeInfo dereferences every fetched object, so it only runs after all nine reads
             // succeed.
-            binds.AddRange(MakeInfo(percentbat, status, alerts, info, id, config, caps, passwd, notes));
-            lstDetail.UpdateStatus(binds);
+            lines.AddRange(MakeInfo(percentbat, status, alerts, info, id, config, caps, passwd, notes));
+            lstDetail.UpdateStatus(lines);
         }
 
         /// <summary>
