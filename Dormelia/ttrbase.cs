@@ -225,15 +225,15 @@ namespace Dormelia
 		/// </summary>
 		private int VerifyDevice(string SerialNumber)
 		{
-			UInt32 VID=0;
-			UInt32 PID=0;
+			UInt32 devtype=0;
+			UInt32 devid=0;
 			string serial="";
 			string descref="";
 
-			Driver.D2xx_GetDeviceInfo(ref VID,ref PID,ref serial,ref descref);
+			Driver.D2xx_GetDeviceInfo(ref devtype,ref devid,ref serial,ref descref);
 
 			// VIDPID holds VID and PID packed as one 32-bit value, VID in the high 16 bits.
-			if ((PID==VIDPID) && (serial==SerialNumber))   //Reject other r_Out device based on PID and Serial Number
+			if ((devid==VIDPID) && (serial==SerialNumber))   //Reject other r_Out device based on PID and Serial Number
 			{
 				return 1;
 			}
