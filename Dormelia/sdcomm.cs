@@ -360,7 +360,7 @@ namespace Dormelia
 		/// </summary>
 		public void ReceiveResponse(ref byte[] Response)
 		{
-			int num  = numretries;
+			int tries  = numretries;
 			int ret=0;
 
 			if (!this.connected) throw new TTR_Exception("ReceiveResponse: Device not connected",TTR_Exception.ERR_NOTCONNECTED);
@@ -373,13 +373,13 @@ namespace Dormelia
 
 				// The pre-decrement means the last failed attempt does not resend; the loop exits
 				// and the timeout below is thrown.
-				if ((--num)>0)
+				if ((--tries)>0)
 				{
 					System.Threading.Thread.Sleep(333);
 					this.SendLastCommand();
 				}
 
-			} while (num>0);
+			} while (tries>0);
 
 
 			if (ret!=TTR_Exception.ERR_NONE)
@@ -394,17 +394,17 @@ namespace Dormelia
 		/// </summary>
 		private int ReceiveFrameWS(ref byte[] Frame)
 		{
-			int num;
+			int ret;
 
 			bool loop = true;
 
 			while (loop)
 			{
-				num = ReceiveFrame(ref Frame);
+				ret = ReceiveFrame(ref Frame);
 				this.hexprint(2,"ReceiveFrameWS",Frame);
-				if (num != TTR_Exception.ERR_NONE)
+				if (ret != TTR_Exception.ERR_NONE)
 				{
-					return num;
+					return ret;
 				}
 
 				switch (Frame[0])
