@@ -56,7 +56,7 @@ namespace Dormelia {
                     System.Threading.Thread.Sleep(500);
                 }
             } catch (d2xx.D2xx_Exception ex) {
-                throw new TTR_Exception("BSL_Sync", 1, ex);
+                throw new TTR_Exception("BSL_Sync", TTR_Exception.ERR_D2XX, ex);
             }
 
             return 0;
@@ -166,7 +166,7 @@ namespace Dormelia {
                         // or one at the end of the file fails here or throws from GetString.
                         tmpStr = encoding.GetString(file, i + 1, 4);
                         if ( ValidateHEX(tmpStr) == 0 )
-                            throw new TTR_Exception("ParseTIText: Invalid Address Found", 6);
+                            throw new TTR_Exception("ParseTIText: Invalid Address Found", TTR_ERROR.PARAM);
                         cur_Valid = true;
                         cur.Address = Convert.ToUInt16(tmpStr, 16);
                         cur.Data = new byte[0];
@@ -182,13 +182,13 @@ namespace Dormelia {
                             tmpStr = encoding.GetString(file, i, 2);
 
                             if (ValidateHEX(tmpStr) == 0)
-                                throw new TTR_Exception("ParseTIText: Invalid Character Found VH", 6);
+                                throw new TTR_Exception("ParseTIText: Invalid Character Found VH", TTR_ERROR.PARAM);
                             buf_data.Add(Convert.ToByte(tmpStr, 16));
                             i++;
                         }
                         else {
                             // Any data that comes before the first '@' makes the image invalid.
-                            throw new TTR_Exception("ParseTIText: Invalid Character Found", 6);
+                            throw new TTR_Exception("ParseTIText: Invalid Character Found", TTR_ERROR.PARAM);
                         }
                         break;
                     }
@@ -315,7 +315,7 @@ namespace Dormelia {
                 Driver.D2xx_SetBaudRate(38400) ; // Switch baud rate to 38400.
             }
             catch (d2xx.D2xx_Exception ex) {
-                throw new TTR_Exception("BSL_ChangeBaudRate", 1, ex);
+                throw new TTR_Exception("BSL_ChangeBaudRate", TTR_Exception.ERR_D2XX, ex);
             }
 
             // The pause gives the device time to settle at the new rate before the next sync.
@@ -636,7 +636,7 @@ namespace Dormelia {
                 try {
                     n = (int)Driver.D2xx_GetQueueStatus();
                 } catch (d2xx.D2xx_Exception ex) {
-                    throw new TTR_Exception("BSL_ComTxRx", 1, ex);
+                    throw new TTR_Exception("BSL_ComTxRx", TTR_Exception.ERR_D2XX, ex);
                } 
             } while (i < (len_out + 6) && n == 0);
 
@@ -735,7 +735,7 @@ namespace Dormelia {
                 }
             }
             catch (d2xx.D2xx_Exception ex) {
-                throw new TTR_Exception("EnableBB", 1, ex);
+                throw new TTR_Exception("EnableBB", TTR_Exception.ERR_D2XX, ex);
             }
         }
 
@@ -770,7 +770,7 @@ namespace Dormelia {
 
                 EnableBB(false);
             } catch (d2xx.D2xx_Exception ex) {
-                throw new TTR_Exception("BSL_Enable", 1, ex);
+                throw new TTR_Exception("BSL_Enable", TTR_Exception.ERR_D2XX, ex);
             }
         }
 
@@ -785,7 +785,7 @@ namespace Dormelia {
                 if (num != 1)
                     throw new TTR_Exception("BSL_Enable: Did not send all specified data", TTR_ERROR.DATACNT);
             } catch (d2xx.D2xx_Exception ex) {
-                throw new TTR_Exception("BSL_Enable", 1, ex);
+                throw new TTR_Exception("BSL_Enable", TTR_Exception.ERR_D2XX, ex);
             }
         }
 
@@ -840,7 +840,7 @@ namespace Dormelia {
                     Driver.D2xx_Purge(3); /* Clear receive & Transit buffer */
                 }
             } catch (d2xx.D2xx_Exception ex) {
-                throw new TTR_Exception("BSL_Enable", 1, ex);
+                throw new TTR_Exception("BSL_Enable", TTR_Exception.ERR_D2XX, ex);
             }
         }
     }
