@@ -798,7 +798,7 @@ namespace Dormelia {
             try {
                 if (enable) {
                     Driver.D2xx_Purge(3); /* Clear receive & Transit buffer */
-                    Driver.D2xx_SetBaudRate(115200); /* Change to BAUD_BSL_ENTER. */
+                    Driver.D2xx_SetBaudRate(BAUD_BSL_ENTER); /* Change to BAUD_BSL_ENTER. */
                     System.Threading.Thread.Sleep(10);
                     
                     /* Set initial pin state.
@@ -824,7 +824,7 @@ namespace Dormelia {
                     System.Threading.Thread.Sleep(10);
                     System.Threading.Thread.Sleep(20);
                     
-                    Driver.D2xx_SetBaudRate(9600); /* Change baudrate to 9600 */
+                    Driver.D2xx_SetBaudRate(BAUD_BSL); /* Change baudrate to 9600 */
                     // Parity 2 is selected for bootloader traffic, and the else branch sets parity
                     // 0 to go back to normal operation.
                     Driver.D2xx_SetDataCharacteristics(8, 1, 2); /* Set 8 data bits */
@@ -834,7 +834,7 @@ namespace Dormelia {
                     // Leaving bootloader mode resets the device without the TCK pulses, then
                     // restores 125000 baud and no parity.
                     BSL_ResetMSP();
-                    Driver.D2xx_SetBaudRate(125000); /* Change to 125000 */
+                    Driver.D2xx_SetBaudRate(BAUD_TTR); /* Change to 125000 */
                     Driver.D2xx_SetDataCharacteristics(8, 1, 0); /* Set 8 data bits */
                     EnableBB(false);
                     Driver.D2xx_Purge(3); /* Clear receive & Transit buffer */
