@@ -42,7 +42,7 @@ namespace Dormelia {
 
             try {
                 for ( try_num = 0; try_num < 3; try_num++ ) {
-                    Driver.D2xx_Purge(1) ;
+                    Driver.D2xx_Purge(d2xx.FT_PURGE_RX) ;
                     im_data_out[0] = BSL_SYNC;
                     TransmittData(im_data_out, 1);
                     // Only a single ACK byte counts as synced. A timeout or any other byte retries
@@ -825,9 +825,9 @@ namespace Dormelia {
                     System.Threading.Thread.Sleep(20);
                     
                     Driver.D2xx_SetBaudRate(BAUD_BSL); /* Change baudrate to 9600 */
-                    // Parity 2 is selected for bootloader traffic, and the else branch sets parity
-                    // 0 to go back to normal operation.
-                    Driver.D2xx_SetDataCharacteristics(8, 1, 2); /* Set 8 data bits */
+                    // Even parity is selected for bootloader traffic, and the else branch sets no
+                    // parity to go back to normal operation.
+                    Driver.D2xx_SetDataCharacteristics(8, 1, d2xx.FT_PARITY_EVEN); /* Set 8 data bits */
                     EnableBB(false);
                     System.Threading.Thread.Sleep(500);
                 } else {
@@ -835,7 +835,7 @@ namespace Dormelia {
                     // restores 125000 baud and no parity.
                     BSL_ResetMSP();
                     Driver.D2xx_SetBaudRate(BAUD_TTR); /* Change to 125000 */
-                    Driver.D2xx_SetDataCharacteristics(8, 1, 0); /* Set 8 data bits */
+                    Driver.D2xx_SetDataCharacteristics(8, 1, d2xx.FT_PARITY_NONE); /* Set 8 data bits */
                     EnableBB(false);
                     Driver.D2xx_Purge(3); /* Clear receive & Transit buffer */
                 }

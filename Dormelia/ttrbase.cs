@@ -286,8 +286,8 @@ namespace Dormelia
 				//Reset our device to known state, and configure device for operation
 				Driver.D2xx_ResetDevice();   //Reset the device to defaults
 				Driver.D2xx_SetBaudRate(BAUD_TTR);
-				Driver.D2xx_SetDataCharacteristics(8,1,0);
-				Driver.D2xx_SetFlowControl(0, 0x00, 0x00);   //No Flow Control for r_Out
+				Driver.D2xx_SetDataCharacteristics(8,1,d2xx.FT_PARITY_NONE);
+				Driver.D2xx_SetFlowControl(d2xx.FT_FLOW_NONE, 0x00, 0x00);   //No Flow Control for r_Out
 				// Event character set to the stop byte, so the chip can flush a response as soon
 				// as its frame ends instead of waiting out the latency timer.
 				Driver.D2xx_SetChars(0xF2,0,0xFF,0);
