@@ -228,7 +228,6 @@ namespace Dormelia {
                     0xFF, 0xFF, 0xFF, 0xFF, 0xFF, 0xFF,
                     0xFF, 0xFF
                 };
-	    ProgramData pd;
 
             if (connected == false)
                 throw new TTR_Exception("BSL_ProgramDevice: Device not connected", TTR_ERROR.NODEVICE);
@@ -245,14 +244,11 @@ namespace Dormelia {
             BSL_Password(password_all);
 
             totalsize = 0;
-            foreach ( ProgramData i in pl ) {
-                pd = i;
+            foreach ( ProgramData pd in pl ) {
                 totalsize += pd.Data.Length;
             }
 
-            foreach ( ProgramData i in pl ) {
-                pd = i;
-
+            foreach ( ProgramData pd in pl ) {
                 // Offset and slope map each section's 0..1 progress onto the whole image. Example:
                 // with sections of 100 and 300 bytes, the second section runs from 0.25 with slope
                 // 0.75.
