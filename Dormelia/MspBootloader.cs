@@ -571,7 +571,7 @@ namespace Dormelia {
             for ( i = 0; i < length; i += 2 ) {
                 // Words are little-endian: the even-index byte is the low byte. The result is the
                 // XOR of all words, inverted.
-                w = (ushort)((ushort)data[i] | (ushort)((UInt16)data[i+1] << 8));
+                w = (ushort)(data[i] | (data[i+1] << 8));
                 Checksum ^= w;
             }
             return (ushort)(Checksum ^ 0xFFFF);
