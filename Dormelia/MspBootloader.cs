@@ -387,7 +387,7 @@ namespace Dormelia {
         public void BSL_ReadMemory(ushort Address, int NumBytes, ref byte[] Data) {
             byte[] data_out = new byte[0];
             byte[] data_in = new byte[0];
-            int ret, bytes_remain, data_270_offs = 0;
+            int ret, bytes_remain, data_offs = 0;
             int ind = 0;
 
             if (this.connected == false)
@@ -408,11 +408,11 @@ namespace Dormelia {
                  * the device for it's own reasons.
                  */
                 if ( Address % 2 != 0)
-                    data_270_offs = 1;
+                    data_offs = 1;
                 else
-                    data_270_offs = 0;
+                    data_offs = 0;
 
-                Array.Copy(data_in, data_270_offs, Data, ind, (bytes_remain <= BSL_TXRXBLOCK_SIZE) ? bytes_remain : BSL_TXRXBLOCK_SIZE);
+                Array.Copy(data_in, data_offs, Data, ind, (bytes_remain <= BSL_TXRXBLOCK_SIZE) ? bytes_remain : BSL_TXRXBLOCK_SIZE);
                 // All counters advance by a full block. bytes_remain can go negative on the last
                 // pass, which ends the loop.
                 Address += BSL_TXRXBLOCK_SIZE;
