@@ -590,7 +590,6 @@ namespace Dormelia {
             byte[] inch = new byte[1];
             int n; 
             int len_out;
-            int dsize;
 
             len_out = dataOut.Length;
 
