@@ -785,8 +785,6 @@ namespace Dormelia {
         }
 
         public void BSL_Enable(bool enable) {
-            byte[] data = new byte[10];
-
             if (connected == false)
                 throw new TTR_Exception("BSL_Enable: Device not connected", TTR_ERROR.NODEVICE) ;
 
