@@ -1941,9 +1941,8 @@ namespace Dormelia {
             Fram_Write(FRAM_CONFIG_BASE, buffer);
 
             //Clear out the time stamp
-            int Null = 0x0400;
             buffer = new byte[6];
-            Fram_Write(Null, buffer);
+            Fram_Write(FRAM_TIMESTAMP_BASE, buffer);
 
             //Place the config into the cache
             DeviceCache.config = config;
