@@ -3082,8 +3082,8 @@ namespace Dormelia {
                 Ort = new Orientation();
                 Alerts = new AlertFlags();
 				//Default the alert print flag for epoch mode
-                Alerts.AlertMask = 0x3FFF; //Don't print button alerts in epoch mode
-                Alerts.FlagMask = 0x10000; //Print button
+                Alerts.AlertMask = AlertFlags.ALERT_RECORD; //Don't print button alerts in epoch mode
+                Alerts.FlagMask = AlertFlags.ALERT_BUTTON; //Print button
             }
 
             public override string ToString() {
