@@ -253,10 +253,10 @@ namespace Dormelia {
 
 			if (resp.Length != 4) throw new ttrbase.TTR_Exception("GetTBR: Invalid response length", ttrbase.TTR_EXCEPTION_TYPE.INVALID_RESPONSE_LENGTH);
 
-			dco = (int)resp[2];
-			rsel = (int)resp[3];
+			dco = resp[2];
+			rsel = resp[3];
 
-			return ((int)resp[0] << 8) | ((int)resp[1]);
+			return (resp[0] << 8) | resp[1];
 		}
 
 		public int GetFreeRAM() {
@@ -271,7 +271,7 @@ namespace Dormelia {
 
 			if (resp.Length != 2) throw new ttrbase.TTR_Exception("GetFreeRAM: Invalid response length", ttrbase.TTR_EXCEPTION_TYPE.INVALID_RESPONSE_LENGTH);
 
-			return ((int)resp[0] << 8) | ((int)resp[1]);
+			return (resp[0] << 8) | resp[1];
 		}
 
         public UInt16 GetCodeCRC() {
@@ -823,7 +823,7 @@ namespace Dormelia {
 
             //Check the response
             if (resp.Length != 1) throw new ttrbase.TTR_Exception("Flash_Write: Invalid response length", ttrbase.TTR_EXCEPTION_TYPE.INVALID_RESPONSE_LENGTH);
-            if (resp[0] != (byte)1) throw new ttrbase.TTR_Exception("Flash_Write: Write Verify Failed", ttrbase.TTR_EXCEPTION_TYPE.WRITE_VERIFY_FAILED);
+            if (resp[0] != 1) throw new ttrbase.TTR_Exception("Flash_Write: Write Verify Failed", ttrbase.TTR_EXCEPTION_TYPE.WRITE_VERIFY_FAILED);
         }
 
         /// <summary>
@@ -984,7 +984,7 @@ namespace Dormelia {
             //Check the response
             if (resp.Length != 1) throw new ttrbase.TTR_Exception("GetAccelRange: Invalid response length", ttrbase.TTR_EXCEPTION_TYPE.INVALID_RESPONSE_LENGTH);
 
-            return (int)resp[0];
+            return resp[0];
         }
 
         public void TrackingEnable(bool en) {
@@ -1108,7 +1108,7 @@ namespace Dormelia {
                 hexprint(2, "Fram_Write", resp);
 
                 if (resp.Length != 1) throw new ttrbase.TTR_Exception("Fram_Write: Invalid response length", ttrbase.TTR_EXCEPTION_TYPE.INVALID_RESPONSE_LENGTH);
-                if (resp[0] != (byte)1) throw new ttrbase.TTR_Exception("Fram_Write: Write Verify Failed", ttrbase.TTR_EXCEPTION_TYPE.WRITE_VERIFY_FAILED);
+                if (resp[0] != 1) throw new ttrbase.TTR_Exception("Fram_Write: Write Verify Failed", ttrbase.TTR_EXCEPTION_TYPE.WRITE_VERIFY_FAILED);
 
                 pos += num;
                 rem -= num;
@@ -2193,7 +2193,7 @@ namespace Dormelia {
 
             // A leading 1 means a reading is present. Otherwise 0 is returned and the ref
             // arguments are left unchanged.
-            if (resp[0] == (byte)1) {
+            if (resp[0] == 1) {
                 X = ttrbase.ExtractU16(resp, 1);
                 Y = ttrbase.ExtractU16(resp, 3);
                 Z = ttrbase.ExtractU16(resp, 5);
@@ -2244,8 +2244,8 @@ namespace Dormelia {
 
             if (resp.Length < 3) throw new ttrbase.TTR_Exception("GetSamples: Invalid response length", ttrbase.TTR_EXCEPTION_TYPE.INVALID_RESPONSE_LENGTH);
 
-            num = (int)resp[0];
-			Ort = (byte)resp[1];
+            num = resp[0];
+			Ort = resp[1];
 
             // Each sample takes 8 bytes after a 3-byte header. The count comes from byte 0 and the
             // orientation from byte 1. X, Y and Z are shifted by the offset 16348, while VM is
@@ -2258,10 +2258,10 @@ namespace Dormelia {
                 Z = new int[num];
                 VM = new int[num];
                 for (int i = 0; i < num; i++) {
-                    X[i] = ((int)ttrbase.ExtractU16(resp, (i * 8) + 3)) - 16348;
-                    Y[i] = ((int)ttrbase.ExtractU16(resp, (i * 8) + 5)) - 16348;
-                    Z[i] = ((int)ttrbase.ExtractU16(resp, (i * 8) + 7)) - 16348;
-                    VM[i] = ((int)ttrbase.ExtractU16(resp, (i * 8) + 9));
+                    X[i] = ttrbase.ExtractU16(resp, (i * 8) + 3) - 16348;
+                    Y[i] = ttrbase.ExtractU16(resp, (i * 8) + 5) - 16348;
+                    Z[i] = ttrbase.ExtractU16(resp, (i * 8) + 7) - 16348;
+                    VM[i] = ttrbase.ExtractU16(resp, (i * 8) + 9);
                 }
                 return 1;
             }
@@ -2283,7 +2283,7 @@ namespace Dormelia {
 
             if (resp.Length < 3) throw new ttrbase.TTR_Exception("FilterTest: Invalid response length", ttrbase.TTR_EXCEPTION_TYPE.INVALID_RESPONSE_LENGTH);
 
-            num = (int)resp[0];
+            num = resp[0];
 
             if (resp.Length != ((num * 8) + 3)) throw new ttrbase.TTR_Exception("FilterTest: Invalid response length", ttrbase.TTR_EXCEPTION_TYPE.INVALID_RESPONSE_LENGTH);
 
@@ -2293,10 +2293,10 @@ namespace Dormelia {
                 LP = new int[num];
                 HLP = new int[num];
                 for (int i = 0; i < num; i++) {
-                    NF[i] = ((int)ttrbase.ExtractU16(resp, (i * 8) + 3)) - 16348;
-                    HP[i] = ((int)ttrbase.ExtractU16(resp, (i * 8) + 5)) - 16348;
-                    LP[i] = ((int)ttrbase.ExtractU16(resp, (i * 8) + 7)) - 16348;
-                    HLP[i] = ((int)ttrbase.ExtractU16(resp, (i * 8) + 9)) - 16348;
+                    NF[i] = ttrbase.ExtractU16(resp, (i * 8) + 3) - 16348;
+                    HP[i] = ttrbase.ExtractU16(resp, (i * 8) + 5) - 16348;
+                    LP[i] = ttrbase.ExtractU16(resp, (i * 8) + 7) - 16348;
+                    HLP[i] = ttrbase.ExtractU16(resp, (i * 8) + 9) - 16348;
                 }
                 return 1;
             }
