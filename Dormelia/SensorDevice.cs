@@ -1900,8 +1900,8 @@ namespace Dormelia {
             cmdmake.add_u16((UInt16)Math.Round((config.VM_Max * 100.0)));
             cmdmake.add_u16((UInt16)Math.Round((config.VM_Mean * 100.0)));
 
-            cmdmake.add_s16((Int16)(ConvertTemperatureS16(config.Temp_Low)));
-            cmdmake.add_s16((Int16)(ConvertTemperatureS16(config.Temp_High)));
+            cmdmake.add_s16(ConvertTemperatureS16(config.Temp_Low));
+            cmdmake.add_s16(ConvertTemperatureS16(config.Temp_High));
 
             cmdmake.add_u32(config.AlertEnable.Alerts);
 
@@ -2571,30 +2571,30 @@ namespace Dormelia {
             cmdmake.add_s16(cal.Temperature);
             cmdmake.add_u16(cal.LowBatThreshold);
 
-            for (int i = 0; i < 100; i++) cmdmake.add_s16((Int16)(cal.OffsetX1[i]));
-            for (int i = 0; i < 100; i++) cmdmake.add_s16((Int16)(cal.SlopeX1[i]));
-            for (int i = 0; i < 100; i++) cmdmake.add_s16((Int16)(cal.OffsetY1[i]));
-            for (int i = 0; i < 100; i++) cmdmake.add_s16((Int16)(cal.SlopeY1[i]));
-            for (int i = 0; i < 100; i++) cmdmake.add_s16((Int16)(cal.OffsetZ1[i]));
-            for (int i = 0; i < 100; i++) cmdmake.add_s16((Int16)(cal.SlopeZ1[i]));
-            for (int i = 0; i < 100; i++) cmdmake.add_s16((Int16)(cal.OffsetX2[i]));
-            for (int i = 0; i < 100; i++) cmdmake.add_s16((Int16)(cal.SlopeX2[i]));
-            for (int i = 0; i < 100; i++) cmdmake.add_s16((Int16)(cal.OffsetY2[i]));
-            for (int i = 0; i < 100; i++) cmdmake.add_s16((Int16)(cal.SlopeY2[i]));
-            for (int i = 0; i < 100; i++) cmdmake.add_s16((Int16)(cal.OffsetZ2[i]));
-            for (int i = 0; i < 100; i++) cmdmake.add_s16((Int16)(cal.SlopeZ2[i]));
-            for (int i = 0; i < 100; i++) cmdmake.add_s16((Int16)(cal.OffsetX3[i]));
-            for (int i = 0; i < 100; i++) cmdmake.add_s16((Int16)(cal.SlopeX3[i]));
-            for (int i = 0; i < 100; i++) cmdmake.add_s16((Int16)(cal.OffsetY3[i]));
-            for (int i = 0; i < 100; i++) cmdmake.add_s16((Int16)(cal.SlopeY3[i]));
-            for (int i = 0; i < 100; i++) cmdmake.add_s16((Int16)(cal.OffsetZ3[i]));
-            for (int i = 0; i < 100; i++) cmdmake.add_s16((Int16)(cal.SlopeZ3[i]));
-            for (int i = 0; i < 100; i++) cmdmake.add_s16((Int16)(cal.OffsetX4[i]));
-            for (int i = 0; i < 100; i++) cmdmake.add_s16((Int16)(cal.SlopeX4[i]));
-            for (int i = 0; i < 100; i++) cmdmake.add_s16((Int16)(cal.OffsetY4[i]));
-            for (int i = 0; i < 100; i++) cmdmake.add_s16((Int16)(cal.SlopeY4[i]));
-            for (int i = 0; i < 100; i++) cmdmake.add_s16((Int16)(cal.OffsetZ4[i]));
-            for (int i = 0; i < 100; i++) cmdmake.add_s16((Int16)(cal.SlopeZ4[i]));
+            for (int i = 0; i < 100; i++) cmdmake.add_s16(cal.OffsetX1[i]);
+            for (int i = 0; i < 100; i++) cmdmake.add_s16(cal.SlopeX1[i]);
+            for (int i = 0; i < 100; i++) cmdmake.add_s16(cal.OffsetY1[i]);
+            for (int i = 0; i < 100; i++) cmdmake.add_s16(cal.SlopeY1[i]);
+            for (int i = 0; i < 100; i++) cmdmake.add_s16(cal.OffsetZ1[i]);
+            for (int i = 0; i < 100; i++) cmdmake.add_s16(cal.SlopeZ1[i]);
+            for (int i = 0; i < 100; i++) cmdmake.add_s16(cal.OffsetX2[i]);
+            for (int i = 0; i < 100; i++) cmdmake.add_s16(cal.SlopeX2[i]);
+            for (int i = 0; i < 100; i++) cmdmake.add_s16(cal.OffsetY2[i]);
+            for (int i = 0; i < 100; i++) cmdmake.add_s16(cal.SlopeY2[i]);
+            for (int i = 0; i < 100; i++) cmdmake.add_s16(cal.OffsetZ2[i]);
+            for (int i = 0; i < 100; i++) cmdmake.add_s16(cal.SlopeZ2[i]);
+            for (int i = 0; i < 100; i++) cmdmake.add_s16(cal.OffsetX3[i]);
+            for (int i = 0; i < 100; i++) cmdmake.add_s16(cal.SlopeX3[i]);
+            for (int i = 0; i < 100; i++) cmdmake.add_s16(cal.OffsetY3[i]);
+            for (int i = 0; i < 100; i++) cmdmake.add_s16(cal.SlopeY3[i]);
+            for (int i = 0; i < 100; i++) cmdmake.add_s16(cal.OffsetZ3[i]);
+            for (int i = 0; i < 100; i++) cmdmake.add_s16(cal.SlopeZ3[i]);
+            for (int i = 0; i < 100; i++) cmdmake.add_s16(cal.OffsetX4[i]);
+            for (int i = 0; i < 100; i++) cmdmake.add_s16(cal.SlopeX4[i]);
+            for (int i = 0; i < 100; i++) cmdmake.add_s16(cal.OffsetY4[i]);
+            for (int i = 0; i < 100; i++) cmdmake.add_s16(cal.SlopeY4[i]);
+            for (int i = 0; i < 100; i++) cmdmake.add_s16(cal.OffsetZ4[i]);
+            for (int i = 0; i < 100; i++) cmdmake.add_s16(cal.SlopeZ4[i]);
 
             cmdmake.add_datetime(cal.CalDate, 32);
 
