@@ -2050,7 +2050,7 @@ namespace Dormelia {
         /// is 25.0 degrees.
         /// </summary>
         internal static double ConvertTemperature(Int16 temp) {
-            return (double)(temp / 128.0);
+            return temp / 128.0;
         }
 
         /// <summary>
@@ -3689,7 +3689,7 @@ namespace Dormelia {
                 // The first record is stamped at InitTime plus SecondsFromInit. The next one
                 // follows after SecondsTillEpoch when that is positive, and each after that
                 // follows by config.Epoch.
-                starttime = starttime.AddSeconds((double)tstamp.SecondsFromInit);
+                starttime = starttime.AddSeconds(tstamp.SecondsFromInit);
                 if (tstamp.SecondsTillEpoch > 0.0) firstepoch = true;
                 foreach (EpochDataRecord rec in records) {
                     rec.TimeStamp = starttime.AddSeconds(offset);
@@ -3777,7 +3777,7 @@ namespace Dormelia {
 
             if (records.Count > 0) {
                 starttime = config.InitTime;
-                starttime = starttime.AddSeconds((double)tstamp.SecondsFromInit);
+                starttime = starttime.AddSeconds(tstamp.SecondsFromInit);
                 if (tstamp.SecondsTillEpoch > 0.0) firstepoch = true;
                 foreach (AverageDataRecord rec in records) {
                     rec.TimeStamp = starttime.AddSeconds(offset);
@@ -3877,7 +3877,7 @@ namespace Dormelia {
 
             if (records.Count > 0) {
                 starttime = config.InitTime;
-                starttime = starttime.AddSeconds((double)tstamp.SecondsFromInit);
+                starttime = starttime.AddSeconds(tstamp.SecondsFromInit);
                 if (tstamp.SecondsTillEpoch > 0.0) firstepoch = true;
                 foreach (TiltDataRecord rec in records) {
                     rec.TimeStamp = starttime.AddSeconds(offset);
