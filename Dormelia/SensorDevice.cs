@@ -4233,7 +4233,6 @@ namespace Dormelia {
             /// here reads.
             /// </summary>
             public byte[] ToArrayCRC() {
-                byte[] ret;
                 byte[] temp = cmd.ToArray();
                 byte[] buffer = new byte[temp.Length + 2];
 
@@ -4243,9 +4242,7 @@ namespace Dormelia {
                 buffer[1] = (byte)((crc & 0xFF));
                 Array.Copy(temp, 0, buffer, 0 + 2, temp.Length);
 
-                ret = buffer;
-
-                return ret;
+                return buffer;
             }
         }
 
