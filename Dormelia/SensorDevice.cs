@@ -2210,9 +2210,9 @@ namespace Dormelia {
         }
 
         public int GetSamples(ref int[] X, ref int[] Y, ref int[] Z) {
-			byte buf = 0;
-			int[] bufa = new int[0];
-			return GetSamples(ref X, ref Y, ref Z, ref bufa, ref buf);
+			byte Ort = 0;
+			int[] VM = new int[0];
+			return GetSamples(ref X, ref Y, ref Z, ref VM, ref Ort);
 		}
 
         public int GetSamples(ref int[] X, ref int[] Y, ref int[] Z, 
