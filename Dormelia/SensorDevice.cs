@@ -4002,7 +4002,7 @@ namespace Dormelia {
             double vbat = GetVBat();
             // Maps 1.8 V to 0 and 3.0 V to 1: the slope is 1/1.2 and the offset is 1 − 3·slope.
             // For example, 2.4 V gives 0.5.
-            double slope = 0.8333333333333334;
+            double slope = 1.0 / 1.2;
             double offset = 1.0 - slope * 3.0;
 
             //Scale 1.8V to 3.0V onto 0 to 1
