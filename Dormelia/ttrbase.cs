@@ -588,8 +588,7 @@ namespace Dormelia
 		protected static bool ExtractDateTime(byte[] Data, int index, int length, out DateTime dt)
 		{
 			string dtstr = ExtractString(Data,index,length);
-			bool ret = DateTime.TryParseExact(dtstr, "MM/dd/yyyy HH:mm:ss", new CultureInfo("en-US", false), DateTimeStyles.None, out dt);
-			return ret;
+			return DateTime.TryParseExact(dtstr, "MM/dd/yyyy HH:mm:ss", new CultureInfo("en-US", false), DateTimeStyles.None, out dt);
 		}
 		/// <summary>
 		/// Decodes length bytes as ASCII and cuts at the first NUL; with no NUL the full length is
@@ -640,10 +639,8 @@ namespace Dormelia
 		}
 		protected static UInt16 ExtractU16(byte[] Data, int index)
 		{
-			UInt16 data;
-			data = (UInt16)(Data[index + 0] << 8 |
+			return (UInt16)(Data[index + 0] << 8 |
 							 Data[index + 1] << 0);
-			return data;
 		}
 		/// <summary>
 		/// Big-endian, e.g. 00 00 01 02 gives 258.
