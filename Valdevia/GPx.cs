@@ -417,17 +417,17 @@ namespace Valdevia
 
         /// <summary>
         /// Empty batches are not forwarded, so the document only sees ticks that carry samples. The
-        /// button state and timestamp travel with each batch.
+        /// button state and missed-sample count travel with each batch.
         /// </summary>
         private void StreamUpdate()
         {
             List<ttr.RawDataRecord> recs;
             bool buttonstate;
-            int timestamp;
+            int missed;
 
             try
             {
-                recs = tt.GetSamples(out timestamp);
+                recs = tt.GetSamples(out missed);
                 buttonstate = tt.GetButtonState();
             }
             catch (ttrbase.TTR_Exception xcp)
@@ -439,7 +439,7 @@ namespace Valdevia
             if (recs.Count > 0)
             {
                 GPxStreamData sd = (GPxStreamData)mAttachedDoc;
-                sd.StreamData(buttonstate, timestamp, recs);
+                sd.StreamData(buttonstate, missed, recs);
             }
         }
 
