@@ -983,18 +983,18 @@ namespace Valdevia
         /// </summary>
         private void SetStreamGui()
         {
-            bool sup = false;
+            bool enabled = false;
 
             if (mAttachedDoc == null)
-                sup = true;
-            tsMen_Device_Initialize.Enabled = sup;
-            tsMen_Device_Download.Enabled = sup;
-            tsMen_Device_Status.Enabled = sup;
-            tsMen_Device_Erase.Enabled = sup;
-            tsMen_Device_Protect.Enabled = sup;
-            tsBtn_Init.Enabled = sup;
-            tsBtn_Download.Enabled = sup;
-            tsBtn_Status.Enabled = sup;
+                enabled = true;
+            tsMen_Device_Initialize.Enabled = enabled;
+            tsMen_Device_Download.Enabled = enabled;
+            tsMen_Device_Status.Enabled = enabled;
+            tsMen_Device_Erase.Enabled = enabled;
+            tsMen_Device_Protect.Enabled = enabled;
+            tsBtn_Init.Enabled = enabled;
+            tsBtn_Download.Enabled = enabled;
+            tsBtn_Status.Enabled = enabled;
         }
     }
 }
