@@ -753,7 +753,7 @@ namespace Valdevia
                     {     // IF THE STATE WENT TO LIVE OUT OF START WELL, IF WESVALDEVIA COMES UP
                         // BEFORE THE DEVICE IS DISCONNECTED(?) AND IT'S LEFT STREAMING MODE
                         tt.SampleStreamingEnable(false);
-                        tt.SetLED(1, 25, 0, 0, 0, 0);
+                        tt.SetLED(SensorDevice.LED_CMD_RESET, SensorDevice.LED_PRIO_COMMAND, SensorDevice.LED_NONE, 0, 0, 0);
 
                     }
                     // Runs on every successful connect, whether or not the device was streaming.

@@ -159,11 +159,11 @@ namespace Valdevia
             mStreamSamples = en;
             if (en)
             {
-                tt.SetLED(3, 25, 2, 0, 0, 0);
+                tt.SetLED(SensorDevice.LED_CMD_ON, SensorDevice.LED_PRIO_COMMAND, SensorDevice.LED_GREEN, 0, 0, 0);
             }
             else
             {
-                tt.SetLED(3, 25, 1, 0, 0, 0);
+                tt.SetLED(SensorDevice.LED_CMD_ON, SensorDevice.LED_PRIO_COMMAND, SensorDevice.LED_RED, 0, 0, 0);
             }
             return true;
         }
@@ -214,7 +214,7 @@ namespace Valdevia
                 tt.SingleStepEnable(false);
                 tt.AccelPurge();
                 tt.SampleStreamingEnable(true);
-                tt.SetLED(3, 25, 1, 0, 0, 0);
+                tt.SetLED(SensorDevice.LED_CMD_ON, SensorDevice.LED_PRIO_COMMAND, SensorDevice.LED_RED, 0, 0, 0);
                 // Streaming starts paused; StartStreaming(true) sets this flag and the matching
                 // LED.
                 mStreamSamples = false;
@@ -254,7 +254,7 @@ namespace Valdevia
                 try
                 {
                     tt.SampleStreamingEnable(false);
-                    tt.SetLED(1, 25, 0, 0, 0, 0);
+                    tt.SetLED(SensorDevice.LED_CMD_RESET, SensorDevice.LED_PRIO_COMMAND, SensorDevice.LED_NONE, 0, 0, 0);
                 }
                 catch (ttrbase.TTR_Exception xcp)
                 {
