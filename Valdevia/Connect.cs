@@ -242,7 +242,7 @@ namespace Valdevia
             if (RedownloadData)
             {
                 // The user is warned only when the old data is not first saved by the backup tool.
-                if (MessagePopup.Show(this, "The device will be erased durring the update process, please backup any data before proceeding. Would you like to continue?", "Continue", 2) != DialogResult.Yes)
+                if (MessagePopup.Show(this, "The device will be erased durring the update process, please backup any data before proceeding. Would you like to continue?", "Continue", MessagePopup.TYPE_YES_NO) != DialogResult.Yes)
                 {
                     return;
                 }
@@ -702,7 +702,7 @@ namespace Valdevia
         }
         /// <summary>
         /// Connects with the cached password, and asks for one only when the device reports it is
-        /// locked. Error code 9 is treated as a wrong password: the cache is cleared and the loop
+        /// locked. ERR_LOCKED (9) is treated as a wrong password: the cache is cleared and the loop
         /// asks again. Other device errors rebuild the list and are rethrown. Returns false only
         /// when the user cancels.
         /// </summary>
@@ -720,7 +720,7 @@ namespace Valdevia
                 try
                 {
                     // A cached password is tried without checking the lock first. If it is wrong,
-                    // the code 9 path clears it and retries.
+                    // the ERR_LOCKED path clears it and retries.
                     if (device.Password == "")
                     {
                         Pdlg.Password = "";
@@ -762,7 +762,7 @@ namespace Valdevia
                 }
                 catch (TTR_Exception ex)
                 {
-                    if (ex.ErrorCode == 9)
+                    if (ex.ErrorCode == TTR_Exception.ERR_LOCKED)
                     {
                         MessagePopup.Show(this, "Invalid Password, please try again");
                         device.Password = "";
