@@ -159,11 +159,11 @@ namespace Valdevia
         string GetSNF()
         {
             DirectoryInfo di = new DirectoryInfo(Application.StartupPath);
-            FileInfo[] TXTFiles = di.GetFiles("*.snf", SearchOption.TopDirectoryOnly);
+            FileInfo[] SNFFiles = di.GetFiles("*.snf", SearchOption.TopDirectoryOnly);
 
             // When several package files exist, which one comes first depends on the order
             // GetFiles returns.
-            if (TXTFiles.Length > 0) return TXTFiles[0].FullName;
+            if (SNFFiles.Length > 0) return SNFFiles[0].FullName;
 
             return "";
         }
