@@ -852,12 +852,12 @@ namespace Valdevia
                     // Free memory is 100 minus the used share of pages. For example, 250 of 1000
                     // pages used shows 75%. A zero page maximum divides to infinity or NaN in
                     // doubles rather than throwing.
-                    double Used = (double)status.Data_Flash_Count / (double)config.Data_Flash_Max_Pages;
+                    double Used = (double)status.Data_Flash_Count / config.Data_Flash_Max_Pages;
                     AddItem(lines, "Free Data Memory", string.Format("{0:0}%", 100.0 - (Used * 100.0)));
                 }
                 if (config.Event_Enable)
                 {
-                    double Used = (double)status.Event_Flash_Count / (double)config.Event_Flash_Max_Pages;
+                    double Used = (double)status.Event_Flash_Count / config.Event_Flash_Max_Pages;
                     AddItem(lines, "Free Event Memory", string.Format("{0:0}%", 100.0 - (Used * 100.0)));
                 }
                 string Alert = AlertString(alerts);
