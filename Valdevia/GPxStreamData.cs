@@ -134,7 +134,7 @@ namespace Valdevia
                 BinaryReader br = new BinaryReader(stream);
                 int version = br.ReadUInt16();
                 if (version != 0)
-                    throw (new TTR_Exception("Deserialize: Unsupported serial stream", 12));
+                    throw (new TTR_Exception("Deserialize: Unsupported serial stream", TTR_Exceptions.BAD_SERIAL_STREAM));
                 Timestamp = DateTime.FromBinary(br.ReadInt64());
                 Notes = br.ReadString();
                 AccelRange = br.ReadDouble();
@@ -192,7 +192,7 @@ namespace Valdevia
                 BinaryReader br = new BinaryReader(stream);
                 int version = br.ReadUInt16();
                 if (version != 0)
-                    throw (new TTR_Exception("Deserialize: Unsupported serial stream", 12));
+                    throw (new TTR_Exception("Deserialize: Unsupported serial stream", TTR_Exceptions.BAD_SERIAL_STREAM));
             }
         }
         #endregion
