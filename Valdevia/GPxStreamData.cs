@@ -146,9 +146,9 @@ namespace Valdevia
                     // catch in OpenFile turns such failures into a message.
                     BitExtractor bx = new BitExtractor(br.ReadBytes(8));
                     double x, y, z;
-                    x = ((double)bx.Extract_s32(18)) / (double)1000.0;
-                    y = ((double)bx.Extract_s32(18)) / (double)1000.0;
-                    z = ((double)bx.Extract_s32(18)) / (double)1000.0;
+                    x = bx.Extract_s32(18) / 1000.0;
+                    y = bx.Extract_s32(18) / 1000.0;
+                    z = bx.Extract_s32(18) / 1000.0;
                     X.Add(x);
                     Y.Add(y);
                     Z.Add(z);
@@ -156,7 +156,7 @@ namespace Valdevia
                     // already-rounded X, Y and Z, so it can differ slightly from the value
                     // computed while recording.
                     VM.Add(Math.Round(Utilities.ComputeVM(x,y,z), 3));
-                    double temp = (((double)bx.Extract_u16(10)) - 200.0) / 10.0;
+                    double temp = (bx.Extract_u16(10) - 200.0) / 10.0;
                     Temperature.Add(temp);
 
                 }
@@ -878,7 +878,7 @@ namespace Valdevia
                         // DataView gets one entry for each stored segment, keeping the two lists
                         // the same length.
                         this.GUISettings.DataView.Add(CurrentDataView);
-                        DateTime timestamp = CurrentStreamSet.Timestamp.AddSeconds((double)CurrentStreamSet.X.Count * 0.01);
+                        DateTime timestamp = CurrentStreamSet.Timestamp.AddSeconds(CurrentStreamSet.X.Count * 0.01);
 
                         CurrentStreamSet = new StreamDataSet();
 
