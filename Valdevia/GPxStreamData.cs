@@ -915,7 +915,7 @@ namespace Valdevia
         /// </summary>
         void UpdateRecordState(bool rec)
         {
-            CGUISettings_DataView tempDataView = null;
+            CGUISettings_DataView oldDataView = null;
 
             if (rec == false)
             {
@@ -962,16 +962,16 @@ namespace Valdevia
                 // This assumes a device is attached; ts_Record_Click only passes true when one is,
                 // and StreamData only runs with a device.
                 CurrentStreamSet.AccelRange = ((GPx)mDevice).GetGRangeValue();
-                tempDataView = this.CurrentDataView;
+                oldDataView = this.CurrentDataView;
                 CurrentDataView = new CGUISettings_DataView();
                 CurrentDataView.Temp = false;       // Don't appropriate too much
 
-                if (tempDataView != null)
+                if (oldDataView != null)
                 {
-                    CurrentDataView.X = tempDataView.X;
-                    CurrentDataView.Y = tempDataView.Y;
-                    CurrentDataView.Z = tempDataView.Z;
-                    CurrentDataView.VM = tempDataView.VM;
+                    CurrentDataView.X = oldDataView.X;
+                    CurrentDataView.Y = oldDataView.Y;
+                    CurrentDataView.Z = oldDataView.Z;
+                    CurrentDataView.VM = oldDataView.VM;
 
                 }
                 // mRecord is set before streaming starts, so the first batch from the device is
