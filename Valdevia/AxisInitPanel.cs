@@ -230,7 +230,7 @@ namespace Valdevia
             txtAlertAverageMin.InitValues(AvgMin, true, -20.0, 20.0, true, true, Properties.Resources.Init_DataRecorder_AS_Alert_Average_Min, "Average Min");
             // The count is edited as a double in the range 1..4000. The ValuePlaces set below
             // forces whole numbers.
-            txtAlertTC.InitValues((double)TCCount, true, 1.0, 4000.0, true, true, Properties.Resources.Init_DataRecorder_AS_Alert_TC, "Threshold Count");
+            txtAlertTC.InitValues(TCCount, true, 1.0, 4000.0, true, true, Properties.Resources.Init_DataRecorder_AS_Alert_TC, "Threshold Count");
 
             // A blank alert box counts as invalid rather than defaulting to a value.
             txtAlertMax.BlankValid = false;
