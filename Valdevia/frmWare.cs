@@ -1112,20 +1112,20 @@ namespace Valdevia
                 );
                 Brush brandBrush = new SolidBrush(brandC1);
                 Font brandFont = new Font(fontFam, fontSize, FontStyle.Bold | FontStyle.Italic, GraphicsUnit.Pixel);
-                SizeF bandNameSize = g.MeasureString(brandName, brandFont, clientArea.Width, new StringFormat());
+                SizeF brandNameSize = g.MeasureString(brandName, brandFont, clientArea.Width, new StringFormat());
 
-                fontSize /= (bandNameSize.Width) / (clientArea.Width * 0.8f);
+                fontSize /= (brandNameSize.Width) / (clientArea.Width * 0.8f);
                 brandFont.Dispose();
                 brandFont = new Font(fontFam, fontSize, FontStyle.Bold | FontStyle.Italic, GraphicsUnit.Pixel);
-                bandNameSize = g.MeasureString(brandName, brandFont, clientArea.Width, new StringFormat());
+                brandNameSize = g.MeasureString(brandName, brandFont, clientArea.Width, new StringFormat());
                 Font taglineFont = new Font("Palatino Linotype", fontSize * 0.35f, FontStyle.Regular, GraphicsUnit.Pixel);
                 SizeF taglineSize = g.MeasureString(brandTag, taglineFont, clientArea.Width, new StringFormat());
 
-                RectangleF titlePos = new RectangleF(clientArea.Location, bandNameSize);
-                if (bandNameSize.Width < clientArea.Width)
-                    titlePos.X = (clientArea.Width - bandNameSize.Width) / 2;
-                if (bandNameSize.Height < clientArea.Height)
-                    titlePos.Y = (clientArea.Height - bandNameSize.Height) / 2;
+                RectangleF titlePos = new RectangleF(clientArea.Location, brandNameSize);
+                if (brandNameSize.Width < clientArea.Width)
+                    titlePos.X = (clientArea.Width - brandNameSize.Width) / 2;
+                if (brandNameSize.Height < clientArea.Height)
+                    titlePos.Y = (clientArea.Height - brandNameSize.Height) / 2;
 
                 RectangleF tagPos = new RectangleF(clientArea.Location, taglineSize);
                 if (taglineSize.Width < clientArea.Width)
