@@ -1023,7 +1023,7 @@ namespace Valdevia
             if (mDocument == null)
                 return;
 
-            SaveFileDialog ofd = new SaveFileDialog();
+            SaveFileDialog sfd = new SaveFileDialog();
 
             string tmpFile = "";
 
@@ -1036,18 +1036,18 @@ namespace Valdevia
                 tmpFile = System.IO.Path.GetFileNameWithoutExtension(mDocument.DocumentFileName);
             }
 
-            ofd.Title = "Export Data";
-            ofd.Filter = "Comma separated values (*.csv)|*.csv|All files (*.*)|*.*";
-            ofd.FilterIndex = 1;
-            ofd.RestoreDirectory = true;
-            ofd.FileName = tmpFile;
+            sfd.Title = "Export Data";
+            sfd.Filter = "Comma separated values (*.csv)|*.csv|All files (*.*)|*.*";
+            sfd.FilterIndex = 1;
+            sfd.RestoreDirectory = true;
+            sfd.FileName = tmpFile;
 
-            if (ofd.ShowDialog() != System.Windows.Forms.DialogResult.OK)
+            if (sfd.ShowDialog() != System.Windows.Forms.DialogResult.OK)
             {
                 return;
             }
 
-            this.mDocument.ExportFile(ofd.FileName);
+            this.mDocument.ExportFile(sfd.FileName);
 
         }
 
