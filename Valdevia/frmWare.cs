@@ -679,13 +679,10 @@ namespace Valdevia
 
         private void UpdateMRUList(string newfile)
         {
-            string oldfile;
-
             // Stop if the file is already in the list
             foreach (string f in mru)
             {
-                oldfile = f;
-                if (newfile == oldfile)
+                if (newfile == f)
                     return;
             }
             // Limit the now unique results to 10
@@ -697,8 +694,7 @@ namespace Valdevia
 
             foreach (string f in mru)
             {
-                oldfile = f;
-                strings.Add(oldfile);
+                strings.Add(f);
             }
 
             Valdevia.Properties.Settings.Default.MRU = strings;
