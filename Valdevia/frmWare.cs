@@ -1148,7 +1148,6 @@ namespace Valdevia
         private void AddTestButton(string Name, ToolStrip ts, EventHandler evt)
         {
             ToolStripButton tsb = new ToolStripButton();
-            string Tag = string.Format("btn_Test{0}", Name);
 
             ts.Items.Add(tsb);
             tsb.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
