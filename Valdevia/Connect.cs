@@ -286,9 +286,9 @@ namespace Valdevia
             {
                 // INSTALLATIONS THAT WEREN'T UPDATED TO THE LATEST VERSION WITH THE PATCH TOOL WERE INSTALLED INTO THIS FOLDER INSTEAD OF 1.2.0.3
                 // WHICH WOULD HAVE BEEN THE CORRECT FOLDER TO INSTALL IN. A CHECK IS BEING ADDED SO UPGRADES OF SENS-1.2 INSTALLATIONS SHOULD WORK CORRECTLY
-                string Downloader2 = "{0}/Plugins/Downloader/{1}.{2}.{3}/Downloader.exe";
+                string DownloaderNoBuild = "{0}/Plugins/Downloader/{1}.{2}.{3}/Downloader.exe";
                 // The fallback is the three-part folder without the build number.
-                Path = string.Format(Downloader2, Application.StartupPath, device.ID.FirmwareVersion.VersionMajor, device.ID.FirmwareVersion.VersionMinor, device.ID.FirmwareVersion.VersionRevision);
+                Path = string.Format(DownloaderNoBuild, Application.StartupPath, device.ID.FirmwareVersion.VersionMajor, device.ID.FirmwareVersion.VersionMinor, device.ID.FirmwareVersion.VersionRevision);
                 if (!File.Exists(Path))
                 {
                     return false;
