@@ -182,7 +182,7 @@ namespace Downloader
                         if (status.State == ttr.MonitorState.Storage)
                         {
                             tt.SampleStreamingEnable(false);
-                            tt.SetLED(1, 25, 0, 0, 0, 0);
+                            tt.SetLED(SensorDevice.LED_CMD_RESET, SensorDevice.LED_PRIO_COMMAND, SensorDevice.LED_NONE, 0, 0, 0);
                         }
                         tt.SetAccelSleep(false);
 
